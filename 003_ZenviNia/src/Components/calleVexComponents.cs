@@ -1,0 +1,9 @@
+namespace ZenviNia.Components
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class calleVexComponents
+    {
+    }
+}

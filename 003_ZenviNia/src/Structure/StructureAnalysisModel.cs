@@ -1,0 +1,1674 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.IO;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+
+using ZenviNia.Ifc;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Geometry;
+using ZenviNia.Structure.StructLoads;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.GGRhino;
+
+namespace ZenviNia.Structure
+{
+    
+    public partial class StructureAnalysisModel : StructureModel
+    {
+        public class ModelInformation
+        {
+            public string Title { get { return mTitle; } set { mTitle = value; } }
+            public string SubTitle { get { return mSubTitle; } set { mSubTitle = value; } }
+            public string JobNumber { get { return mJobNumber; } set { mJobNumber = value; } }
+            private string mTitle = "", mSubTitle = "", mJobNumber = "";
+        }
+        internal static string ObjectUserKey = "StructObject";
+        internal static string ModelLayerName = "StructObject";
+        internal static string FileDescription = "Structural analysis file";
+        internal static string OpenFileFilter = "All files|*.*";
+        internal static string DefaultModelName = "Model";
+        internal static string DefaultModelPath = "";
+
+        internal bool OptionFlag = false;
+        internal bool ExportText(BakeOptions options, ref string sFilePath)
+        {
+            string str = options.DocumentPath;
+            if (string.IsNullOrEmpty(str))
+            {
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.Filter = "All supported formats|*.str;*.gwa;*.json;*.tcl;.*.cls;*.s2k;*.std;*.sdnx;*.ette;*.xmlfe;*.std;*.xml;*.gal;*.atr;*.sof";
+                if (saveFileDialog.ShowDialog() != DialogResult.OK)
+                    return false;
+                str = saveFileDialog.FileName;
+            }
+            // UTF8Encoding(false) writes no byte-order mark at the start of the file.
+            UTF8Encoding encoding = new UTF8Encoding(false);
+            // Substring(1) drops the leading dot from the extension; a path with no extension
+            // gives an empty string, and Substring(1) on it throws.
+            string ext = Path.GetExtension(str).Substring(1);
+            StreamWriter writer = new StreamWriter(str, false, encoding);
+            writer.WriteLine("! Written by calleVex");
+            // A .gwa target gets a different revision line from every other format; the comparison
+            // ignores case.
+            if (string.Compare(ext, "gwa", StringComparison.OrdinalIgnoreCase) == 0)
+                writer.WriteLine("GEN_REV\t");
+            else
+                writer.WriteLine("SET\tGEN_REV\tRelease\t");
+            writer.WriteLine("! Written by calleVex (" + j.afr + " - " + j.puw);
+            DateTime now = DateTime.Now;
+            // Month and day are written without zero padding; for example, 5 March gives
+            // "2024/3/5" for that year.
+            writer.WriteLine("HEADER\tDATE:" + now.Year.ToString() + "/" + now.Month.ToString() + "/" + now.Day.ToString());
+            writer.WriteLine("! Written by calleVex");
+            writer.WriteLine("");
+            writer.WriteLine("! Tolerance values");
+            writer.WriteLine("TOLERANCE\tNODE\t");
+            writer.WriteLine("");
+            writer.WriteLine("TOLERANCE\tCONSTRAINT \t");
+            writer.WriteLine("TOLERANCE\tRELEASE\t");
+            writer.WriteLine("! TITLE");
+            writer.WriteLine("");
+            writer.WriteLine("TITLE\tJOB\tPART\tSUB\tCALC");
+            writer.WriteLine("! Written by calleVex");
+            writer.WriteLine("! Materials");
+            writer.WriteLine("");
+            writer.WriteLine("! SET\tRELAX_MAT\tDescription\tGUID\tIS_ACI\tIS_EN  Type...");
+            writer.WriteLine("!MAT\tNum\tName\tColour\tAnalysis\tType\tE\tnu\trho\talpha\tDamping\tG\tsigy\tsigc\tsuts\tcomps\tmcf\tWF_sx\tWF_sy\tWF_sz");
+            writer.WriteLine("! Written by calleVex");
+            int num1 = cph.crf.Last;
+            List<string> stringList;
+            if (num1 > 0)
+            {
+                writer.WriteLine("");
+                writer.WriteLine("! Materials");
+                writer.WriteLine("!\t\t\tside\tside\t\t\t\t\t\t\t\t\t\t\t\tsg");
+                writer.WriteLine("!\t\t\tsg\tinfo\t\t\t\talpha\t\t\t\t\t\t\t\t\tmcf\tWF_sx\tWF_sy\tWF_sz");
+                writer.WriteLine("!Num\tName\tcolour\tanalysis\tE\tnu\trho\t(1E-5)\tG\tsigy\tsigc\tsigt\tcomp\tmcf\tWF_sx\tWF_sy\tWF_sz");
+                writer.WriteLine("MAT\t\tNum\tName\tcolour\tType\tE\tnu\trho\talpha\tG\tsigy\tsigc\tsuts\tcomps\tmcf\tWF_sx\tWF_sy\tWF_sz");
+                writer.WriteLine("!");
+                writer.WriteLine("!");
+                stringList = new List<string>();
+                for (int index = 1; index <= num1; ++index)
+                {
+                    StructMaterial material = cph.crf[index];
+                    if (material != null)
+                    {
+                        string str1 = material.coq.ToString();
+                        StreamWriter streamWriter = writer;
+                        string[] strArray = new string[18];
+                        strArray[0] = "MAT\t";
+                        strArray[1] = index.ToString();
+                        strArray[2] = "\t";
+                        strArray[3] = str1;
+                        strArray[4] = "\t";
+                        strArray[5] = material.Name;
+                        strArray[6] = "\t";
+                        strArray[7] = material.coo.ToString();
+                        strArray[8] = "\t";
+                        double num2 = material.E;
+                        strArray[9] = num2.ToString();
+                        strArray[10] = "\t";
+                        strArray[11] = material.cog.ToString();
+                        strArray[12] = "\t";
+                        strArray[13] = material.coj.ToString();
+                        strArray[14] = "\t";
+                        strArray[15] = material.coi.ToString();
+                        strArray[16] = "\t";
+                        // The last field is the value of coi divided by 9.806 (standard gravity);
+                        // for example, 7850 becomes about 800.5.
+                        num2 = material.coi / 9.806;
+                        strArray[17] = num2.ToString();
+                        string str3 = string.Concat(strArray);
+                        streamWriter.WriteLine(str3);
+                        stringList.Add("SET\tRELAX_MAT\t" + index.ToString() + "\t0\t0");
+                    }
+                }
+                if (stringList.Count > 0)
+                {
+                    writer.WriteLine("");
+                    writer.WriteLine("! Note: SET RELAX_MAT seems to NOT work in GSA");
+                    writer.WriteLine("! Also noted in GSA manual");
+                    foreach (string line in stringList)
+                        writer.WriteLine(line);
+                    writer.WriteLine("");
+                    stringList.Clear();
+                }
+            }
+
+            HashSet<string> stringSet = new HashSet<string>();
+            HashSet<string> stringSet1 = new HashSet<string>();
+
+            writer.WriteLine("! Nodes");
+            writer.WriteLine("! NODE NUM AUTOCONNECT? q? q? x y z N_G N_M N_M_Cat Description group_ID");
+            List<string> stringList1 = new List<string>();
+            List<string> stringList2 = new List<string>();
+            foreach (StructNode node in cph.cqy)
+            {
+                if (node != null)
+                {
+                    string line = node.ToString();
+                    writer.WriteLine(line);
+                    if (node.cnl != null)
+                    {
+                        if (!string.IsNullOrEmpty(node.cnl.cvf))
+                            stringSet.Add(node.cnl.cvf);
+                        StructNodeRestraint restraint = node.cnl;
+                        StructNodeSupport structNodeSupport = restraint as StructNodeSupport;
+                        if (structNodeSupport != null)
+                        {
+                            // The six spring values are divided by 1000 before writing; for
+                            // example, 25000 is written as 25.
+                            double d1 = structNodeSupport.cvg / 1000.0;
+                            double d2 = structNodeSupport.cvh / 1000.0;
+                            double d3 = structNodeSupport.cvi / 1000.0;
+                            double d4 = structNodeSupport.cvj / 1000.0;
+                            double d5 = structNodeSupport.cvk / 1000.0;
+                            double d6 = structNodeSupport.cvl / 1000.0;
+                            // The six FREE/FIX words are joined with no separator between them,
+                            // and the spring values follow straight after the last word.
+                            string str1 = "NODE\tREST\t" + node.cvo.ToString() + "\t" + (structNodeSupport.X ? "FREE" : "FIX") + (structNodeSupport.Y ? "FREE" : "FIX") + (structNodeSupport.Z ? "FREE" : "FIX") + (structNodeSupport.XX ? "FREE" : "FIX") + (structNodeSupport.YY ? "FREE" : "FIX") + (structNodeSupport.ZZ ? "FREE" : "FIX") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
+                            stringList2.Add(str1);
+                        }
+                        else if (restraint.X || restraint.Y || restraint.Z || restraint.XX || restraint.YY || restraint.ZZ)
+                        {
+                            // Each of the six flags becomes one digit, in X Y Z XX YY ZZ order;
+                            // for example, restraint in X, Y and Z only gives "111000".
+                            string str1 = (restraint.X ? "1" : "0") + (restraint.Y ? "1" : "0") + (restraint.Z ? "1" : "0") + (restraint.XX ? "1" : "0") + (restraint.YY ? "1" : "0") + (restraint.ZZ ? "1" : "0");
+                            stringList1.Add("MEMBER\tSUPPORT\t" + node.cvo.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\t\"" + restraint.cvf + "\""));
+                        }
+                    }
+                }
+            }
+            writer.WriteLine("");
+            writer.WriteLine("! Element Release");
+            writer.WriteLine("! SET\tMEMB_RELEASE\tApp_Id\tDescription GUID Type posx_start posy_start posz_start mod_posx_end mod_posy_end mod_posz_end Ax1x Ax1y Ax1z Ax2x Ax2y Ax2z status Nstart Vystart Vzstart Mzstart Mystart Mxstart moveYstart moveZstart moveXstart Nend Vyend Vzend Mzend Myend Mxend moveYend moveZend moveXend");
+            writer.WriteLine("! Note: local axes are specified as vectors base on the axes of the Element");
+            writer.WriteLine("!\tHence 1,0,0  0,1,0 is default, 1,0,0 1,0,0 joint fixed in all DOF");
+            writer.WriteLine("! Note: moveYstart used for eccentricity");
+            List<string> stringList3 = new List<string>();
+            List<string> stringList4 = new List<string>();
+            foreach (ZenviNia.Structure.Elements.StructElem structElem in cph.cqu)
+            {
+                if (structElem != null)
+                {
+                    string line = structElem.ToString();
+                    writer.WriteLine(line);
+                    // Release and offset lines are collected only for elements where dnp() is
+                    // false.
+                    if (!structElem.dnp())
+                    {
+                        // The first entry is the start release and the second the end release; an
+                        // array shorter than two is ignored.
+                        if (structElem.dqn != null && structElem.dqn.Length > 1)
+                        {
+                            StructElementRelease startRelease = structElem.dqn[0];
+                            StructElementRelease endRelease = structElem.dqn[1];
+                            // Both lines are added only if some direction is released at either
+                            // end, so an element fixed at both ends adds nothing.
+                            if (startRelease.x || startRelease.y || startRelease.z || startRelease.xx || startRelease.yy || startRelease.zz || endRelease.x || endRelease.y || endRelease.z || endRelease.xx || endRelease.yy || endRelease.zz)
+                            {
+                                stringList3.Add("ELEMENT\tRELEASE\t" + structElem.cvo.ToString() + "\tPINNED\t" + (startRelease.x ? "PIN" : "CONT") + (startRelease.y ? "PIN" : "CONT") + (startRelease.z ? "PIN" : "CONT") + (startRelease.xx ? "PIN" : "CONT") + (startRelease.yy ? "PIN" : "CONT") + (startRelease.zz ? "PIN" : "CONT") + "");
+                                stringList3.Add("\tPINNED\t" + (endRelease.x ? "PIN" : "CONT") + (endRelease.y ? "PIN" : "CONT") + (endRelease.z ? "PIN" : "CONT") + (endRelease.xx ? "PIN" : "CONT") + (endRelease.yy ? "PIN" : "CONT") + (endRelease.zz ? "PIN" : "CONT") + "");
+                            }
+                        }
+                        if (structElem.dqm != null && structElem.dqm.Length > 1)
+                        {
+                            Vector3d startOffset = structElem.dqm[0];
+                            Vector3d endOffset = structElem.dqm[1];
+                            // A reference-point line is written when either end offset is not
+                            // tiny, so both offsets always appear together.
+                            if (!startOffset.IsTiny() || !endOffset.IsTiny())
+                            {
+                                string str1 = "ELEMENT\tREFPT\t" + structElem.cvo.ToString() + "\t0\t" + startOffset.X.ToString(ggBasic.niDOT) + "\t" + startOffset.Y.ToString(ggBasic.niDOT) + "\t" + startOffset.Z.ToString(ggBasic.niDOT) + "\t" + endOffset.X.ToString(ggBasic.niDOT) + "\t" + endOffset.Y.ToString(ggBasic.niDOT) + "\t" + endOffset.Z.ToString(ggBasic.niDOT) + "\tREF";
+                                stringList4.Add(str1);
+                            }
+                        }
+                    }
+                }
+            }
+            writer.WriteLine("");
+            if (stringList3.Count > 0)
+            {
+                writer.WriteLine("! Start / End Release");
+                writer.WriteLine("! SET\tMEMBER_RELEASE\tNum\tDescription\tGUID \tType stiff Fr_Mxx stiff Fr_Mxx Sin_Inc? Sin_Bet");
+                writer.WriteLine("! Note: Bady naming convention, in fact is 3 translational followed by 3 rotational");
+                foreach (string line in stringList3)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            if (stringList4.Count > 0)
+            {
+                writer.WriteLine("! Element Orientation Refrence Points");
+                writer.WriteLine("! SET\tMEMBER_RELEASE\tNum\tDescription\tGUID \tType stiff Fr_Mxx stiff Fr_Mxx Sin_Inc? Sin_Bet");
+                writer.WriteLine("! Note: Bady naming convention, in fact is 3 translational followed by 3 rotational");
+                foreach (string line in stringList4)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            List<string> stringList5 = new List<string>();
+            List<string> stringList6 = new List<string>();
+            foreach (StructPropSec structProp1D in cph.cqp)
+            {
+                if (structProp1D != null)
+                {
+                    // The section data is initialised on demand, so the type checks below see a
+                    // filled dcv when initSection succeeds.
+                    if (structProp1D.dcv == null)
+                        structProp1D.initSection(false);
+                    string str1 = "\t";
+                    string str2 = "";
+                    string str3 = "SET_SECTION\tANGLE\t\tMAT\t" + structProp1D.ID.ToString() + "\t" + structProp1D.Name + str1;
+                    if (structProp1D.dcv is StructRHSProperties structRhsProperties)
+                        str2 = str3 + "0\tCSC\t1\t" + structRhsProperties.h.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.b.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.tw.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structRhsProperties.tf) || System.Math.Abs(structRhsProperties.tf) < 0.000001 ? structRhsProperties.tw : structRhsProperties.tf).ToString(ggBasic.niDOT) + "";
+                    else if (structProp1D.dcv is StructRectProperties structRectProperties)
+                        str2 = str3 + "0\tCSR\t1\t" + structRectProperties.h.ToString(ggBasic.niDOT) + "\t" + structRectProperties.b.ToString(ggBasic.niDOT) + "";
+                    else if (structProp1D.dcv is StructCHSProperties structChsProperties)
+                        str2 = str3 + "0\tCSTUBE\t1\t" + structChsProperties.d.ToString(ggBasic.niDOT) + "\t" + structChsProperties.t.ToString(ggBasic.niDOT) + "";
+                    else if (structProp1D.dcv is StructCircProperties structCircProperties)
+                        str2 = str3 + "0\tCSTUBE\t1\t" + structCircProperties.d.ToString(ggBasic.niDOT) + "\tCSTUBE\t1";
+                    else if (structProp1D.dcv is StructAsymmetricIProperties structAsymmetricIProperties)
+                        str2 = str3 + "0\tCSA\t1\t" + structAsymmetricIProperties.h.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbf.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbi.ToString() + "\t" + structAsymmetricIProperties.b.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbh.ToString(ggBasic.niDOT) + "";
+                    else if (structProp1D.dcv is StructIProperties structIProperties)
+                        str2 = str3 + "0\tCSI\t1\t" + structIProperties.h.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString() + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.r) ? 0.0 : structIProperties.r).ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.er) ? 0.0 : structIProperties.er).ToString(ggBasic.niDOT) + "\t";
+                    // Sections whose data matches none of the shapes above leave str2 empty and
+                    // are not written.
+                    if (!string.IsNullOrEmpty(str2))
+                        stringList5.Add(str2);
+                }
+            }
+            foreach (Struct2DProp struct2Dprop in cph.cqq)
+            {
+                if (struct2Dprop != null)
+                {
+                    string str1 = struct2Dprop.ToString();
+                    stringList6.Add(str1);
+                }
+            }
+            writer.WriteLine("");
+            if (stringList5 != null && stringList5.Count > 0)
+            {
+                writer.WriteLine("! SET_SECTION  section_ID Ang? Ref refx Type pa1 pa2 pa3 pa4...");
+                writer.WriteLine("! SET\tPROP_MEMBER 0  Prop_ID Num\tDescription\tGUID\tColour\tMatID\tType\t  Ax1x Ax1y Ax1z Ax2x Ax2y Ax2z \tSectionID\tN\tXYS_1\tXY_1\tXY_2\tXYS_2\tZO_y1\tZO_y2\tZO_z1\tZO_z2\tZp_y1\tZp_y2\tZp_z1\tZp_z2\tAs_y\tAs_z\tFO_1\tFO_2\tFP_1\tFP_2\tFB_1\tFB_2\tFW_1\tFW_2\tFT_1\tFT_2\tFS_1\tFS_2\tFV_y\tFV_z\tFL\tFZ\tFn1\tFn2\tLB_1\tLB_2\tSectionShape\tLength End1type\tEnd1Offset-x\tEnd1Offset-y\tEnd1Dir1\tEnd1Dir2\tEnd2type\tEnd2Offset-x\tEnd2Offset-y\tEnd2Dir1\tEnd2Dir2 ColourData");
+                foreach (string line in stringList5)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            if (stringList6 != null && stringList6.Count > 0)
+            {
+                writer.WriteLine("! Written by calleVex");
+                writer.WriteLine("! SET_PROP\tPROP_2D\tID\tMat_ID\tName\tThin/Thick\tThickness\t1d1\t1d2\t1d3\t1d4");
+                foreach (string line in stringList6)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            List<string> stringList7 = new List<string>();
+            if (cph.crw.Last > 0)
+            {
+                foreach (StructConstraint constraint in cph.crw)
+                {
+                    if (constraint != null)
+                    {
+                        stringList7.Add(constraint.ToString());
+                        if (!string.IsNullOrEmpty(constraint.cmd))
+                            stringSet.Add(constraint.cmd);
+                    }
+                }
+            }
+            // Names from node restraints and constraints are gathered in one hash set, so each
+            // name is written once even if shared.
+            if (stringSet.Count > 0)
+            {
+                writer.WriteLine("! Set");
+                writer.WriteLine("LIST\t");
+                foreach (string str3 in stringSet)
+                    writer.WriteLine("\"" + str3 + "\"");
+                writer.WriteLine("");
+            }
+            if (stringList1.Count > 0)
+            {
+                writer.WriteLine("! Support Nodes");
+                writer.WriteLine("! SET\tMEMBER\tNum\tTYPE\tXYp? p1 XYZ Rxx_Ryy Rzz_Rxy");
+                foreach (string line in stringList1)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            if (stringList2.Count > 0)
+            {
+                writer.WriteLine("! Support Nodes");
+                writer.WriteLine("! SET NODE REST\tNUM  FX FY\tFZ\tMXX\tMYY\tMZZ SpringX\tSpringY\tSpringZ\t ");
+                writer.WriteLine("! Note: Burdy numbers each 2 digits and 1 form 16FEB21 ");
+                writer.WriteLine("!");
+                foreach (string line in stringList2)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            if (stringList7.Count > 0)
+            {
+                writer.WriteLine("! Constraints");
+                foreach (string line in stringList7)
+                    writer.WriteLine(line);
+                writer.WriteLine("");
+            }
+            if (cph.crx.Last > 0)
+            {
+                writer.WriteLine("! Group List");
+                writer.WriteLine("!");
+                foreach (StructList list in cph.crx)
+                {
+                    if (list != null)
+                    {
+                        string str4 = list.ToString();
+                        writer.WriteLine(str4);
+                    }
+                }
+            }
+            // The array is sized Last + 1 so that index Last is valid; slot 0 and any unused
+            // numbers stay null and are skipped when the cases are written.
+            LoadCaseWriter[] structLoadCaseArray = new LoadCaseWriter[cph.crk.Last + 1];
+            if (cph.crk.Count > 0)
+            {
+                writer.WriteLine("! ANALYSIS Case Num Title colour AnalysisType Desc X_acc Y_acc Z_acc CaseState");
+                writer.WriteLine("! ANAL\tNUm\tName\tnum\ttype\tDescription\tX_Acc\tY_Acc\tZ_Acc\tCaseState\tGuid");
+                foreach (StructLoadCase structLoadCase in cph.crk)
+                {
+                    if (structLoadCase != null)
+                    {
+                        LoadCaseWriter caseWriter = new LoadCaseWriter(structLoadCase);
+                        if (structLoadCase.SelfWeight.IsValid && !structLoadCase.SelfWeight.IsZero)
+                        {
+                            caseWriter.HasLoads = true;
+                            if (!string.IsNullOrEmpty(structLoadCase.dkp))
+                                stringSet1.Add(structLoadCase.dkp);
+                        }
+                        // The load-case array is indexed by the case's own number, so each case
+                        // lands at its number and the later load pass can find it by number alone.
+                        structLoadCaseArray[structLoadCase.cvo] = caseWriter;
+                        string line = structLoadCase.ToString();
+                        writer.WriteLine(line);
+                    }
+                }
+                writer.WriteLine("");
+            }
+            foreach (StructLoad structLoad in cph.crl)
+            {
+                if (structLoad != null)
+                {
+                    // A load is routed to the writer of its case number; loads of any type not
+                    // listed below are skipped by the continue and do not mark their case as
+                    // having loads.
+                    LoadCaseWriter key = structLoadCaseArray[structLoad.dlb];
+                    if (structLoad is StructLoadNode structLoadNode)
+                        key.NodeLoads.Add(structLoadNode);
+                    else if (structLoad is StructLoadBeamPoint structLoadBeamPoint)
+                        key.BeamPointLoads.Add(structLoadBeamPoint);
+                    else if (structLoad is StructLoadBeamUDL structLoadBeamUdl)
+                        key.BeamUdlLoads.Add(structLoadBeamUdl);
+                    else if (structLoad is StructLoadBeamTemp structLoadBeamTemp)
+                        key.BeamTempLoads.Add(structLoadBeamTemp);
+                    else if (structLoad is StructLoadNodeDisp structLoadNodeDisp)
+                        key.NodeDispLoads.Add(structLoadNodeDisp);
+                    else
+                        continue;
+                    // Only a recognised load type reaches this point, so HasLoads and the
+                    // load-group set reflect written loads only.
+                    key.HasLoads = true;
+                    if (!string.IsNullOrEmpty(structLoad.dla))
+                        stringSet1.Add(structLoad.dla);
+                }
+            }
+            if (stringSet1.Count > 0)
+            {
+                writer.WriteLine("! Groups of Loads");
+                writer.WriteLine("! SET LOAD_GROUP Num Description");
+                foreach (string line in stringSet1)
+                    writer.WriteLine("\"" + line + "\"");
+                writer.WriteLine("");
+            }
+            // Cases are written in ascending case number, whatever order the loads arrived in; a
+            // case with neither self weight nor loads writes nothing.
+            foreach (LoadCaseWriter lc in structLoadCaseArray)
+            {
+                if (lc != null)
+                    lc.Write(writer);
+            }
+            // Only entries of crg that are StructStage objects are taken; other types are skipped.
+            List<StructStage> list1 = cph.crg.OfType<StructStage>().ToList();
+            if (list1.Count > 0)
+            {
+                writer.WriteLine("! Written by calleVex");
+                writer.WriteLine("! Stage Num Title Origin task days Case Type params parami pcntat pValue pMode paral pdoffset pdmult racm postfactor");
+                writer.WriteLine("! SET\tSTAGE\tNum\tTitle\tOrigin\tTask\tDays\tCase\tType\tParams\tParami\tPcntat\tPvalue\tPmode\tParal\tPdoffset\tPdmult\tRACM\tPostFactor");
+                writer.WriteLine("!\tSTAGE\tOrigin Name task date days origin/prev os is");
+                writer.WriteLine("!");
+                writer.WriteLine("!");
+                writer.WriteLine("!");
+                writer.WriteLine("!");
+                writer.WriteLine("!");
+                List<string> stringList11 = new List<string>();
+                foreach (StructStage structStage in list1)
+                {
+                    string line = structStage.ToString();
+                    // Write, not WriteLine, is used here, so the stage text supplies its own line
+                    // ending.
+                    writer.Write(line);
+                    if (!structStage.Color.IsEmpty)
+                        stringList11.Add("SET\tRELAX_STAGE\t" + structStage.Name + "\t" + structStage.Color.R.ToString() + "\t" + structStage.Color.B.ToString() + "\t" + structStage.Color.G.ToString());
+                }
+                if (stringList11.Count > 0)
+                {
+                    writer.WriteLine("");
+                    writer.WriteLine("! Written by calleVex");
+                    writer.WriteLine("! Note: SET RELAX_STAGE seems to NOT work in GSA");
+                    foreach (string line in stringList11)
+                        writer.WriteLine(line);
+                }
+            }
+            writer.Flush();
+            writer.Close();
+            ggBasic.printMessage("File Well Written in " + str);
+            return true;
+        }
+
+        internal bool ParseText(List<string> aReader, StructObj.STATUS status, bool beamElemAllowed, ref List<string> aActiveLogsList)
+        {
+            int index1 = 0;
+            while (index1 < aReader.Count)
+            {
+                string str1 = aReader[index1].Trim();
+                // A line opens a section only if it is not empty, fe.cjl is false for it, and it
+                // starts with '*'; any other line at this level is skipped.
+                if (!string.IsNullOrEmpty(str1) && !fe.cjl(str1) && str1[0] == '*')
+                {
+                    // Only the keyword check is upper-cased; the header must still be followed by
+                    // a tab to match.
+                    string upper = str1.ToUpper();
+                    ++index1;
+                    if (upper.StartsWith("*NODES\t"))
+                    {
+                        for (; index1 < aReader.Count; ++index1)
+                        {
+                            string input = aReader[index1].Trim();
+                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            {
+                                if (input[0] == '*')
+                                {
+                                    // Stepping back one line leaves the next '*' header to be read
+                                    // by the outer loop after its own increment.
+                                    --index1;
+                                    break;
+                                }
+                                List<string> list = fe.cjh(input);
+                                int result1;
+                                double result2;
+                                double result3;
+                                double result4;
+                                // A node line needs at least four fields: an integer number and
+                                // three coordinates, parsed with niDOT; lines that fail are
+                                // dropped with no message.
+                                if (list.Count > 3 && int.TryParse(list[0].Trim(), out result1) && double.TryParse(list[1].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result2) && double.TryParse(list[2].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result3) && double.TryParse(list[3].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result4))
+                                {
+                                    StructNode obj = new StructNode(result1, new Point3d(result2, result3, result4));
+                                    cph.cqy.Add(obj);
+                                }
+                            }
+                        }
+                    }
+                    else if (upper.StartsWith("*ELEMENTS\t"))
+                    {
+                        for (; index1 < aReader.Count; ++index1)
+                        {
+                            string input = aReader[index1].Trim();
+                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            {
+                                if (input[0] == '*')
+                                {
+                                    --index1;
+                                    break;
+                                }
+                                List<string> list = fe.cjh(input);
+                                int result;
+                                int result1;
+                                int result2;
+                                int result3;
+                                int result4;
+                                // An element needs at least six fields and an integer number; the
+                                // optional fields fill dnc, dqh and the two node numbers only when
+                                // they parse.
+                                if (list.Count > 5 && int.TryParse(list[0].Trim(), out result))
+                                {
+                                    ZenviNia.Structure.Elements.StructElem obj = new ZenviNia.Structure.Elements.StructElem(result);
+                                    cph.cqu.Add(obj);
+                                    if (int.TryParse(list[2].Trim(), out result1))
+                                        obj.dnc = result1;
+                                    if (int.TryParse(list[3].Trim(), out result2))
+                                        obj.dqh = result2;
+                                    if (int.TryParse(list[4].Trim(), out result3) && int.TryParse(list[5].Trim(), out result4))
+                                        obj.dqj = new int[] { result3, result4 };
+                                }
+                            }
+                        }
+                    }
+                    else if (upper.StartsWith("*PROPERTIES_SECTION\t"))
+                    {
+                        for (; index1 < aReader.Count; ++index1)
+                        {
+                            string input = aReader[index1].Trim();
+                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            {
+                                if (input[0] == '*')
+                                {
+                                    --index1;
+                                    break;
+                                }
+                                List<string> tokens = fe.cjh(input);
+                                if (tokens.Count > 2)
+                                {
+                                    string str2 = tokens[0];
+                                    int result;
+                                    if (str2.StartsWith("PROP_SEC.") && int.TryParse(str2.Substring(5).Trim(), out result))
+                                    {
+                                        string str3 = tokens[2].Trim();
+                                        StructPropSec structProp1D = new StructPropSec(result, str3);
+                                        cph.cqp.Add(structProp1D);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else if (upper.StartsWith("*PROPERTIES_2D\t"))
+                    {
+                        // This section advances index1 itself at the bottom of the loop, unlike
+                        // the others that advance it in their for header.
+                        while (index1 < aReader.Count)
+                        {
+                            string input = aReader[index1].Trim();
+                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            {
+                                if (input[0] == '*')
+                                {
+                                    --index1;
+                                    break;
+                                }
+                                List<string> tokens = fe.cjh(input);
+                                if (tokens.Count > 2)
+                                {
+                                    string a = tokens[1];
+                                    // Only the four listed analysis types, in any case, give a
+                                    // property; others are skipped.
+                                    if (string.Compare(a, "THINPLATE", StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(a, "THINSHELL", StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(a, "PLANESTRESS", StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(a, "PLANESTRAIN", StringComparison.OrdinalIgnoreCase) == 0)
+                                    {
+                                        int num;
+                                        if (int.TryParse(tokens[0], out num))
+                                        {
+                                            string str2 = tokens[2].Trim();
+                                            StructPropSec structProp1D = new StructPropSec(num, str2);
+                                            cph.cqp.Add(structProp1D);
+                                        }
+                                    }
+                                }
+                            }
+                            ++index1;
+                        }
+                    }
+                }
+                // This increment follows each section as well, moving past the line that stopped
+                // it.
+                ++index1;
+            }
+            return true;
+        }
+        internal string GetSummary()
+        {
+            return "";
+        }
+        internal string GetTypeName()
+        {
+            return "";
+        }
+        internal StructureAnalysisModel()
+          : this(RhinoDoc.ActiveDoc == null ? 0.001 : RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
+        {
+        }
+
+        internal StructureAnalysisModel.ModelInformation Information = new StructureAnalysisModel.ModelInformation();
+        internal bool Enabled = true;
+        internal int Revision = 1;
+        internal StructureAnalysisModel(double length_Tol)
+          : base(length_Tol)
+        {
+            // The point tolerance is taken from the previous shared options before they are
+            // replaced with new ones.
+            if (StructureModel.cpf != null)
+                this.cpa = StructureModel.cpf.pointTol;
+            StructureModel.cpf = new StructDocOptions();
+        }
+
+        internal StructureAnalysisModel(StructureAnalysisModel structGraph)
+          : this(structGraph.cph.cqv)
+        {
+            this.cph = new fk(this, structGraph.cph);
+        }
+        internal int PrepareLayers(RhinoDoc doc, bool bDeleteExisting)
+        {
+            if (doc != null)
+                StructureModel.cpg.ctw(doc, ModelLayerName, false);
+            if (cph != null)
+                cph.csa(bDeleteExisting);
+            StructureModel.cpg.ctu = false;
+            return 0;
+        }
+        internal Rhino.Commands.Result DrawModel(RhinoDoc doc)
+        {
+            // The number format is switched to niDOT while drawing and restored at the end, so
+            // text written during drawing uses that format.
+            System.Globalization.NumberFormatInfo oi = ggBasic.ni;
+            ggBasic.ni = ggBasic.niDOT;
+            StructureModel.cpg.ctv(doc, this, true, false);
+            // Nodes are drawn when the two collections have a combined Last above zero.
+            if (StructureModel.cpf.optDrawNodes && cph.cqy.Last + cph.cra.Last > 0)
+            {
+                this.DrawNodes(doc);
+                if (doc != null)
+                    doc.Views.Redraw();
+            }
+            if (cph.cqu.Last > 0)
+            {
+                if (StructureModel.cpf.optDrawCL)
+                {
+                    // The 3D-layer calls wrap the axis drawing only when that option is set.
+                    if (StructureModel.cpf.optDrawCLon3dLayer)
+                        this.PreDraw3D(doc);
+                    this.DrawElementAxes(doc, StructureModel.cpf.optDraw2DCL, StructureModel.cpf.optDrawCLon3dLayer);
+                    if (StructureModel.cpf.optDrawCLon3dLayer)
+                        this.PostDraw3D(doc);
+                    if (doc != null)
+                        doc.Views.Redraw();
+                }
+                if (StructureModel.cpf.optDraw3D)
+                {
+                    this.PreDraw3D(doc);
+                    this.DrawSolids(doc);
+                    this.PostDraw3D(doc);
+                    if (doc != null)
+                        doc.Views.Redraw();
+                }
+            }
+            if (cph.cqz.Last > 0 && StructureModel.cpf.optDrawLines)
+                this.DrawLines(doc);
+            if (cph.cre.Last > 0 && StructureModel.cpf.optDrawArea)
+                this.DrawAreas(doc);
+            if (cph.cri.Last > 0)
+                this.DrawPolyLines(doc);
+            if (cph.cqw.Last > 0)
+                this.DrawGridLines(doc);
+            ggBasic.ni = oi;
+            return Rhino.Commands.Result.Success;
+        }
+        internal bool DrawNodes(RhinoDoc doc)
+        {
+            int last = cph.cqy.Last;
+            string status = "";
+            // On any answer but Yes from btx, nodes are drawn in index order and drawing stops
+            // after 150 of them.
+            if (ei.bsl.btx(ref status) != ei.ej.Yes)
+            {
+                int count = 0;
+                int nodeLimit = 150;
+                for (int index = 1; index <= last; ++index)
+                {
+                    StructNode node = cph.cqy[index];
+                    if (node != null)
+                    {
+                        node.__nac604c3ff41ee254e6d5d064(doc);
+                        ++count;
+                        if (count > nodeLimit)
+                        {
+                            ggBasic.printMessage("Cancelled after " + nodeLimit.ToString() + " nodes (as a result of optDrawAll being set to False in Options obj)");
+                            return true;
+                        }
+                    }
+                }
+                return true;
+            }
+            // With both dummy and unused nodes allowed, every node is drawn and no use flags are
+            // needed.
+            if (StructureModel.cpf.optDrawDummyNodes && StructureModel.cpf.optDrawUnused)
+            {
+                for (int index1 = 1; index1 <= last; ++index1)
+                {
+                    StructNode node = cph.cqy[index1];
+                    if (node != null)
+                        node.__nac604c3ff41ee254e6d5d064(doc);
+                }
+                return true;
+            }
+            int last1 = cph.cqu.Last;
+            // Both flag arrays have size last + 1 so that node numbers 1..last index them
+            // directly; out-of-range numbers are skipped.
+            bool[] flagArray1 = new bool[last + 1];
+            bool[] flagArray2 = new bool[last + 1];
+            for (int index1 = 1; index1 <= last1; ++index1)
+            {
+                ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index1];
+                if (structElem != null)
+                {
+                    // Elements with cvt set mark their nodes in the second array unless dummy
+                    // nodes are drawn; all other elements mark the first.
+                    if (structElem.cvt && !StructureModel.cpf.optDrawDummyNodes)
+                    {
+                        int upperBound = structElem.dqj.GetUpperBound(0);
+                        for (int index2 = 0; index2 <= upperBound; ++index2)
+                        {
+                            int index3 = structElem.dqj[index2];
+                            if (index3 <= last && index3 >= 0)
+                                flagArray2[index3] = true;
+                        }
+                    }
+                    else
+                    {
+                        int upperBound = structElem.dqj.GetUpperBound(0);
+                        for (int index2 = 0; index2 <= upperBound; ++index2)
+                        {
+                            int index3 = structElem.dqj[index2];
+                            if (index3 <= last && index3 >= 0)
+                                flagArray1[index3] = true;
+                        }
+                    }
+                }
+            }
+            int count2 = cph.cru.Count;
+            // Both node numbers of every cru entry count as used nodes.
+            for (int index1 = 0; index1 < count2; ++index1)
+            {
+                fh alignment = cph.cru[index1];
+                if (alignment != null)
+                {
+                    int nodeIndex = alignment.cmi;
+                    if (nodeIndex >= 0 && nodeIndex <= last)
+                        flagArray1[nodeIndex] = true;
+                    nodeIndex = alignment.cmh;
+                    if (nodeIndex >= 0 && nodeIndex <= last)
+                        flagArray1[nodeIndex] = true;
+                }
+            }
+            bool flag1 = StructureModel.cpf.optDrawUnused;
+            bool optDrawDummyNodes = StructureModel.cpf.optDrawDummyNodes;
+            for (int index1 = 1; index1 <= last; ++index1)
+            {
+                StructNode node = cph.cqy[index1];
+                // A node is drawn if a normal element or alignment uses it, if dummy drawing is on
+                // and a cvt element uses it, or if unused drawing is on and no cvt element uses
+                // it.
+                if (node != null && (flagArray1[index1] || optDrawDummyNodes && flagArray2[index1] || (!flagArray2[index1] & flag1)))
+                    node.__nac604c3ff41ee254e6d5d064(doc);
+            }
+            return true;
+        }
+
+        internal bool DrawElementAxes(RhinoDoc doc, bool bDraw2DaxesInstead, bool bDraw3DaxesOnLayer)
+        {
+            int last = cph.cqu.Last;
+            int elementLimit = 150;
+            // Without a Yes result from btp, each branch stops after 150 elements and returns
+            // false.
+            bool licensed = ei.bsl.btp() == ei.ej.Yes;
+            int count = 0;
+            if (!bDraw3DaxesOnLayer)
+            {
+                if (licensed)
+                {
+                    for (int index2 = 1; index2 <= last; ++index2)
+                    {
+                        ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                        if (structElem != null)
+                            structElem.__n7097acaff887f30a1ada2cdc(doc, StructureModel.cpg.cto.LayerIndex);
+                    }
+                }
+                else
+                {
+                    for (int index2 = 1; index2 <= last; ++index2)
+                    {
+                        ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                        if (structElem != null)
+                        {
+                            structElem.__n7097acaff887f30a1ada2cdc(doc, StructureModel.cpg.cto.LayerIndex);
+                            ++count;
+                            if (count > elementLimit)
+                                return false;
+                        }
+                    }
+                }
+            }
+            else if (licensed)
+            {
+                for (int index2 = 1; index2 <= last; ++index2)
+                {
+                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                    if (structElem != null)
+                    {
+                        // The element's layer comes from its section; with no section, layer index
+                        // 0 is used.
+                        StructPropSec section = cph.cqp[structElem.dqh];
+                        int index3 = 0;
+                        if (section != null)
+                            index3 = section.get3DLayer(doc);
+                        structElem.__n7097acaff887f30a1ada2cdc(doc, index3);
+                    }
+                }
+            }
+            else
+            {
+                for (int index2 = 1; index2 <= last; ++index2)
+                {
+                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                    if (structElem != null)
+                    {
+                        StructPropSec section = cph.cqp[structElem.dqh];
+                        int index3 = 0;
+                        if (section != null)
+                            index3 = section.get3DLayer(doc);
+                        structElem.__n7097acaff887f30a1ada2cdc(doc, index3);
+                        ++count;
+                        if (count > elementLimit)
+                            return false;
+                    }
+                }
+            }
+            doc.Views.Redraw();
+            return true;
+        }
+        internal bool DrawLines(RhinoDoc doc)
+        {
+            int last = cph.cqz.Last;
+            for (int index = 1; index <= last; ++index)
+            {
+                StructLine structLine = cph.cqz[index];
+                if (structLine != null)
+                    structLine.cnh(doc);
+            }
+            doc.Views.Redraw();
+            return true;
+        }
+        internal bool DrawPolyLines(RhinoDoc doc)
+        {
+            int last = cph.cri.Last;
+            for (int index = 1; index <= last; ++index)
+            {
+                StructPolyLine structPolyLine = cph.cri[index];
+                if (structPolyLine != null)
+                    structPolyLine.cww(doc, StructureModel.cpg.ctq.LayerIndex);
+            }
+            doc.Views.Redraw();
+            return true;
+        }
+        internal bool DrawGridLines(RhinoDoc doc)
+        {
+            int last = cph.cqw.Last;
+            for (int index = 1; index <= last; ++index)
+            {
+                StructGridLine structGridLine = cph.cqw[index];
+                if (structGridLine != null)
+                {
+                    structGridLine.cwp(doc);
+                    Curve curve = structGridLine.getCurve(true);
+                    if (curve != null)
+                    {
+                        Point3d pointAtStart = curve.PointAtStart;
+                        // The plane's x axis follows the curve's start tangent and its y axis
+                        // leans toward world Z.
+                        Rhino.Geometry.Plane sketchPlane = new Rhino.Geometry.Plane(pointAtStart, pointAtStart + curve.TangentAt(curve.Domain.Min), pointAtStart + new Vector3d(0.0, 0.0, 1.0));
+                        string name = "GridLineCPlane" + structGridLine.cvq;
+                        // A named plane is updated if one with this name exists, so redrawing does
+                        // not add duplicates.
+                        int cplaneIndex = doc.NamedConstructionPlanes.Find(name);
+                        if (cplaneIndex < 0)
+                            doc.NamedConstructionPlanes.Add("GridLineCPlane" + structGridLine.cvq, sketchPlane);
+                        else
+                            doc.NamedConstructionPlanes[cplaneIndex].Plane = sketchPlane;
+                    }
+                }
+            }
+            doc.Views.Redraw();
+            return true;
+        }
+
+        internal bool DrawAreas(RhinoDoc doc)
+        {
+            int last = cph.cre.Last;
+            for (int index = 1; index <= last; ++index)
+            {
+                StructArea structArea = cph.cre[index];
+                if (structArea != null)
+                {
+                    structArea.ckk(doc);
+                    if (StructureModel.cpf.optDraw3D && StructureModel.cpf.optExtrudeArea)
+                        structArea.__n63af4b98098c7671d356ce63(doc);
+                }
+            }
+            doc.Views.Redraw();
+            return true;
+        }
+
+        internal bool DrawSolids(RhinoDoc doc)
+        {
+            if (ei.bsl.btp() == ei.ej.Yes)
+            {
+                int num1 = cph.cqu.Last;
+                for (int index = 1; index <= num1; ++index)
+                {
+                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index];
+                    if (structElem != null)
+                    {
+                        if (structElem.dnp())
+                        {
+                            if (StructureModel.cpf.optExtrude2d)
+                                structElem.__n63af4b98098c7671d356ce63(doc);
+                        }
+                        else
+                            index = structElem.__n63af4b98098c7671d356ce63(doc);
+                    }
+                }
+            }
+            if (StructureModel.cpf.optContourLayers)
+                ZenviNia.GGRhino.GGRhino.contourSubLayers(doc, StructureModel.cpg.ctn, true, 0.0, 1.0);
+            doc.Views.Redraw();
+            return true;
+        }
+
+        internal bool PreDraw3D(RhinoDoc doc)
+        {
+          return false;
+        }
+
+        private string RemoveTag(string pSanitiseTitle)
+        {
+            int index = pSanitiseTitle.IndexOf("[LZZK[\\]^_`", StringComparison.InvariantCultureIgnoreCase);
+            if (index >= 0)
+                return pSanitiseTitle.Substring(0, index) + pSanitiseTitle.Substring(index + 5, pSanitiseTitle.Length - index - 5);
+            return "";
+        }
+
+        internal bool PostDraw3D(RhinoDoc doc)
+        {
+            return true;
+        }
+
+        internal ZenviNia.Structure.Elements.StructElem FindConnectedElement(Vector3d vDir, Point3d rhMainPt, int r_Main, int s_Other, bool bOppDirUseStart, double pTol, ref bool bOpp)
+        {
+            ZenviNia.Structure.Elements.StructElem structElem = null;
+            // Only candidates within 45 degrees of vDir are accepted; a smaller angle replaces the
+            // current best.
+            double num = ggBasic.DEGREES_TO_RADIANS * 45.0;
+            double tinyTol = 0.00001;
+            vDir.Unitize();
+            int last = cph.cqu.Last;
+            for (int index = 1; index <= last; ++index)
+            {
+                ZenviNia.Structure.Elements.StructElem elem = cph.cqu[index];
+                // Only elements for which dno() is true are candidates, and the main element is
+                // excluded.
+                if (elem != null && elem.dno() && elem.cvo != r_Main)
+                {
+                    if (elem.dqj[0] == s_Other)
+                    {
+                        Curve pwt = elem.pwt;
+                        pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
+                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.cpf.dNodeTol)
+                        {
+                            Vector3d tangentAtEnd = pwt.TangentAtEnd;
+                            tangentAtEnd.Unitize();
+                            Vector3d vector3d = tangentAtEnd - vDir;
+                            // A near-exact direction match sets the angle to zero, so no later
+                            // candidate at a larger angle can replace it.
+                            if (vector3d.IsTiny(tinyTol))
+                            {
+                                num = 0.0;
+                                bOpp = false;
+                                structElem = elem;
+                                continue;
+                            }
+                            double angle = System.Math.Acos(vDir * tangentAtEnd);
+                            if (angle < num)
+                            {
+                                num = angle;
+                                bOpp = false;
+                                structElem = elem;
+                            }
+                        }
+                    }
+                    if (elem.dqj[1] == s_Other)
+                    {
+                        Curve pwt = elem.pwt;
+                        pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
+                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.cpf.dNodeTol)
+                        {
+                            Vector3d vector3d = pwt.PointAtEnd - pwt.PointAtStart;
+                            vector3d.Unitize();
+                            if ((vector3d - vDir).IsTiny(tinyTol))
+                            {
+                                num = 0.0;
+                                bOpp = true;
+                                structElem = elem;
+                            }
+                            else
+                            {
+                                double angle = System.Math.Acos(Vector3d.Multiply(vDir, vector3d) / vDir.Length / vector3d.Length);
+                                if (angle < num)
+                                {
+                                    num = angle;
+                                    bOpp = true;
+                                    structElem = elem;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // A match found at its second node is flipped, so its direction runs the same way as
+            // the first-node matches.
+            if (structElem != null & bOpp)
+                structElem.flipElem();
+            return structElem;
+        }
+
+        internal bool ShowModelObjects(RhinoDoc doc)
+        {
+            ObjectEnumeratorSettings oes = new ObjectEnumeratorSettings();
+            ObjectEnumeratorSettings enumeratorSettings = oes;
+            bool flag = false;
+            enumeratorSettings.IncludeLights = flag;
+            oes.IncludeGrips = false;
+            string str1 = "";
+            foreach (RhinoObject obj in doc.Objects.GetObjectList(oes))
+            {
+                str1 = obj.Attributes.GetUserString(ObjectUserKey);
+                if (str1 != null)
+                {
+                    // The user string is cut at the first character found in the layer name, and
+                    // only the part before it is parsed.
+                    string str2 = str1.Split(ModelLayerName.ToCharArray())[0];
+                    ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.Parse(str2, this);
+                    if (structElem != null)
+                    {
+                        doc.Objects.Show(obj, true);
+                        // When an element is found, its model copy is looked up by number so the
+                        // object it draws is shown too.
+                        ZenviNia.Structure.Elements.StructElem modelElem = cph.cqu[structElem.cvo];
+                        if (modelElem != null)
+                            doc.Objects.Show(modelElem.cvw, true);
+                    }
+                    else if (StructNode.Parse(this, str2) != null)
+                        doc.Objects.Show(obj, true);
+                }
+            }
+            return true;
+        }
+
+        internal bool ReadFile(string sFilePath)
+        {
+            // On any result but Yes from btp, nothing is read and false is returned.
+            if (ei.bsl.btp() != ei.ej.Yes)
+                return false;
+            ggBasic.printMessage("Optimised Scene");
+            List<string> stringList1 = new List<string>();
+            List<string> aActiveLogsList = new List<string>();
+            string str;
+            if (string.IsNullOrEmpty(sFilePath))
+            {
+                stringList1 = fe.cjn(OpenFileFilter, out str);
+            }
+            else
+            {
+                stringList1 = fe.cjm(sFilePath);
+                str = sFilePath;
+            }
+            // The path and name are stored before the null check, so a failed read still changes
+            // them.
+            cph.cqs = str;
+            cph.cqr = Path.GetFileNameWithoutExtension(str);
+            if (stringList1 == null)
+                return false;
+            this.ParseText(stringList1, StructObj.STATUS.ACTIVE, true, ref aActiveLogsList);
+            return true;
+        }
+        internal List<List<string>> GetModelLists(List<StructNode> nodeList, List<ZenviNia.Structure.Elements.IStructBeam> beamElemList, List<ZenviNia.Structure.Elements.IStructFiniteElement> elemList, List<StructMaterial> rlxMList, List<StructPropSec> sectionList, List<Struct2DProp> rigidList, List<StructList> setList, List<StructLoadCase> caseList, List<StructLoadCaseCombination> caseCombList)
+        {
+            int last1 = cph.cqy.Last;
+            List<List<string>> stringListList = new List<List<string>>();
+            List<string> stringList1 = new List<string>(last1 + 1);
+            for (int index = 1; index <= last1; ++index)
+            {
+                StructNode node = cph.cqy[index];
+                if (node != null)
+                {
+                    nodeList.Add(node);
+                    stringList1.Add(node.ToString());
+                }
+            }
+            stringListList.Add(stringList1);
+            int last2 = cph.cqp.Last;
+            stringList1 = new List<string>(last2 + 1);
+            for (int index = 1; index <= last2; ++index)
+            {
+                StructPropSec structProp1D = cph.cqp[index];
+                if (structProp1D != null)
+                {
+                    sectionList.Add(structProp1D);
+                    stringList1.Add(structProp1D.ToString());
+                }
+            }
+            stringListList.Add(stringList1);
+            // The material strings are collected in this list but not added to the result.
+            stringList1 = new List<string>();
+            int last3 = cph.crf.Last;
+            for (int index = 1; index <= last3; ++index)
+            {
+                StructMaterial material = cph.crf[index];
+                if (material != null)
+                {
+                    rlxMList.Add(material);
+                    stringList1.Add(material.ToString());
+                }
+            }
+            int last4 = cph.cqq.Last;
+            List<string> stringList2 = new List<string>(last4 + 1);
+            for (int index = 1; index <= last4; ++index)
+            {
+                Struct2DProp struct2Dprop = cph.cqq[index];
+                if (struct2Dprop != null)
+                {
+                    rigidList.Add(struct2Dprop);
+                    stringList2.Add(struct2Dprop.ToString());
+                }
+            }
+            stringListList.Add(stringList2);
+            int last6 = cph.crx.Last;
+            stringList1 = new List<string>(last6 + 1);
+            for (int index = 1; index <= last6; ++index)
+            {
+                StructList list = cph.crx[index];
+                if (list != null)
+                {
+                    setList.Add(list);
+                    stringList1.Add(list.ToString());
+                }
+            }
+            stringListList.Add(stringList1);
+            int last7 = cph.crk.Last;
+            stringList1 = new List<string>(last7 + 1);
+            for (int index = 1; index <= last7; ++index)
+            {
+                StructLoadCase loadCase = cph.crk[index];
+                if (loadCase != null)
+                {
+                    caseList.Add(loadCase);
+                    stringList1.Add(loadCase.ToString());
+                }
+            }
+            stringListList.Add(stringList1);
+            return stringListList;
+        }
+
+        internal bool PrepareDocument(RhinoDoc Doc)
+        {
+            bool flag = StructureModel.cpf.optMultipleModel;
+            if (!flag)
+            {
+                if (StructureModel.cpf.optDeleteExisting)
+                {
+                    this.PrepareLayers(Doc, true);
+                    return true;
+                }
+                if (Doc != null)
+                {
+                    foreach (RhinoObject rhinoObject in Doc.Objects.GetObjectList(new ObjectEnumeratorSettings()))
+                    {
+                        if (!string.IsNullOrEmpty(rhinoObject.Attributes.GetUserString(ObjectUserKey)))
+                            Doc.Objects.Select(rhinoObject.Id);
+                    }
+                }
+            }
+            else
+            {
+                this.PrepareLayers(Doc, false);
+                if (StructureModel.cpf.optDeleteExisting && StructureModel.cpg.ctm != null)
+                    fo.cty(this, StructureModel.cpg.ctm, Doc);
+            }
+            return true;
+        }
+
+        internal bool BakeAndReport(RhinoDoc doc)
+        {
+            Rhino.Commands.Result res = this.DrawModel(doc);
+            if (!StructureModel.cpf.optDeleteExisting)
+                ggBasic.printMessage("Bake - Analytical Results do NOT match Architectural Rep!");
+            ggBasic.printMessage("Bake Complete");
+            return true;
+        }
+
+        internal DatabaseIfc ToDatabaseIfc(ModelView modelView, ConvertToIfcOptions options)
+        {
+            cpl = ceh(options.PrimaryMapping, true);
+            cpm = ceh(options.SecondaryMapping, true);
+            StructureModel.fi cache = new StructureModel.fi();
+            ModelView view = modelView;
+            if (options.GenerateStructureAnalysis)
+            {
+                // Analysis output needs a view that allows it: Ifc2x3 coordination maps to
+                // Ifc2x3NotAssigned, and any view below 5 maps to Ifc4NotAssigned.
+                if (view == ModelView.Ifc2x3Coordination)
+                    view = ModelView.Ifc2x3NotAssigned;
+                else if ((int)view < 5)
+                    view = ModelView.Ifc4NotAssigned;
+            }
+            DatabaseIfc db = new DatabaseIfc(view);
+            db.Factory.Options.GenerateOwnerHistory = false;
+            string projectName = "Project";
+            string buildingName = "Building";
+            string buildingDescription = "Building";
+            // The title, when set, names both the project and the building.
+            if (Information != null && !string.IsNullOrEmpty(Information.Title))
+            {
+                projectName = Information.Title;
+                buildingName = Information.Title;
+            }
+            IfcBuilding building = new IfcBuilding(db, buildingName) { Description = buildingDescription };
+            IfcProject project = new IfcProject(building, projectName, IfcUnitAssignment.Length.Metre);
+            project.UnitsInContext.ira();
+
+            int count = cph.cqw.Last + 1;
+            List<IfcGridAxis> uAxes = new List<IfcGridAxis>();
+            List<IfcGridAxis> vAxes = new List<IfcGridAxis>();
+            for (int index = 1; index < count; index++)
+            {
+                StructGridLine gridLine = cph.cqw[index];
+                if (gridLine != null)
+                {
+                    IfcGridAxis axis = gridLine.cwo(db);
+                    if (axis != null)
+                    {
+                        // Grid lines whose names contain a digit go in the U axes; all others go
+                        // in V.
+                        if (gridLine.Name.Any(char.IsDigit))
+                            uAxes.Add(axis);
+                        else
+                            vAxes.Add(axis);
+                    }
+                }
+            }
+            if (uAxes.Count > 0 || vAxes.Count > 0)
+                new IfcGrid(building, uAxes, vAxes, (List<IfcGridAxis>)null, new List<int>());
+
+            count = cph.crd.Last + 1;
+            List<IfcBuildingStorey> storeys = new List<IfcBuildingStorey>();
+            for (int index = 1; index < count; index++)
+            {
+                StructGridPlane gridPlane = cph.crd[index];
+                if (gridPlane != null && gridPlane.cxg)
+                {
+                    int position = 0;
+                    // The storeys list stays sorted by elevation: each new storey goes before the
+                    // first higher one, so equal elevations keep their order of arrival.
+                    for (; position < storeys.Count; position++)
+                    {
+                        if (storeys[position].Elevation > gridPlane.cxa)
+                            break;
+                    }
+                    IfcLocalPlacement placement = new IfcLocalPlacement(building.ObjectPlacement, new IfcAxis2Placement3D(new IfcCartesianPoint(db, 0.0, 0.0, gridPlane.cxa)));
+                    IfcBuildingStorey storey = new IfcBuildingStorey(building, placement, (IfcProductDefinitionShape)null) { Name = gridPlane.Name, Elevation = gridPlane.cxa };
+                    storeys.Insert(position, storey);
+                }
+            }
+            count = cph.cqx.Last + 1;
+            for (int index = 1; index < count; index++)
+            {
+                BuildingStory story = cph.cqx[index];
+                if (story != null)
+                {
+                    int position = 0;
+                    for (; position < storeys.Count; position++)
+                    {
+                        if (storeys[position].Elevation > story.mElevation)
+                            break;
+                    }
+                    IfcLocalPlacement placement = new IfcLocalPlacement(building.ObjectPlacement, new IfcAxis2Placement3D(new IfcCartesianPoint(db, 0.0, 0.0, story.mElevation)));
+                    IfcBuildingStorey storey = new IfcBuildingStorey(building, placement, (IfcProductDefinitionShape)null) { Name = story.Name, Elevation = story.mElevation };
+                    storeys.Insert(position, storey);
+                }
+            }
+
+            count = cph.crf.Last + 1;
+            for (int index = 1; index < count; index++)
+            {
+                StructMaterial material = cph.crf[index];
+                if (material != null)
+                    material.cou(db, cache);
+            }
+
+            IfcStructuralAnalysisModel analysisModel = null;
+            if (options.GenerateStructureAnalysis)
+            {
+                analysisModel = new IfcStructuralAnalysisModel(building, "", IfcAnalysisModelTypeEnum.LOADING_3D);
+                count = cph.cqy.Last + 1;
+                for (int index = 1; index < count; index++)
+                {
+                    StructNode node = cph.cqy[index];
+                    if (node != null)
+                        node.coc(analysisModel, options, new List<int>());
+                }
+            }
+
+            List<IfcStructuralSurfaceMember.abw> storeyGroups = storeys.ConvertAll(storey => new IfcStructuralSurfaceMember.abw(storey));
+            // With no storeys, a default one at elevation 0 is made so elements still have a
+            // group.
+            if (storeys.Count == 0)
+                storeyGroups.Add(new IfcStructuralSurfaceMember.abw(new IfcBuildingStorey(building, "Storey", 0.0)));
+
+            count = cph.cqu.Last + 1;
+            List<ZenviNia.Structure.Elements.StructElem> physicalElements = new List<ZenviNia.Structure.Elements.StructElem>();
+            for (int index = 1; index < count; index++)
+            {
+                ZenviNia.Structure.Elements.StructElem elem = cph.cqu[index];
+                if (elem != null)
+                {
+                    // These two are cleared so the conversion below does not reuse results from an
+                    // earlier run.
+                    elem.dnm = null;
+                    elem.dnl = null;
+                    elem.__ncf35563bb82f59cca8962952(analysisModel, options, cache);
+                    // Only elements with pwr false get physical products in the second pass.
+                    if (!elem.pwr)
+                        physicalElements.Add(elem);
+                }
+            }
+            for (int index = 0; index < physicalElements.Count; index++)
+                physicalElements[index].dpd(building, options, cache, storeyGroups);
+
+            foreach (IfcStructuralSurfaceMember.abw group in storeyGroups)
+            {
+                IfcSpatialElement host = group.ihl;
+                // With exactly one storey, slabs are placed in the building instead.
+                if (storeys.Count == 1)
+                    host = building;
+                foreach (KeyValuePair<int, IfcConnectedFaceSet> pair in group.ihn)
+                {
+                    Struct2DProp prop = cph.cqq[pair.Key];
+                    StructMaterial material = prop == null ? null : cph.crf[prop.mMatIndex];
+                    if (material != null)
+                    {
+                        IfcMaterial ifcMaterial = material.cou(db, cache);
+                        IfcSlabType slabType = null;
+                        // Slab types are cached by property ID, so each property makes one type.
+                        if (!cache.cqg.TryGetValue(prop.ID, out slabType) && slabType == null)
+                        {
+                            slabType = new IfcSlabType(prop.Name, new IfcMaterialLayerSet(new IfcMaterialLayer(ifcMaterial, prop.mThickness, ""), prop.Name), IfcSlabTypeEnum.FLOOR);
+                            cache.cqg[prop.ID] = slabType;
+                        }
+                        IfcMaterialLayerSet layerSet = slabType.gen();
+                        NodeOctree octree = new NodeOctree(cph.cqv, pair.Value.GetBoundingBox(false));
+                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(cph.cqv, db.Tolerance, db.ToleranceAngleRadians), octree);
+                        foreach (IfcFace face in pair.Value.CfsFaces)
+                        {
+                            Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(cph.cqv, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
+                            if (brep != null)
+                            {
+                                try
+                                {
+                                    IfcRepresentationItem.ConvertCurveOptions curveOptions = new IfcRepresentationItem.ConvertCurveOptions(db);
+                                    // The layer-set offset is negated here; one bad face prints
+                                    // its message and the rest continue.
+                                    new IfcSlab(host, slabType, brep, -layerSet.pyp, true, (List<Rhino.Geometry.Plane>)null, curveOptions, new List<int>());
+                                }
+                                catch (Exception ex)
+                                {
+                                    ggBasic.printMessage(ex.Message);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            if (options.GenerateStructureAnalysis)
+            {
+                count = cph.crk.Last + 1;
+                for (int index = 1; index < count; index++)
+                {
+                    StructLoadCase loadCase = cph.crk[index];
+                    if (loadCase != null)
+                        loadCase.dkw(analysisModel);
+                }
+                count = cph.crl.Last + 1;
+                for (int index = 1; index < count; index++)
+                {
+                    StructLoad load = cph.crl[index];
+                    if (load != null)
+                    {
+                        try
+                        {
+                            // Loads whose case is missing or has no dkq are skipped, and errors
+                            // during conversion are ignored.
+                            StructLoadCase loadCase = cph.crk[load.dlb];
+                            if (loadCase != null && loadCase.dkq != null)
+                                load.__n2ea3194cddcc1440ce9a69e7(analysisModel, loadCase.dkq);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+                count = cph.crm.Last + 1;
+                for (int index = 1; index < count; index++)
+                {
+                    StructLoadCaseCombination combination = cph.crm[index];
+                    if (combination != null)
+                        combination.dkz(analysisModel, new List<int>());
+                }
+                count = cph.crx.Last + 1;
+                for (int index = 1; index < count; index++)
+                {
+                    StructList list = cph.crx[index];
+                    if (list != null)
+                        list.dms(analysisModel);
+                }
+            }
+            return db;
+        }
+
+        internal bool AddElementsFromCurves(List<Curve> curves, bool skipDuplicates, double minLength)
+        {
+            double tolerance = minLength;
+            // A negative minLength falls back to a node tolerance of 0.001, while the length
+            // filter still uses the original value.
+            if (tolerance < 0.0)
+                tolerance = 0.001;
+            int count = curves.Count;
+            int nodeIndex = 1;
+            int elemIndex = 1;
+            bool created;
+            for (int index = 0; index < count; index++)
+            {
+                Curve curve = curves[index];
+                if (curve.GetLength() < minLength)
+                    continue;
+                Point3d point = curve.PointAtStart;
+                StructNode startNode = cph.csd(point, ref nodeIndex, tolerance, out created);
+                point = curve.PointAtEnd;
+                StructNode endNode = cph.csd(point, ref nodeIndex, tolerance, out created);
+                // When skipping duplicates, a curve whose start node already links to its end node
+                // adds no element.
+                if (skipDuplicates && startNode.cod(endNode.cvo) != null)
+                    continue;
+                ZenviNia.Structure.Elements.StructElem elem = ZenviNia.Structure.Elements.StructElem.dnt(elemIndex++);
+                elem.dqj = new int[] { startNode.cvo, endNode.cvo };
+                elem.mAxisCurve = curve;
+                cph.cso(elem);
+            }
+            return true;
+        }
+
+        internal void CheckLicence()
+        {
+            if (ei.bsl.btp() != ei.ej.Yes)
+                MessageBox.Show("This feature is not available without a licence (" + ab.ahu + ")", "Licence", MessageBoxButtons.OK);
+        }
+
+        internal class LoadCaseWriter
+        {
+            internal bool HasLoads;
+            internal StructLoadCase LoadCase;
+            internal List<StructLoadNode> NodeLoads = new List<StructLoadNode>();
+            internal List<StructLoadBeamPoint> BeamPointLoads = new List<StructLoadBeamPoint>();
+            internal List<StructLoadBeamUDL> BeamUdlLoads = new List<StructLoadBeamUDL>();
+            internal List<StructLoadBeamTemp> BeamTempLoads = new List<StructLoadBeamTemp>();
+            internal List<StructLoadNodeDisp> NodeDispLoads = new List<StructLoadNodeDisp>();
+            internal LoadCaseWriter(StructLoadCase lc)
+            {
+                LoadCase = lc;
+            }
+            internal void Write(StreamWriter writer)
+            {
+                if (!HasLoads)
+                    return;
+                string name = LoadCase.Name;
+                writer.WriteLine("! Load case " + name);
+                Vector3d selfWeight = LoadCase.SelfWeight;
+                if (selfWeight.IsValid && !selfWeight.IsZero)
+                {
+                    writer.WriteLine("! Self weight");
+                    writer.WriteLine("!");
+                    writer.WriteLine(selfWeight.X.ToString(ggBasic.niDOT) + "\t" + selfWeight.Y.ToString(ggBasic.niDOT) + "\t" + selfWeight.Z.ToString(ggBasic.niDOT) + (string.IsNullOrEmpty(LoadCase.dkp) ? "" : "\t\"" + LoadCase.dkp + "\""));
+                    writer.WriteLine("");
+                }
+                if (this.NodeLoads.Count > 0)
+                {
+                    writer.WriteLine("! Node loads");
+                    writer.WriteLine("!");
+                    foreach (StructLoadNode structLoadNode in this.NodeLoads)
+                        writer.WriteLine(structLoadNode.ToString());
+                    writer.WriteLine("");
+                }
+                if (this.BeamUdlLoads.Count > 0 || this.BeamPointLoads.Count > 0)
+                {
+                    writer.WriteLine("! JSON Specifier is not correct");
+                    writer.WriteLine("! MEMBER LOAD\tNum posn direction proj Type load Val1 Val2");
+                    foreach (StructLoadBeamPoint structLoadBeamPoint in this.BeamPointLoads)
+                        writer.WriteLine(structLoadBeamPoint.ToString());
+                    foreach (StructLoadBeamUDL structLoadBeamUdl in this.BeamUdlLoads)
+                        writer.WriteLine(structLoadBeamUdl.ToString());
+                    writer.WriteLine("");
+                }
+                if (this.BeamTempLoads.Count > 0)
+                {
+                    writer.WriteLine("! MEMBER THERMAL\tNum\tTstart Tstart Projection Type Hz Tgrad Rel");
+                    writer.WriteLine("! SET\tMEMBER THERMAL LOAD\tNum\tTstart Tstart Projection Type Hz Tgrad RelGUID");
+                    foreach (StructLoadBeamTemp structLoadBeamTemp in this.BeamTempLoads)
+                        writer.WriteLine(structLoadBeamTemp.ToString());
+                    writer.WriteLine("");
+                }
+                if (this.NodeDispLoads.Count > 0)
+                {
+                    writer.WriteLine("LOAD_NODE_DISP\tNum x y z xy yz zx");
+                    writer.WriteLine("! SET NODE PRESTRESS DISP\tNum\tx y z xy yz zx");
+                    foreach (StructLoadNodeDisp structLoadNodeDisp in this.NodeDispLoads)
+                        writer.WriteLine(structLoadNodeDisp.ToString());
+                    writer.WriteLine("");
+                }
+                writer.WriteLine("ANALYSIS_CASE\t\t" + name + "\tx");
+                writer.WriteLine("");
+            }
+        }
+        public class ConvertToIfcOptions
+        {
+            internal bool IsInternal;
+            public bool IgnoreDummyElements = true;
+            public bool VerticalElementsAsColumns = true;
+            public bool GenerateStructureAnalysis = true;
+            public bool MergeAdjacentCurveElements = true;
+            internal string PrimaryMapping = "";
+            internal string SecondaryMapping = "";
+        }
+        internal class NameLookup
+        {
+            internal void Add(string description, string address)
+            {
+                // Keys are lower-cased, trimmed and passed through ASCII, so lookups ignore case
+                // and outer spaces.
+                mEntries[ggBasic.ASCII(description.ToLower().Trim())] = address.Trim();
+            }
+            internal string Lookup(string name)
+            {
+                string index = ggBasic.ASCII(name.ToLower().Trim());
+                string value;
+                if (mEntries.TryGetValue(index, out value))
+                    return value;
+                // A name with no entry is returned unchanged.
+                return name;
+            }
+            private Dictionary<string, string> mEntries = new Dictionary<string, string>();
+        }
+        public class BakeOptions
+        {
+            public bool PlaceInClipboard;
+            private bool mComBake;
+            internal StringBuilder ClipboardText;
+            public bool BakeAll = true;
+            public bool NewFile = true;
+            public string DocumentPath = "";
+            public string TemplatePath = "";
+            internal StringBuilder Log = new StringBuilder();
+            public bool ComBake
+            {
+                get
+                {
+                    return this.mComBake;
+                }
+                set
+                {
+                    this.mComBake = value;
+                }
+            }
+
+            public BakeOptions()
+            {
+            }
+
+            internal BakeOptions(bool comBake, bool newFile, bool updateClip, bool bakeAll)
+              : this()
+            {
+                this.ComBake = comBake;
+                if (updateClip)
+                    this.ClipboardText = new StringBuilder();
+                this.NewFile = newFile;
+                this.BakeAll = bakeAll;
+                this.Log = new StringBuilder();
+            }
+
+            public BakeOptions(StructureAnalysisModel.BakeOptions options)
+            {
+                this.ComBake = options.ComBake;
+                this.PlaceInClipboard = options.PlaceInClipboard;
+                this.NewFile = options.NewFile;
+                this.BakeAll = options.BakeAll;
+                // Only the presence of clipboard text is copied; the new builder starts empty.
+                if (options.ClipboardText != null)
+                    this.ClipboardText = new StringBuilder();
+                this.Log = new StringBuilder();
+                this.DocumentPath = options.DocumentPath;
+                this.TemplatePath = options.TemplatePath;
+            }
+        }
+        internal enum DrawMode
+        {
+            None,
+            Partial,
+            Full,
+        }
+    }
+}
