@@ -182,7 +182,7 @@ namespace ZenviNia
 		public static List<List<string>> ModelDecompose(List<ZenviNia.Structure.StructNode> nodes, List<IStructBeam> linElems, List<IStructFiniteElement> finElems, List<StructMaterial> mats,
 			List<StructPropSec> sps, List<ZenviNia.Structure.Props.Struct2DProp> aps, List<ZenviNia.Structure.StructLists.StructList> lists, List<StructLoadCase> tasks, List<ZenviNia.Structure.StructLoads.StructLoadCaseCombination> combinations)
 		{
-			return mModel.getModelDecomposition(nodes, linElems, finElems, mats, sps, aps, lists, tasks, combinations); 
+			return mModel.GetModelLists(nodes, linElems, finElems, mats, sps, aps, lists, tasks, combinations); 
 		}
 		public static ZenviNia.Structure.StructNode RetrieveNode(int index)
 		{
@@ -191,12 +191,12 @@ namespace ZenviNia
 		public static ZenviNia.Ifc.DatabaseIfc ExportToIFC(ModelView modelView)
 		{
 			checkLicense();
-			return mModel.convertToIFC(modelView, new StructureAnalysisModel.ConvertToIfcOptions()) ;
+			return mModel.ToDatabaseIfc(modelView, new StructureAnalysisModel.ConvertToIfcOptions()) ;
 		}
 		public static bool ExportToIFC(ModelView modelView, string path, StructureAnalysisModel.ConvertToIfcOptions options)
 		{
 			checkLicense();
-			DatabaseIfc db = mModel.convertToIFC(modelView, options) ;
+			DatabaseIfc db = mModel.ToDatabaseIfc(modelView, options) ;
 			if (string.IsNullOrEmpty(path))
 			{
 				path = UtilityIFC.SeekSavePath();
@@ -218,8 +218,8 @@ namespace ZenviNia
 			IfcProject project = db.Context as IfcProject ;
 			if (project == null) { log = "Invalid Project" ; return false ; }
 			project.extractStructureAnalysis(sam, options);
-			sam.modelData.Title = project.Name ;
-			sam.modelData.SubTitle = project.LongName ;		
+			sam.Information.Title = project.Name ;
+			sam.Information.SubTitle = project.LongName ;		
 			return true ;
 		}		
 		public static bool BakeFromIFC(ZenviNia.Ifc.DatabaseIfc db, bool independent, string filePath, ZenviNia.Ifc.IfcStructuralAnalysisModel.ConvertFromIfcOptions options, ref string log)
@@ -235,8 +235,8 @@ namespace ZenviNia
 			IfcProject project = db.Context as IfcProject ;
 			if (project == null) { log = "Invalid Project" ; return false ; }
 			project.extractStructureAnalysis(sam, options);
-			sam.modelData.Title = project.Name ;
-			sam.modelData.SubTitle = project.LongName ;
+			sam.Information.Title = project.Name ;
+			sam.Information.SubTitle = project.LongName ;
 			StructureAnalysisModel.BakeOptions bo = new StructureAnalysisModel.BakeOptions();
 			return sam.bakeToRhino(bo, ref err)  ;
 		}
@@ -287,7 +287,7 @@ namespace ZenviNia
 			}
 			// The stored node takes the caller's position before it is drawn.
 			sns.Point = node.Point ;
-			sns.createRhinoObjects(rhinoDoc) ;
+			sns.modify(rhinoDoc) ;
 			return sns.Guid;
 		}
 		public static IStructNode Node(int index)
@@ -328,19 +328,19 @@ namespace ZenviNia
 			// when a node can go.
 			sn.Count += 1 ;
 			if (atts != null)
-				sn.setAttributes(atts) ;
+				sn.applyAttributes(atts) ;
 			return sn ;
 		}
 		public static void releasePoint(int id)
 		{
 			StructNode p = mModel.Database.Points[id] ;
 			// A point is released only when no line or face uses it.
-			if (p != null && p.Lines.Count == 0 && p.Faces.Count == 0)
+			if (p != null && p.mLines.Count == 0 && p.Faces.Count == 0)
 				mModel.Database.releasePoint(p, false) ;
 		}
 		private static void releaseUnusedPoint(StructNode point)
 		{
-			if (point != null && point.Lines.Count == 0 && point.Faces.Count == 0)
+			if (point != null && point.mLines.Count == 0 && point.Faces.Count == 0)
 				mModel.Database.releasePoint(point, false);
 		}
 		public static IStructNode duplicatePoint(IStructNode node)
@@ -361,7 +361,7 @@ namespace ZenviNia
 			sns.Point = node.Point;
 			if (!StructureModel.RhinoContext.isClean)
 				StructureModel.RhinoContext.cleanRhinoDoc(rhinoDoc, mModel, true, false);
-			sns.createRhinoObjects(rhinoDoc) ;
+			sns.modify(rhinoDoc) ;
 			return sns.Guid;
 		}
 		public static IStructNode allocatePoint(Point3d pt,StructNodeAttributes atts, int loID,double tol)
@@ -378,7 +378,7 @@ namespace ZenviNia
 			int lo = Math.Max(1, loID) ;
 			bool linked = false ;
 			StructNode sn = mModel.Database.getAllocatePoint(pts, ref lo, tol, out linked) ;
-			sn.setAttributes(atts);
+			sn.applyAttributes(atts);
 			return sn ;
 		}
 		public static StructElem allocateBeam(StructElem.StructCurveElemAtts atts,int prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, int nodeIDOrient, Point3d ptOrient, double angle)
@@ -606,17 +606,17 @@ namespace ZenviNia
 				StructureModel.RhinoContext.cleanRhinoDoc(rhinoDoc, mModel, true, false);
 			// End nodes that are not yet drawn are drawn with the element.
 			StructNode n = mModel.Database.Nodes[e.Nodes[0]];
-			if (n != null && !n.mBaked)
+			if (n != null && !n.mDrawn)
 				bakeNode(rhinoDoc, n);
 			n = mModel.Database.Nodes[e.Nodes[1]];
-			if (n != null && !n.mBaked)
+			if (n != null && !n.mDrawn)
 				bakeNode(rhinoDoc, n);
 			e.createRhinoObjects(rhinoDoc, StructureModel.RhinoContext.currentStorey.LayerIndex);
 			if (StructureModel.Options.optDraw3D)
 			{
 				if (mModel.Database.Sections[e.m_prop] == null)
 				{
-					StructPropSec sec = new StructPropSec(mModel.Database.Sections[e.m_prop]) ;
+					StructPropSec sec = new StructPropSec(e.m_prop) ;
 					mModel.Database.Sections.Add(sec);
 				}
 				e.create3d(rhinoDoc);
@@ -683,11 +683,11 @@ namespace ZenviNia
 					return null;
 				// An existing line joining the same two nodes is returned instead of creating a
 				// duplicate.
-				StructLine sl = mModel.Database.Nodes[id1].getCommonLine(id2) ;
+				StructLine sl = mModel.Database.Nodes[id1].findLine(id2) ;
 				if (sl != null)
 					return sl ;
 				sl = new StructLine(mModel.Database.Lines.nextIndex(Math.Max(1, atts.mLoID)));
-				sl.nodeIDs = new int[] { id1, id2 };
+				sl.mNodeIDs = new int[] { id1, id2 };
 				mModel.Database.addLine(sl) ;
 				return sl ;
 			}
@@ -714,11 +714,11 @@ namespace ZenviNia
 			}
 			if (!StructureModel.RhinoContext.isClean)
 				StructureModel.RhinoContext.cleanRhinoDoc(rhinoDoc, mModel, true, false);
-			l.createRhinoObjects(rhinoDoc);
-			StructNode n = mModel.Database.Nodes[l.nodeIDs[0]];
+			l.modify(rhinoDoc);
+			StructNode n = mModel.Database.Nodes[l.mNodeIDs[0]];
 			if (n != null)
 				bakeNode(rhinoDoc, n);
-			n = mModel.Database.Nodes[l.nodeIDs[1]];
+			n = mModel.Database.Nodes[l.mNodeIDs[1]];
 			if (n != null)
 				bakeNode(rhinoDoc, n);
 			return l.Guid ;
@@ -1178,9 +1178,9 @@ namespace ZenviNia
 			StructAnalysisCase alc = ac;
 			alc.mID = mModel.Database.AnalysisCases.nextIndex(Math.Max(1, ac.mID));
 			// The analysis case is also added to its task's case list when that task exists.
-			StructTask task = mModel.Database.Tasks[ac.mTaskID];
+			StructTask task = mModel.Database.Tasks[ac.mTaskId];
 			if (task != null)
-				task.lcInd.Add(ac);
+				task.mAnalysisCases.Add(ac);
 			mModel.Database.AnalysisCases.Add(ac);
 			return ac.mID ;
 		}
@@ -1220,7 +1220,7 @@ namespace ZenviNia
 				if (sbp != null)
 					name = sbp.Title ;
 			}
-			StructPropSec newSP = new StructPropSec(mModel.Database.Sections.getNextID(prms.LowID), name, material, prms);
+			StructPropSec newSP = new StructPropSec(mModel.Database.Sections.nextIndex(prms.LowID), name, material, prms);
 			// With a profile object given, it is attached directly and no lookup by name takes
 			// place.
 			if (profile != null)
@@ -1237,7 +1237,7 @@ namespace ZenviNia
 		public static StructPropSec allocateSection(string profile, string name, StructMaterial material, StructPropSec.Parameters prms)
 		{
 			checkLicense();
-			int id = mModel.Database.Sections.getNextID(prms.LowID) ;
+			int id = mModel.Database.Sections.nextIndex(prms.LowID) ;
 			StructBaseProperties bp = null ;
 			// With no profile string, the section is built from the name alone. A parsed profile
 			// string with no name given lends the section its name.
@@ -1270,7 +1270,7 @@ namespace ZenviNia
 		public static StructPropSec allocateSection(Rhino.Geometry.GeometryBase profile, string name, StructMaterial material, StructPropSec.Parameters prms)
 		{
 			checkProfileLicense();
-			StructPropSec newSP = new StructPropSec(mModel.Database.Sections.getNextID(prms.LowID), name, material, prms);
+			StructPropSec newSP = new StructPropSec(mModel.Database.Sections.nextIndex(prms.LowID), name, material, prms);
 			GeometryBase gbr = profile.Duplicate();
 			double tol = prms.Tolerance;
 			// Tolerances below 1e-9 are raised to 1e-4. The angle tolerance follows the active

@@ -52,6 +52,7 @@ namespace Rhino
             Objects = new ObjectTable(this);
             Views = new ViewTable();
             NamedConstructionPlanes = new NamedConstructionPlaneTable();
+            Layers = new LayerTable();
             ModelAbsoluteTolerance = 0.001;
             ModelAngleToleranceRadians = Math.PI / 180;
         }
@@ -83,6 +84,7 @@ namespace Rhino
         public ObjectTable Objects { get; private set; }
         public ViewTable Views { get; private set; }
         public NamedConstructionPlaneTable NamedConstructionPlanes { get; private set; }
+        public LayerTable Layers { get; private set; }
         public double ModelAbsoluteTolerance { get; set; }
         public double ModelAngleToleranceRadians { get; set; }
 
@@ -372,5 +374,73 @@ namespace Rhino.Display
         public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) { Drawn.Add(mesh); }
         public void DrawMeshWires(Mesh mesh, Color color, int thickness) { Drawn.Add(mesh); }
         public void DrawCurve(Curve curve, Color color, int thickness) { Drawn.Add(curve); }
+    }
+}
+
+namespace Rhino.DocObjects
+{
+    public class Layer
+    {
+        public Layer()
+        {
+            Id = Guid.NewGuid();
+            Name = "Default";
+            Color = Color.Black;
+        }
+
+        public Guid Id { get; private set; }
+        public string Name { get; set; }
+        public Color Color { get; set; }
+        public Guid ParentLayerId { get; set; }
+        public int Index { get; internal set; }
+        public int LayerIndex { get { return Index; } }
+        public string FullPath { get; internal set; }
+    }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+    /// <summary>
+    /// The document's layers; layer 0 is the default one.
+    /// </summary>
+    public class LayerTable : IEnumerable<Layer>
+    {
+        private readonly List<Layer> mLayers = new List<Layer>();
+
+        internal LayerTable()
+        {
+            Add(new Layer());
+        }
+
+        public int Count { get { return mLayers.Count; } }
+        public Layer this[int index] { get { return mLayers[index]; } }
+
+        /// <summary>
+        /// Adds the layer under its parent; -1 when a sibling already has its name.
+        /// </summary>
+        public int Add(Layer layer)
+        {
+            Layer parent = mLayers.FirstOrDefault(l => l.Id == layer.ParentLayerId);
+            layer.FullPath = parent == null ? layer.Name : parent.FullPath + "::" + layer.Name;
+            if (FindByFullPath(layer.FullPath, -1) >= 0)
+                return -1;
+            layer.Index = mLayers.Count;
+            mLayers.Add(layer);
+            return layer.Index;
+        }
+
+        public int Add(string layerName, Color layerColor)
+        {
+            return Add(new Layer { Name = layerName, Color = layerColor });
+        }
+
+        public int FindByFullPath(string layerPath, int notFoundReturnValue)
+        {
+            Layer l = mLayers.FirstOrDefault(x => string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase));
+            return l == null ? notFoundReturnValue : l.Index;
+        }
+
+        public IEnumerator<Layer> GetEnumerator() { return mLayers.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }

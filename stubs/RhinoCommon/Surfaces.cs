@@ -263,6 +263,36 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
+        /// The boundary edges of the faces, one line a polygon side (four for a four-corner face).
+        /// </summary>
+        public Curve[] DuplicateEdgeCurves()
+        {
+            List<Curve> edges = new List<Curve>();
+            for (int i = 0; i < mFaces.Count; i++)
+            {
+                BrepFace f = mFaces[i];
+                IEnumerable<IList<Point3d>> loops = f.IsRegion ? f.mLoops.Cast<IList<Point3d>>() : new[] { (IList<Point3d>)f.mCorners };
+                foreach (IList<Point3d> loop in loops)
+                    for (int k = 0; k < loop.Count; k++)
+                        edges.Add(new LineCurve(loop[k], loop[(k + 1) % loop.Count]));
+            }
+            return edges.ToArray();
+        }
+
+        /// <summary>
+        /// The faces of all the breps in one brep.
+        /// </summary>
+        public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
+        {
+            Brep b = new Brep();
+            foreach (Brep part in brepsToJoin)
+                if (part != null)
+                    for (int i = 0; i < part.Faces.Count; i++)
+                        b.Faces.Add((BrepFace)part.Faces[i].Duplicate());
+            return b.Faces.Count == 0 ? null : new[] { b };
+        }
+
+        /// <summary>
         /// maximumDistance 0 means no limit; normal is the face normal at the closest point.
         /// </summary>
         public bool ClosestPoint(Point3d testPoint, out Point3d closestPoint, out ComponentIndex ci, out double s, out double t, double maximumDistance, out Vector3d normal)

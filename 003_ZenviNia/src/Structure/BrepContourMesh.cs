@@ -29,7 +29,7 @@ namespace ZenviNia.Structure
                 for (int i = 0; i < apMesh.Length; i++)
                     Mesh.Append(apMesh[i]);
                 for (int i = 0; i < Mesh.Vertices.Count; i++)
-                    Mesh.VertexColors.Add(valleBex.contourColour(((limMax - Mesh.Vertices[i].Z)) / runge));
+                    Mesh.VertexColors.Add(ggBasic.contourColour(((limMax - Mesh.Vertices[i].Z)) / runge));
             }
             Mesh.Transform(Transform.ChangeBasis(plane, Plane.WorldXY));
         }

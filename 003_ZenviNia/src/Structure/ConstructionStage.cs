@@ -75,6 +75,7 @@ namespace ZenviNia.Structure
         /// The colour index is 5 when unset, and the two-argument constructor replaces it.
         /// </summary>
         internal int color = 5;
+        internal System.Drawing.Color Colour = System.Drawing.Color.Empty;
         internal bool activateElements = true;
         internal bool activateSupports = true;
         internal bool activationCreepAndShrinkage = false;
@@ -89,7 +90,7 @@ namespace ZenviNia.Structure
         public StructStage() { }
         internal StructStage(string n, int i)
         {
-            mName = n;
+            m_sName = n;
             color = i;
         }
 
@@ -98,7 +99,7 @@ namespace ZenviNia.Structure
             // The header has no separator between "Stage" and the name, and the three flags are
             // Y/N letters joined before the hydration value; for example, name A and colour 5 give
             // "StageA:5:YYN5".
-            string desc = "Stage" + mName + ":" + color.ToString() + ":" + (activateElements ? "Y" : "N") + (activateSupports ? "Y" : "N") + (activationCreepAndShrinkage ? "Y" : "N") + hydrationGradientOfConcrete.ToString();
+            string desc = "Stage" + m_sName + ":" + color.ToString() + ":" + (activateElements ? "Y" : "N") + (activateSupports ? "Y" : "N") + (activationCreepAndShrinkage ? "Y" : "N") + hydrationGradientOfConcrete.ToString();
             // Every section, including the header, ends with "#".
             desc += "#";
             // Empty lists write no section at all, so a reader must look for each tag rather than

@@ -25,7 +25,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Stores the grid plane's topology ID in mType, not in mGrid.
         /// </summary>
-        internal Alignment(int a, string b, StructGridPlane c, List<AlignmentPoint> d) : this(a, b, d, c.mTopologyID) {}
+        internal Alignment(int a, string b, StructGridPlane c, List<AlignmentPoint> d) : this(a, b, d, c.mID) {}
     }
     /// <summary>
     /// One station along an alignment, given as a chainage and the radius that applies there.

@@ -72,6 +72,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal List<int> mOpenings = new List<int>();
         internal string mRhinoIDString = "";
+        internal System.Guid mRhinoID = System.Guid.Empty;
         internal Rhino.Geometry.Vector3d mXAxis, mYAxis;
         internal POS mPosition;
         internal double mAngle;
@@ -80,7 +81,7 @@ namespace ZenviNia.Structure
         /// Returns a new brep in CAD coordinates. It is null when only a fallback curve, or
         /// nothing, could be built.
         /// </summary>
-        public Rhino.Geometry.Brep Face { get { Rhino.Geometry.Curve crv = null; Rhino.Geometry.Brep b = GetFace(ref crv); if (b == null) return null; b.Transform(SolviFen.SolviFen.mXformToCAD); return b; } }
+        public Rhino.Geometry.Brep Face { get { Rhino.Geometry.Curve crv = null; Rhino.Geometry.Brep b = GetFace(ref crv); if (b == null) return null; b.Transform(GGRhino.GGRhino.mXformToCAD); return b; } }
         public StructArea() : base()
         { }
 
@@ -90,7 +91,7 @@ namespace ZenviNia.Structure
         { }
         internal virtual StructArea Duplicate()
         {
-            return new StructArea(mTopologyID);
+            return new StructArea(mID);
         }
         internal static StructArea Parse(string str, StructureAnalysisModel model)
         {
@@ -115,7 +116,7 @@ namespace ZenviNia.Structure
                 for (int k = 0; k < mOpenings.Count; k++)
                 {
                     Rhino.Geometry.Polyline inner = pline;
-                    Rhino.Geometry.Point3d pt = mModel.mAnalysisModel.mNodes[mOpenings[k]].mPoint;
+                    Rhino.Geometry.Point3d pt = mModel.Database.Nodes[mOpenings[k]].LocalPoint;
                     inner.Add(pt);
                 }
                 // Closes the outline by repeating its first point. The check compares the first
@@ -201,10 +202,10 @@ namespace ZenviNia.Structure
                 // Several closed results mean the loops did not merge into one face with holes.
                 // Only the first is kept.
                 if (breps2.Length > 1)
-                    valleBex.printMessage("Surface " + mTopologyID.ToString() + " has planar surface with multiple closed polysurfaces.  Only first boundary used");
+                    ggBasic.printMessage("Surface " + mID.ToString() + " has planar surface with multiple closed polysurfaces.  Only first boundary used");
                 return breps2[0];
             }
-            valleBex.printMessage("Surface " + mTopologyID.ToString() + " has non-planer surface that cannot be represented in Rhino");
+            ggBasic.printMessage("Surface " + mID.ToString() + " has non-planer surface that cannot be represented in Rhino");
 
             // Hands the first joined curve back so the caller can draw an outline in place of the
             // failed face.
@@ -223,23 +224,23 @@ namespace ZenviNia.Structure
             Rhino.Geometry.Curve curve = null;
             Rhino.Geometry.Brep face = GetFace(ref curve);
             Rhino.DocObjects.ObjectAttributes attr = doc.CreateDefaultAttributes();
-            attr.Name = StructureAnalysisModel.mRhinoGrasshopperName + "Area_" + mTopologyID.ToString();
-            attr.SetUserString(StructureAnalysisModel.mRhinoUserAreaStringKeyLinkString, ToString());
-            attr.LayerIndex = StructureModel.mModel.mLayer3DAreas.LayerIndex;
+            attr.Name = StructureAnalysisModel.prefix + "Area_" + mID.ToString();
+            attr.SetUserString(StructureAnalysisModel.ObjectUserKey, ToString());
+            attr.LayerIndex = StructureModel.RhinoContext.mLayer3DAreas.LayerIndex;
             if (face != null)
             {
                 // Geometry is built in model units and moved to CAD coordinates only at insertion.
-                face.Transform(SolviFen.SolviFen.mXformToCAD);
+                face.Transform(GGRhino.GGRhino.mXformToCAD);
                 Guid = doc.Objects.AddBrep(face, attr);
                 return true;
             }
             else if (curve != null)
             {
-                curve.Transform(SolviFen.SolviFen.mXformToCAD);
+                curve.Transform(GGRhino.GGRhino.mXformToCAD);
                 Guid = doc.Objects.AddCurve(curve, attr);
                 return true;
             }
-            valleBex.printMessage("Could not draw area " + mTopologyID.ToString() + ":  " + ToString());
+            ggBasic.printMessage("Could not draw area " + mID.ToString() + ":  " + ToString());
             return false;
         }
         /// <summary>
@@ -254,17 +255,17 @@ namespace ZenviNia.Structure
             if (b == null)
                 return false;
             double thickness = 0;
-            int layer = StructureModel.mModel.mLayer3DAreas.LayerIndex;
+            int layer = StructureModel.RhinoContext.mLayer3DAreas.LayerIndex;
             // The area's own thickness wins over its property's thickness. A property also picks
             // the layer, but only when layer-based drawing is enabled.
             if (mThickness > 0)
                 thickness = mThickness;
             else if (mPropertyID > 0)
             {
-                Props.Struct2DProp p = mModel.mAnalysisModel.mPropertySets.getByID(mPropertyID);
+                Props.Struct2DProp p = mModel.Database.S2Dpropes[mPropertyID];
                 if (p != null)
                 {
-                    if (StructureModel.mOptions.optDraw3DbyLayer)
+                    if (StructureModel.Options.optDraw3DbyLayer)
                         layer = p.get3DLayer(doc);
                     thickness = p.mThickness;
                 }
@@ -273,8 +274,8 @@ namespace ZenviNia.Structure
             if ((b != null && thickness > 0))
             {
                 Rhino.DocObjects.ObjectAttributes attr = doc.CreateDefaultAttributes();
-                attr.Name = StructureAnalysisModel.mRhinoGrasshopperName + "Area_" + mTopologyID.ToString();
-                attr.SetUserString(StructureAnalysisModel.mRhinoUserAreaStringKeyLinkString, ToString());
+                attr.Name = StructureAnalysisModel.prefix + "Area_" + mID.ToString();
+                attr.SetUserString(StructureAnalysisModel.ObjectUserKey, ToString());
                 attr.LayerIndex = layer;
                 // Extrudes along the unit normal at the middle of the first face's domain. For
                 // example, a thickness of 0.2 moves the face 0.2 along that normal.
@@ -282,19 +283,19 @@ namespace ZenviNia.Structure
                 norm.Unitize();
                 // The document tolerance is in CAD units, so it is scaled back into model units
                 // before it is used on model-space geometry.
-                b = Geometry.BasicOpenNurbs.ExtrudeDistToBrep(b, thickness * norm, true, doc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD);
-                b.Transform(SolviFen.SolviFen.mXformToCAD);
+                b = Geometry.BasicOpenNurbs.ExtrudeDistToBrep(b, thickness * norm, true, doc.ModelAbsoluteTolerance * GGRhino.GGRhino.mScaleFromCAD);
+                b.Transform(GGRhino.GGRhino.mXformToCAD);
                 mRhinoID = doc.Objects.AddBrep(b, attr);
                 if (mRhinoID == System.Guid.Empty)
                 {
-                    valleBex.printMessage("Could not add Area " + mTopologyID.ToString());
+                    ggBasic.printMessage("Could not add Area " + mID.ToString());
                     return false;
                 }
                 return true;
             }
             else if (mRhinoID == System.Guid.Empty)
             {
-                valleBex.printMessage("Could not add Area " + mTopologyID.ToString());
+                ggBasic.printMessage("Could not add Area " + mID.ToString());
                 return false;
             }
             return false;
@@ -371,10 +372,10 @@ namespace ZenviNia.Structure
                         for (j = 0; j < cnt; j++)
                         {
                             tot++;
-                            StructLine l = mModel.mAnalysisModel.mLines[al[j]];
+                            StructLine l = mModel.Database.Lines[al[j]];
                             if (l == null)
                             {
-                                valleBex.printMessage(valleBex.getMessage("BA17") + al[j].ToString() + " on area " + mTopologyID.ToString() + valleBex.getMessage("BC"));
+                                ggBasic.printMessage(ggBasic.getMessage("BA17") + al[j].ToString() + " on area " + mID.ToString() + ggBasic.getMessage("BC"));
                                 err++;
                             }
                             lines.Add(l);
@@ -384,7 +385,7 @@ namespace ZenviNia.Structure
             }
             // When every referenced line is missing, an extra area-level message is printed on top
             // of the per-line messages.
-            if (err == tot) valleBex.printMessage(valleBex.getMessage("BA16") + mTopologyID.ToString() + valleBex.getMessage("D1"));
+            if (err == tot) ggBasic.printMessage(ggBasic.getMessage("BA16") + mID.ToString() + ggBasic.getMessage("D1"));
             if (err > 0) return null;
             return lines;
         }
@@ -395,51 +396,51 @@ namespace ZenviNia.Structure
         internal int[] getFaceNodeIDs(List<StructLine> lines)
         {
             int i;
-            int fc = mFaces.Count;
+            int fc = lines.Count;
             int[] nodes = new int[fc + 1];
             bool ok = true;
-            int nodea = lines[0].mNodes[0], nodeb, nodec;
-            if (mModel.mAnalysisModel.mNodes[nodea] == null)
+            int nodea = lines[0].mNodeIDs[0], nodeb, nodec;
+            if (mModel.Database.Nodes[nodea] == null)
             {
-                valleBex.printMessage(valleBex.getMessage("BA15") + nodea.ToString() + valleBex.getMessage("BC3") + lines[0].mTopologyID.ToString() + valleBex.getMessage("D1"));
+                ggBasic.printMessage(ggBasic.getMessage("BA15") + nodea.ToString() + ggBasic.getMessage("BC3") + lines[0].mID.ToString() + ggBasic.getMessage("D1"));
                 ok = false;
             }
             nodes[0] = nodea;
-            nodeb = lines[0].mNodes[1];
-            if (mModel.mAnalysisModel.mNodes[nodeb] == null)
+            nodeb = lines[0].mNodeIDs[1];
+            if (mModel.Database.Nodes[nodeb] == null)
             {
-                valleBex.printMessage(valleBex.getMessage("BA15") + nodeb.ToString() + valleBex.getMessage("BC3") + lines[0].mTopologyID.ToString() + valleBex.getMessage("D1"));
+                ggBasic.printMessage(ggBasic.getMessage("BA15") + nodeb.ToString() + ggBasic.getMessage("BC3") + lines[0].mID.ToString() + ggBasic.getMessage("D1"));
                 ok = false;
             }
             nodes[1] = nodeb;
             // Swaps the first two nodes when the second line does not touch the first line's end
             // node. The walk then continues from the node that is actually shared.
-            if (lines[1].mNodes[0] != nodeb && lines[1].mNodes[1] != nodeb)
+            if (lines[1].mNodeIDs[0] != nodeb && lines[1].mNodeIDs[1] != nodeb)
             {
                 nodec = nodeb;
                 nodes[1] = nodes[0];
                 nodes[0] = nodec;
             }
-            if (lines[0].mType == StructLine.LINETYPE.ARC_THIRD_PT)
+            if (lines[0].mLineType == StructLine.LINETYPE.ARC_THIRD_PT)
             {
-                nodec = lines[0].mNodes[2];
-                if (mModel.mAnalysisModel.mNodes[nodec] == null)
+                nodec = lines[0].mNodeIDs[2];
+                if (mModel.Database.Nodes[nodec] == null)
                 {
-                    valleBex.printMessage(valleBex.getMessage("BA15") + nodec.ToString() + valleBex.getMessage("BC3") + lines[0].mTopologyID.ToString() + valleBex.getMessage("D1"));
+                    ggBasic.printMessage(ggBasic.getMessage("BA15") + nodec.ToString() + ggBasic.getMessage("BC3") + lines[0].mID.ToString() + ggBasic.getMessage("D1"));
                     ok = false;
                 }
             }
             for (i = 1; i <= fc - 1; i++)
             {
-                nodea = lines[i].mNodes[0];
-                nodeb = lines[i].mNodes[1];
+                nodea = lines[i].mNodeIDs[0];
+                nodeb = lines[i].mNodeIDs[1];
                 // The next node is whichever end of this line does not match the previous node, so
                 // each line may point either way.
                 if (nodea == nodes[i])
                 {
-                    if (mModel.mAnalysisModel.mNodes[nodeb] == null)
+                    if (mModel.Database.Nodes[nodeb] == null)
                     {
-                        valleBex.printMessage(valleBex.getMessage("BA15") + nodeb.ToString() + valleBex.getMessage("BC3") + lines[i].mTopologyID.ToString() + valleBex.getMessage("D1"));
+                        ggBasic.printMessage(ggBasic.getMessage("BA15") + nodeb.ToString() + ggBasic.getMessage("BC3") + lines[i].mID.ToString() + ggBasic.getMessage("D1"));
                         ok = false;
                     }
                     else
@@ -447,9 +448,9 @@ namespace ZenviNia.Structure
                 }
                 else if (nodeb == nodes[i])
                 {
-                    if (mModel.mAnalysisModel.mNodes[nodea] == null)
+                    if (mModel.Database.Nodes[nodea] == null)
                     {
-                        valleBex.printMessage(valleBex.getMessage("BA15") + nodea.ToString() + valleBex.getMessage("BC3") + lines[i].mTopologyID.ToString() + valleBex.getMessage("D1"));
+                        ggBasic.printMessage(ggBasic.getMessage("BA15") + nodea.ToString() + ggBasic.getMessage("BC3") + lines[i].mID.ToString() + ggBasic.getMessage("D1"));
                         ok = false;
                     }
                     else
@@ -457,14 +458,14 @@ namespace ZenviNia.Structure
                 }
                 else
                 {
-                    valleBex.printMessage(valleBex.getMessage("BA13") + lines[i-1].mTopologyID.ToString() + valleBex.getMessage("BC3") + lines[i].mTopologyID.ToString() + valleBex.getMessage("BC3") + mTopologyID.ToString() + valleBex.getMessage("BY"));
+                    ggBasic.printMessage(ggBasic.getMessage("BA13") + lines[i-1].mID.ToString() + ggBasic.getMessage("BC3") + lines[i].mID.ToString() + ggBasic.getMessage("BC3") + mID.ToString() + ggBasic.getMessage("BY"));
                     ok = false;
                 }
             }
             // A loop that does not return to its start node gives null, even if every node exists.
             if (nodes[0] != nodes[fc])
             {
-                valleBex.printMessage(valleBex.getMessage("BA28") + mTopologyID.ToString() + valleBex.getMessage("BY8"));
+                ggBasic.printMessage(ggBasic.getMessage("BA28") + mID.ToString() + ggBasic.getMessage("BY8"));
                 return null;
             }
             if (ok) return nodes;
@@ -492,7 +493,7 @@ namespace ZenviNia.Structure
                         int j, lc = f.mLines.Count;
                         for (j = 0; j < lc; j++)
                         {
-                            c = mModel.mAnalysisModel.mLines[f.mLines[j]].getCurve();
+                            c = mModel.Database.Lines[f.mLines[j]].referenceCurve();
                             if (c != null)
                             {
                                 pnts.Add(c.PointAt(c.Domain.Mid));
@@ -532,14 +533,14 @@ namespace ZenviNia.Structure
                     int cnt = f.mLines.Count;
                     for (i = 0; i < cnt; i++)
                     {
-                        StructLine l = mModel.mAnalysisModel.mLines[f.mLines[i]];
+                        StructLine l = mModel.Database.Lines[f.mLines[i]];
                         if (l == null)
                         {
-                            valleBex.printMessage(valleBex.getMessage("BA14") + f.mLines[i].ToString() + valleBex.getMessage("BA28") + mTopologyID.ToString() + valleBex.getMessage("D6"));
+                            ggBasic.printMessage(ggBasic.getMessage("BA14") + f.mLines[i].ToString() + ggBasic.getMessage("BA28") + mID.ToString() + ggBasic.getMessage("D6"));
                             return false;
                         }
                         // The node already lies on a line end, so there is nothing to split.
-                        if (l.mNodes[0] == nodeID || l.mNodes[1] == nodeID)
+                        if (l.mNodeIDs[0] == nodeID || l.mNodeIDs[1] == nodeID)
                             return false;
                     }
                 }
@@ -547,13 +548,13 @@ namespace ZenviNia.Structure
 
             // The search starts from the first line of the first loop as the current nearest
             // candidate.
-            StructLine first = mModel.mAnalysisModel.mLines[mFaces[0].mLines[0]];
+            StructLine first = mModel.Database.Lines[mFaces[0].mLines[0]];
             int loop = 0, line = 0;
             double dist = 0.0;
-            Rhino.Geometry.Curve crv = first.getCurve();
+            Rhino.Geometry.Curve crv = first.referenceCurve();
             crv.ClosestPoint(pt, out dist);
             double mindist = pt.DistanceTo(crv.PointAt(dist));
-            for (j = 1; j < fc; j++)
+            for (j = 0; j <= fc; j++)
             {
                 FaceLoop f = mFaces[j];
                 if (f != null)
@@ -561,7 +562,7 @@ namespace ZenviNia.Structure
                     int i, cnt = f.mLines.Count;
                     for (i = 0; i < cnt; i++)
                     {
-                        crv = mModel.mAnalysisModel.mLines[f.mLines[i]].getCurve();
+                        crv = mModel.Database.Lines[f.mLines[i]].referenceCurve();
                         crv.ClosestPoint(pt, out dist);
                         double d = crv.PointAt(dist).DistanceTo(pt);
                         if (d < mindist)
@@ -569,54 +570,54 @@ namespace ZenviNia.Structure
                     }
                 }
             }
-            StructLine l1 = mModel.mAnalysisModel.mLines[mFaces[loop].mLines[line]];
+            StructLine l1 = mModel.Database.Lines[mFaces[loop].mLines[line]];
             FaceLoop old = mFaces[loop];
             int cnt2 = old.mLines.Count - 1;
             StructLine newLine;
             // Uses the following line (wrapping to the first) to tell which end of l1 leads on
             // around the loop. The new piece must keep that shared end.
             if (line == cnt2)
-                newLine = mModel.mAnalysisModel.mLines[old.mLines[0]];
+                newLine = mModel.Database.Lines[old.mLines[0]];
             else
-                newLine = mModel.mAnalysisModel.mLines[old.mLines[line + 1]];
+                newLine = mModel.Database.Lines[old.mLines[line + 1]];
             StructLine l2;
-            if (newLine.mNodes[0] == l1.mNodes[1] || newLine.mNodes[1] == l1.mNodes[1])
+            if (newLine.mNodeIDs[0] == l1.mNodeIDs[1] || newLine.mNodeIDs[1] == l1.mNodeIDs[1])
             {
                 // l1 is shortened to end at the new node, and l2 runs from the new node to l1's
                 // old end node. The third node slot is reset to 0.
                 l2 = new StructLine(l1);
-                l2.mTopologyID = newLineID;
-                l2.mNodes = new int[3] { nodeID, l1.mNodes[1], 0 };
-                l1.mNodes[1] = nodeID;
+                l2.mID = newLineID;
+                l2.mNodeIDs = new int[3] { nodeID, l1.mNodeIDs[1], 0 };
+                l1.mNodeIDs[1] = nodeID;
             }
             else
             {
                 l2 = new StructLine(l1);
-                l2.mTopologyID = newLineID;
+                l2.mID = newLineID;
                 // Here the loop continues from l1's start node, so that end moves to l2 and l1 now
                 // starts at the new node.
-                l2.mNodes = new int[3] { nodeID, l1.mNodes[0], 0 };
-                l1.mNodes[0] = nodeID;
+                l2.mNodeIDs = new int[3] { nodeID, l1.mNodeIDs[0], 0 };
+                l1.mNodeIDs[0] = nodeID;
             }
-            mModel.mAnalysisModel.mLines.Add(l2);
+            mModel.Database.Lines.Add(l2);
             List<int> vals = new List<int>();
-            vals.Add(l1.mTopologyID);
+            vals.Add(l1.mID);
             vals.Add(newLineID);
             int k;
             // Other areas sharing the split line get the same pair of line IDs. This area is
             // skipped here because its loop is rebuilt just below.
-            for (k=0; k < mTopologyID; k++)
+            for (k=0; k < mID; k++)
             {
-                StructArea a1 = mModel.mAnalysisModel.mStructuralSurfaceMembers[k];
+                StructArea a1 = mModel.Database.StructuralSurfaceMembers[k];
                 if (a1 != null)
-                    a1.InsertNewLineOnBranch(l1.mTopologyID, vals, l1.mNodes[0]);
+                    a1.InsertNewLineOnBranch(l1.mID, vals, l1.mNodeIDs[0]);
             }
-            fc = mModel.mAnalysisModel.mStructuralSurfaceMembers.Last;
-            for (k = mTopologyID+1; k < fc; k++)
+            fc = mModel.Database.StructuralSurfaceMembers.Last;
+            for (k = mID+1; k <= fc; k++)
             {
-                StructArea a1 = mModel.mAnalysisModel.mStructuralSurfaceMembers[k];
+                StructArea a1 = mModel.Database.StructuralSurfaceMembers[k];
                 if (a1 != null)
-                    a1.InsertNewLineOnBranch(l1.mTopologyID, vals, l1.mNodes[0]);
+                    a1.InsertNewLineOnBranch(l1.mID, vals, l1.mNodeIDs[0]);
             }
             // Rebuilds the loop with newLineID placed right after the split line. The area is then
             // left with only this one loop.
@@ -632,8 +633,8 @@ namespace ZenviNia.Structure
             Rhino.RhinoDoc doc = Rhino.RhinoDoc.ActiveDoc;
             if (doc != null)
             {
-                l2.AddToActiveDocument(doc);
-                l1.AddToActiveDocument(doc);
+                l2.modify(doc);
+                l1.modify(doc);
             }
             return true;
         }
@@ -660,16 +661,16 @@ namespace ZenviNia.Structure
                         bool rev = true;
                         StructLine l;
                         if (line == 0)
-                            l = mModel.mAnalysisModel.mLines[f.mLines[f.mLines.Count - 1]];
+                            l = mModel.Database.Lines[f.mLines[f.mLines.Count - 1]];
                         else
-                            l = mModel.mAnalysisModel.mLines[f.mLines[line - 1]];
+                            l = mModel.Database.Lines[f.mLines[line - 1]];
                         if (l == null)
                         {
-                            valleBex.printMessage(valleBex.getMessage("BA20") + mTopologyID.ToString() + valleBex.getMessage("D6"));
+                            ggBasic.printMessage(ggBasic.getMessage("BA20") + mID.ToString() + ggBasic.getMessage("D6"));
                             return false;
                         }
                         // If the previous line touches node, vals is already in walking order.
-                        if (l.mNodes[0] == node || l.mNodes[1] == node)
+                        if (l.mNodeIDs[0] == node || l.mNodeIDs[1] == node)
                             rev = false;
                         if (rev)
                         {
@@ -713,29 +714,29 @@ namespace ZenviNia.Structure
             // The last line of the loop is never taken as the starting line.
             while (i < fc)
             {
-                StructLine l = mModel.mAnalysisModel.mLines[f.mLines[i++]];
+                StructLine l = mModel.Database.Lines[f.mLines[i++]];
                 if (l == null)
                 {
-                    valleBex.printMessage(valleBex.getMessage("BA2") + f.mLines[i - 1].ToString() + valleBex.getMessage("BA28") + mTopologyID.ToString() + valleBex.getMessage("D1"));
+                    ggBasic.printMessage(ggBasic.getMessage("BA2") + f.mLines[i - 1].ToString() + ggBasic.getMessage("BA28") + mID.ToString() + ggBasic.getMessage("D1"));
                     return null;
                 }
-                temp.Add(l.mTopologyID);
+                temp.Add(l.mID);
                 // Lines after the first one touching oldID are moved to the new area until a line
                 // touching n is reached. The lines after that stay with this area.
-                if (l.mNodes[0] == oldID || l.mNodes[1] == oldID)
+                if (l.mNodeIDs[0] == oldID || l.mNodeIDs[1] == oldID)
                 {
                     int j = i;
                     cnt = f.mLines.Count;
                     while (j < cnt)
                     {
-                        l = mModel.mAnalysisModel.mLines[f.mLines[j++]];
+                        l = mModel.Database.Lines[f.mLines[j++]];
                         if (l == null)
                         {
-                            valleBex.printMessage(valleBex.getMessage("BA2") + f.mLines[j - 1].ToString() + valleBex.getMessage("BA28") + mTopologyID.ToString() + valleBex.getMessage("D1"));
+                            ggBasic.printMessage(ggBasic.getMessage("BA2") + f.mLines[j - 1].ToString() + ggBasic.getMessage("BA28") + mID.ToString() + ggBasic.getMessage("D1"));
                             return null;
                         }
-                        old.Add(l.mTopologyID);
-                        if (l.mNodes[0] == n || l.mNodes[1] == n)
+                        old.Add(l.mID);
+                        if (l.mNodeIDs[0] == n || l.mNodeIDs[1] == n)
                         {
                             temp.Add(newLineID);
                             old.Add(newLineID);
@@ -745,27 +746,27 @@ namespace ZenviNia.Structure
                             // The copy gets only the topology ID from Duplicate. Its loop is the
                             // moved lines plus the cutting line.
                             StructArea newA = (StructArea)this.Duplicate();
-                            newA.mTopologyID = newAreaID;
+                            newA.mID = newAreaID;
                             newA.mFaces.Add(new FaceLoop(old));
                             return newA;
                         }
                     }
                     break;
                 }
-                else if (l.mNodes[0] == n || l.mNodes[1] == n)
+                else if (l.mNodeIDs[0] == n || l.mNodeIDs[1] == n)
                 {
                     int j = i;
                     int count = f.mLines.Count;
                     while (j < count)
                     {
-                        l = mModel.mAnalysisModel.mLines[f.mLines[j++]];
+                        l = mModel.Database.Lines[f.mLines[j++]];
                         if (l == null)
                         {
-                            valleBex.printMessage(valleBex.getMessage("BA2") + f.mLines[j - 1].ToString() + valleBex.getMessage("BA28") + mTopologyID.ToString() + valleBex.getMessage("D1"));
+                            ggBasic.printMessage(ggBasic.getMessage("BA2") + f.mLines[j - 1].ToString() + ggBasic.getMessage("BA28") + mID.ToString() + ggBasic.getMessage("D1"));
                             return null;
                         }
-                        old.Add(l.mTopologyID);
-                        if (l.mNodes[0] == oldID || l.mNodes[1] == oldID)
+                        old.Add(l.mID);
+                        if (l.mNodeIDs[0] == oldID || l.mNodeIDs[1] == oldID)
                         {
                             temp.Add(newLineID);
                             old.Add(newLineID);
@@ -773,7 +774,7 @@ namespace ZenviNia.Structure
                                 temp.Add(f.mLines[j++]);
                             f.mLines = temp;
                             StructArea newA = (StructArea)this.Duplicate();
-                            newA.mTopologyID = newAreaID;
+                            newA.mID = newAreaID;
                             newA.mFaces.Add(new FaceLoop(old));
                             return newA;
                         }
@@ -781,7 +782,7 @@ namespace ZenviNia.Structure
                     break;
                 }
             }
-            valleBex.printMessage(valleBex.getMessage("BA11") + mTopologyID.ToString() + valleBex.getMessage("BA19") + oldID.ToString() + valleBex.getMessage("BM") + n.ToString());
+            ggBasic.printMessage(ggBasic.getMessage("BA11") + mID.ToString() + ggBasic.getMessage("BA19") + oldID.ToString() + ggBasic.getMessage("BM") + n.ToString());
             return null;
         }
     }

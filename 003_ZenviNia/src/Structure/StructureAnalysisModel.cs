@@ -81,7 +81,7 @@ namespace ZenviNia.Structure
             writer.WriteLine("! SET\tRELAX_MAT\tDescription\tGUID\tIS_ACI\tIS_EN  Type...");
             writer.WriteLine("!MAT\tNum\tName\tColour\tAnalysis\tType\tE\tnu\trho\talpha\tDamping\tG\tsigy\tsigc\tsuts\tcomps\tmcf\tWF_sx\tWF_sy\tWF_sz");
             writer.WriteLine("! Written by calleVex");
-            int num1 = cph.crf.Last;
+            int num1 = Database.Materials.Last;
             List<string> stringList;
             if (num1 > 0)
             {
@@ -96,7 +96,7 @@ namespace ZenviNia.Structure
                 stringList = new List<string>();
                 for (int index = 1; index <= num1; ++index)
                 {
-                    StructMaterial material = cph.crf[index];
+                    StructMaterial material = Database.Materials[index];
                     if (material != null)
                     {
                         string str1 = material.coq.ToString();
@@ -148,17 +148,17 @@ namespace ZenviNia.Structure
             writer.WriteLine("! NODE NUM AUTOCONNECT? q? q? x y z N_G N_M N_M_Cat Description group_ID");
             List<string> stringList1 = new List<string>();
             List<string> stringList2 = new List<string>();
-            foreach (StructNode node in cph.cqy)
+            foreach (StructNode node in Database.Nodes)
             {
                 if (node != null)
                 {
                     string line = node.ToString();
                     writer.WriteLine(line);
-                    if (node.cnl != null)
+                    if (node.mRestraint != null)
                     {
-                        if (!string.IsNullOrEmpty(node.cnl.cvf))
-                            stringSet.Add(node.cnl.cvf);
-                        StructNodeRestraint restraint = node.cnl;
+                        if (!string.IsNullOrEmpty(node.mRestraint.cvf))
+                            stringSet.Add(node.mRestraint.cvf);
+                        StructNodeRestraint restraint = node.mRestraint;
                         StructNodeSupport structNodeSupport = restraint as StructNodeSupport;
                         if (structNodeSupport != null)
                         {
@@ -172,7 +172,7 @@ namespace ZenviNia.Structure
                             double d6 = structNodeSupport.cvl / 1000.0;
                             // The six FREE/FIX words are joined with no separator between them,
                             // and the spring values follow straight after the last word.
-                            string str1 = "NODE\tREST\t" + node.cvo.ToString() + "\t" + (structNodeSupport.X ? "FREE" : "FIX") + (structNodeSupport.Y ? "FREE" : "FIX") + (structNodeSupport.Z ? "FREE" : "FIX") + (structNodeSupport.XX ? "FREE" : "FIX") + (structNodeSupport.YY ? "FREE" : "FIX") + (structNodeSupport.ZZ ? "FREE" : "FIX") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
+                            string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE" : "FIX") + (structNodeSupport.Y ? "FREE" : "FIX") + (structNodeSupport.Z ? "FREE" : "FIX") + (structNodeSupport.XX ? "FREE" : "FIX") + (structNodeSupport.YY ? "FREE" : "FIX") + (structNodeSupport.ZZ ? "FREE" : "FIX") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
                             stringList2.Add(str1);
                         }
                         else if (restraint.X || restraint.Y || restraint.Z || restraint.XX || restraint.YY || restraint.ZZ)
@@ -180,7 +180,7 @@ namespace ZenviNia.Structure
                             // Each of the six flags becomes one digit, in X Y Z XX YY ZZ order;
                             // for example, restraint in X, Y and Z only gives "111000".
                             string str1 = (restraint.X ? "1" : "0") + (restraint.Y ? "1" : "0") + (restraint.Z ? "1" : "0") + (restraint.XX ? "1" : "0") + (restraint.YY ? "1" : "0") + (restraint.ZZ ? "1" : "0");
-                            stringList1.Add("MEMBER\tSUPPORT\t" + node.cvo.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\t\"" + restraint.cvf + "\""));
+                            stringList1.Add("MEMBER\tSUPPORT\t" + node.ID.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\t\"" + restraint.cvf + "\""));
                         }
                     }
                 }
@@ -193,7 +193,7 @@ namespace ZenviNia.Structure
             writer.WriteLine("! Note: moveYstart used for eccentricity");
             List<string> stringList3 = new List<string>();
             List<string> stringList4 = new List<string>();
-            foreach (ZenviNia.Structure.Elements.StructElem structElem in cph.cqu)
+            foreach (ZenviNia.Structure.Elements.StructElem structElem in Database.Elements)
             {
                 if (structElem != null)
                 {
@@ -213,19 +213,19 @@ namespace ZenviNia.Structure
                             // end, so an element fixed at both ends adds nothing.
                             if (startRelease.x || startRelease.y || startRelease.z || startRelease.xx || startRelease.yy || startRelease.zz || endRelease.x || endRelease.y || endRelease.z || endRelease.xx || endRelease.yy || endRelease.zz)
                             {
-                                stringList3.Add("ELEMENT\tRELEASE\t" + structElem.cvo.ToString() + "\tPINNED\t" + (startRelease.x ? "PIN" : "CONT") + (startRelease.y ? "PIN" : "CONT") + (startRelease.z ? "PIN" : "CONT") + (startRelease.xx ? "PIN" : "CONT") + (startRelease.yy ? "PIN" : "CONT") + (startRelease.zz ? "PIN" : "CONT") + "");
+                                stringList3.Add("ELEMENT\tRELEASE\t" + structElem.ID.ToString() + "\tPINNED\t" + (startRelease.x ? "PIN" : "CONT") + (startRelease.y ? "PIN" : "CONT") + (startRelease.z ? "PIN" : "CONT") + (startRelease.xx ? "PIN" : "CONT") + (startRelease.yy ? "PIN" : "CONT") + (startRelease.zz ? "PIN" : "CONT") + "");
                                 stringList3.Add("\tPINNED\t" + (endRelease.x ? "PIN" : "CONT") + (endRelease.y ? "PIN" : "CONT") + (endRelease.z ? "PIN" : "CONT") + (endRelease.xx ? "PIN" : "CONT") + (endRelease.yy ? "PIN" : "CONT") + (endRelease.zz ? "PIN" : "CONT") + "");
                             }
                         }
-                        if (structElem.dqm != null && structElem.dqm.Length > 1)
+                        if (structElem.Offsets != null && structElem.Offsets.Length > 1)
                         {
-                            Vector3d startOffset = structElem.dqm[0];
-                            Vector3d endOffset = structElem.dqm[1];
+                            Vector3d startOffset = structElem.Offsets[0];
+                            Vector3d endOffset = structElem.Offsets[1];
                             // A reference-point line is written when either end offset is not
                             // tiny, so both offsets always appear together.
                             if (!startOffset.IsTiny() || !endOffset.IsTiny())
                             {
-                                string str1 = "ELEMENT\tREFPT\t" + structElem.cvo.ToString() + "\t0\t" + startOffset.X.ToString(ggBasic.niDOT) + "\t" + startOffset.Y.ToString(ggBasic.niDOT) + "\t" + startOffset.Z.ToString(ggBasic.niDOT) + "\t" + endOffset.X.ToString(ggBasic.niDOT) + "\t" + endOffset.Y.ToString(ggBasic.niDOT) + "\t" + endOffset.Z.ToString(ggBasic.niDOT) + "\tREF";
+                                string str1 = "ELEMENT\tREFPT\t" + structElem.ID.ToString() + "\t0\t" + startOffset.X.ToString(ggBasic.niDOT) + "\t" + startOffset.Y.ToString(ggBasic.niDOT) + "\t" + startOffset.Z.ToString(ggBasic.niDOT) + "\t" + endOffset.X.ToString(ggBasic.niDOT) + "\t" + endOffset.Y.ToString(ggBasic.niDOT) + "\t" + endOffset.Z.ToString(ggBasic.niDOT) + "\tREF";
                                 stringList4.Add(str1);
                             }
                         }
@@ -253,36 +253,36 @@ namespace ZenviNia.Structure
             }
             List<string> stringList5 = new List<string>();
             List<string> stringList6 = new List<string>();
-            foreach (StructPropSec structProp1D in cph.cqp)
+            foreach (StructPropSec structProp1D in Database.Sections)
             {
                 if (structProp1D != null)
                 {
                     // The section data is initialised on demand, so the type checks below see a
                     // filled dcv when initSection succeeds.
-                    if (structProp1D.dcv == null)
+                    if (structProp1D.GGLibProfile == null)
                         structProp1D.initSection(false);
                     string str1 = "\t";
                     string str2 = "";
                     string str3 = "SET_SECTION\tANGLE\t\tMAT\t" + structProp1D.ID.ToString() + "\t" + structProp1D.Name + str1;
-                    if (structProp1D.dcv is StructRHSProperties structRhsProperties)
+                    if (structProp1D.GGLibProfile is StructRHSProperties structRhsProperties)
                         str2 = str3 + "0\tCSC\t1\t" + structRhsProperties.h.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.b.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.tw.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structRhsProperties.tf) || System.Math.Abs(structRhsProperties.tf) < 0.000001 ? structRhsProperties.tw : structRhsProperties.tf).ToString(ggBasic.niDOT) + "";
-                    else if (structProp1D.dcv is StructRectProperties structRectProperties)
+                    else if (structProp1D.GGLibProfile is StructRectProperties structRectProperties)
                         str2 = str3 + "0\tCSR\t1\t" + structRectProperties.h.ToString(ggBasic.niDOT) + "\t" + structRectProperties.b.ToString(ggBasic.niDOT) + "";
-                    else if (structProp1D.dcv is StructCHSProperties structChsProperties)
+                    else if (structProp1D.GGLibProfile is StructCHSProperties structChsProperties)
                         str2 = str3 + "0\tCSTUBE\t1\t" + structChsProperties.d.ToString(ggBasic.niDOT) + "\t" + structChsProperties.t.ToString(ggBasic.niDOT) + "";
-                    else if (structProp1D.dcv is StructCircProperties structCircProperties)
+                    else if (structProp1D.GGLibProfile is StructCircProperties structCircProperties)
                         str2 = str3 + "0\tCSTUBE\t1\t" + structCircProperties.d.ToString(ggBasic.niDOT) + "\tCSTUBE\t1";
-                    else if (structProp1D.dcv is StructAsymmetricIProperties structAsymmetricIProperties)
-                        str2 = str3 + "0\tCSA\t1\t" + structAsymmetricIProperties.h.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbf.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbi.ToString() + "\t" + structAsymmetricIProperties.b.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbh.ToString(ggBasic.niDOT) + "";
-                    else if (structProp1D.dcv is StructIProperties structIProperties)
-                        str2 = str3 + "0\tCSI\t1\t" + structIProperties.h.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString() + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.r) ? 0.0 : structIProperties.r).ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.er) ? 0.0 : structIProperties.er).ToString(ggBasic.niDOT) + "\t";
+                    else if (structProp1D.GGLibProfile is StructAsymmetricIProperties structAsymmetricIProperties)
+                        str2 = str3 + "0\tCSA\t1\t" + structAsymmetricIProperties.h.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbf.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbi.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.b.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbh.ToString(ggBasic.niDOT) + "";
+                    else if (structProp1D.GGLibProfile is StructIProperties structIProperties)
+                        str2 = str3 + "0\tCSI\t1\t" + structIProperties.h.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.r) ? 0.0 : structIProperties.r).ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.er) ? 0.0 : structIProperties.er).ToString(ggBasic.niDOT) + "\t";
                     // Sections whose data matches none of the shapes above leave str2 empty and
                     // are not written.
                     if (!string.IsNullOrEmpty(str2))
                         stringList5.Add(str2);
                 }
             }
-            foreach (Struct2DProp struct2Dprop in cph.cqq)
+            foreach (Struct2DProp struct2Dprop in Database.S2Dpropes)
             {
                 if (struct2Dprop != null)
                 {
@@ -308,15 +308,15 @@ namespace ZenviNia.Structure
                 writer.WriteLine("");
             }
             List<string> stringList7 = new List<string>();
-            if (cph.crw.Last > 0)
+            if (Database.Constraints.Last > 0)
             {
-                foreach (StructConstraint constraint in cph.crw)
+                foreach (StructConstraint constraint in Database.Constraints)
                 {
                     if (constraint != null)
                     {
                         stringList7.Add(constraint.ToString());
-                        if (!string.IsNullOrEmpty(constraint.cmd))
-                            stringSet.Add(constraint.cmd);
+                        if (!string.IsNullOrEmpty(constraint.Name))
+                            stringSet.Add(constraint.Name);
                     }
                 }
             }
@@ -355,11 +355,11 @@ namespace ZenviNia.Structure
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            if (cph.crx.Last > 0)
+            if (Database.Lists.Last > 0)
             {
                 writer.WriteLine("! Group List");
                 writer.WriteLine("!");
-                foreach (StructList list in cph.crx)
+                foreach (StructList list in Database.Lists)
                 {
                     if (list != null)
                     {
@@ -370,12 +370,12 @@ namespace ZenviNia.Structure
             }
             // The array is sized Last + 1 so that index Last is valid; slot 0 and any unused
             // numbers stay null and are skipped when the cases are written.
-            LoadCaseWriter[] structLoadCaseArray = new LoadCaseWriter[cph.crk.Last + 1];
-            if (cph.crk.Count > 0)
+            LoadCaseWriter[] structLoadCaseArray = new LoadCaseWriter[Database.Cases.Last + 1];
+            if (Database.Cases.Count > 0)
             {
                 writer.WriteLine("! ANALYSIS Case Num Title colour AnalysisType Desc X_acc Y_acc Z_acc CaseState");
                 writer.WriteLine("! ANAL\tNUm\tName\tnum\ttype\tDescription\tX_Acc\tY_Acc\tZ_Acc\tCaseState\tGuid");
-                foreach (StructLoadCase structLoadCase in cph.crk)
+                foreach (StructLoadCase structLoadCase in Database.Cases)
                 {
                     if (structLoadCase != null)
                     {
@@ -388,21 +388,21 @@ namespace ZenviNia.Structure
                         }
                         // The load-case array is indexed by the case's own number, so each case
                         // lands at its number and the later load pass can find it by number alone.
-                        structLoadCaseArray[structLoadCase.cvo] = caseWriter;
+                        structLoadCaseArray[structLoadCase.ID] = caseWriter;
                         string line = structLoadCase.ToString();
                         writer.WriteLine(line);
                     }
                 }
                 writer.WriteLine("");
             }
-            foreach (StructLoad structLoad in cph.crl)
+            foreach (StructLoad structLoad in Database.LoadTotal)
             {
                 if (structLoad != null)
                 {
                     // A load is routed to the writer of its case number; loads of any type not
                     // listed below are skipped by the continue and do not mark their case as
                     // having loads.
-                    LoadCaseWriter key = structLoadCaseArray[structLoad.dlb];
+                    LoadCaseWriter key = structLoadCaseArray[structLoad.mLoadCaseId];
                     if (structLoad is StructLoadNode structLoadNode)
                         key.NodeLoads.Add(structLoadNode);
                     else if (structLoad is StructLoadBeamPoint structLoadBeamPoint)
@@ -418,8 +418,8 @@ namespace ZenviNia.Structure
                     // Only a recognised load type reaches this point, so HasLoads and the
                     // load-group set reflect written loads only.
                     key.HasLoads = true;
-                    if (!string.IsNullOrEmpty(structLoad.dla))
-                        stringSet1.Add(structLoad.dla);
+                    if (!string.IsNullOrEmpty(structLoad.m_sLoadName))
+                        stringSet1.Add(structLoad.m_sLoadName);
                 }
             }
             if (stringSet1.Count > 0)
@@ -438,7 +438,7 @@ namespace ZenviNia.Structure
                     lc.Write(writer);
             }
             // Only entries of crg that are StructStage objects are taken; other types are skipped.
-            List<StructStage> list1 = cph.crg.OfType<StructStage>().ToList();
+            List<StructStage> list1 = Database.Stages.OfType<StructStage>().ToList();
             if (list1.Count > 0)
             {
                 writer.WriteLine("! Written by calleVex");
@@ -457,8 +457,8 @@ namespace ZenviNia.Structure
                     // Write, not WriteLine, is used here, so the stage text supplies its own line
                     // ending.
                     writer.Write(line);
-                    if (!structStage.Color.IsEmpty)
-                        stringList11.Add("SET\tRELAX_STAGE\t" + structStage.Name + "\t" + structStage.Color.R.ToString() + "\t" + structStage.Color.B.ToString() + "\t" + structStage.Color.G.ToString());
+                    if (!structStage.Colour.IsEmpty)
+                        stringList11.Add("SET\tRELAX_STAGE\t" + structStage.Name + "\t" + structStage.Colour.R.ToString() + "\t" + structStage.Colour.G.ToString() + "\t" + structStage.Colour.B.ToString());
                 }
                 if (stringList11.Count > 0)
                 {
@@ -503,7 +503,7 @@ namespace ZenviNia.Structure
                                     --index1;
                                     break;
                                 }
-                                List<string> list = fe.cjh(input);
+                                List<string> list = StructObj.getFields(input);
                                 int result1;
                                 double result2;
                                 double result3;
@@ -514,7 +514,7 @@ namespace ZenviNia.Structure
                                 if (list.Count > 3 && int.TryParse(list[0].Trim(), out result1) && double.TryParse(list[1].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result2) && double.TryParse(list[2].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result3) && double.TryParse(list[3].Trim(), System.Globalization.NumberStyles.Any, ggBasic.niDOT, out result4))
                                 {
                                     StructNode obj = new StructNode(result1, new Point3d(result2, result3, result4));
-                                    cph.cqy.Add(obj);
+                                    Database.Nodes.Add(obj);
                                 }
                             }
                         }
@@ -531,7 +531,7 @@ namespace ZenviNia.Structure
                                     --index1;
                                     break;
                                 }
-                                List<string> list = fe.cjh(input);
+                                List<string> list = StructObj.getFields(input);
                                 int result;
                                 int result1;
                                 int result2;
@@ -543,13 +543,13 @@ namespace ZenviNia.Structure
                                 if (list.Count > 5 && int.TryParse(list[0].Trim(), out result))
                                 {
                                     ZenviNia.Structure.Elements.StructElem obj = new ZenviNia.Structure.Elements.StructElem(result);
-                                    cph.cqu.Add(obj);
+                                    Database.Elements.Add(obj);
                                     if (int.TryParse(list[2].Trim(), out result1))
                                         obj.dnc = result1;
                                     if (int.TryParse(list[3].Trim(), out result2))
-                                        obj.dqh = result2;
+                                        obj.m_prop = result2;
                                     if (int.TryParse(list[4].Trim(), out result3) && int.TryParse(list[5].Trim(), out result4))
-                                        obj.dqj = new int[] { result3, result4 };
+                                        obj.Nodes = new int[] { result3, result4 };
                                 }
                             }
                         }
@@ -566,16 +566,16 @@ namespace ZenviNia.Structure
                                     --index1;
                                     break;
                                 }
-                                List<string> tokens = fe.cjh(input);
+                                List<string> tokens = StructObj.getFields(input);
                                 if (tokens.Count > 2)
                                 {
                                     string str2 = tokens[0];
                                     int result;
-                                    if (str2.StartsWith("PROP_SEC.") && int.TryParse(str2.Substring(5).Trim(), out result))
+                                    if (str2.StartsWith("PROP_SEC.") && int.TryParse(str2.Substring(9).Trim(), out result))
                                     {
                                         string str3 = tokens[2].Trim();
                                         StructPropSec structProp1D = new StructPropSec(result, str3);
-                                        cph.cqp.Add(structProp1D);
+                                        Database.Sections.Add(structProp1D);
                                     }
                                 }
                             }
@@ -595,7 +595,7 @@ namespace ZenviNia.Structure
                                     --index1;
                                     break;
                                 }
-                                List<string> tokens = fe.cjh(input);
+                                List<string> tokens = StructObj.getFields(input);
                                 if (tokens.Count > 2)
                                 {
                                     string a = tokens[1];
@@ -607,8 +607,8 @@ namespace ZenviNia.Structure
                                         if (int.TryParse(tokens[0], out num))
                                         {
                                             string str2 = tokens[2].Trim();
-                                            StructPropSec structProp1D = new StructPropSec(num, str2);
-                                            cph.cqp.Add(structProp1D);
+                                            Struct2DProp prop2D = new Struct2DProp(num, str2);
+                                            Database.S2Dpropes.Add(prop2D);
                                         }
                                     }
                                 }
@@ -644,23 +644,23 @@ namespace ZenviNia.Structure
         {
             // The point tolerance is taken from the previous shared options before they are
             // replaced with new ones.
-            if (StructureModel.cpf != null)
-                this.cpa = StructureModel.cpf.pointTol;
-            StructureModel.cpf = new StructDocOptions();
+            if (StructureModel.Options != null)
+                this.cpa = StructureModel.Options.pointTol;
+            StructureModel.Options = new StructDocOptions();
         }
 
         internal StructureAnalysisModel(StructureAnalysisModel structGraph)
-          : this(structGraph.cph.cqv)
+          : this(structGraph.Database.cqv)
         {
-            this.cph = new fk(this, structGraph.cph);
+            this.Database = new fk(this, structGraph.Database);
         }
         internal int PrepareLayers(RhinoDoc doc, bool bDeleteExisting)
         {
             if (doc != null)
-                StructureModel.cpg.ctw(doc, ModelLayerName, false);
-            if (cph != null)
-                cph.csa(bDeleteExisting);
-            StructureModel.cpg.ctu = false;
+                StructureModel.RhinoContext.ctw(doc, ModelLayerName, false);
+            if (Database != null)
+                Database.csa(bDeleteExisting);
+            StructureModel.RhinoContext.ctu = false;
             return 0;
         }
         internal Rhino.Commands.Result DrawModel(RhinoDoc doc)
@@ -669,28 +669,28 @@ namespace ZenviNia.Structure
             // text written during drawing uses that format.
             System.Globalization.NumberFormatInfo oi = ggBasic.ni;
             ggBasic.ni = ggBasic.niDOT;
-            StructureModel.cpg.ctv(doc, this, true, false);
+            StructureModel.RhinoContext.cleanRhinoDoc(doc, this, true, false);
             // Nodes are drawn when the two collections have a combined Last above zero.
-            if (StructureModel.cpf.optDrawNodes && cph.cqy.Last + cph.cra.Last > 0)
+            if (StructureModel.Options.optDrawNodes && Database.Nodes.Last + Database.Points.Last > 0)
             {
                 this.DrawNodes(doc);
                 if (doc != null)
                     doc.Views.Redraw();
             }
-            if (cph.cqu.Last > 0)
+            if (Database.Elements.Last > 0)
             {
-                if (StructureModel.cpf.optDrawCL)
+                if (StructureModel.Options.optDrawCL)
                 {
                     // The 3D-layer calls wrap the axis drawing only when that option is set.
-                    if (StructureModel.cpf.optDrawCLon3dLayer)
+                    if (StructureModel.Options.optDrawCLon3dLayer)
                         this.PreDraw3D(doc);
-                    this.DrawElementAxes(doc, StructureModel.cpf.optDraw2DCL, StructureModel.cpf.optDrawCLon3dLayer);
-                    if (StructureModel.cpf.optDrawCLon3dLayer)
+                    this.DrawElementAxes(doc, StructureModel.Options.optDraw2DCL, StructureModel.Options.optDrawCLon3dLayer);
+                    if (StructureModel.Options.optDrawCLon3dLayer)
                         this.PostDraw3D(doc);
                     if (doc != null)
                         doc.Views.Redraw();
                 }
-                if (StructureModel.cpf.optDraw3D)
+                if (StructureModel.Options.optDraw3D)
                 {
                     this.PreDraw3D(doc);
                     this.DrawSolids(doc);
@@ -699,33 +699,33 @@ namespace ZenviNia.Structure
                         doc.Views.Redraw();
                 }
             }
-            if (cph.cqz.Last > 0 && StructureModel.cpf.optDrawLines)
+            if (Database.Lines.Last > 0 && StructureModel.Options.optDrawLines)
                 this.DrawLines(doc);
-            if (cph.cre.Last > 0 && StructureModel.cpf.optDrawArea)
+            if (Database.StructuralSurfaceMembers.Last > 0 && StructureModel.Options.optDrawArea)
                 this.DrawAreas(doc);
-            if (cph.cri.Last > 0)
+            if (Database.PolyLines.Last > 0)
                 this.DrawPolyLines(doc);
-            if (cph.cqw.Last > 0)
+            if (Database.GridLines.Last > 0)
                 this.DrawGridLines(doc);
             ggBasic.ni = oi;
             return Rhino.Commands.Result.Success;
         }
         internal bool DrawNodes(RhinoDoc doc)
         {
-            int last = cph.cqy.Last;
+            int last = Database.Nodes.Last;
             string status = "";
             // On any answer but Yes from btx, nodes are drawn in index order and drawing stops
             // after 150 of them.
-            if (ei.bsl.btx(ref status) != ei.ej.Yes)
+            if (LicenseManager.Instance.checkLicense(ref status) != LicenseManager.Status.Valid)
             {
                 int count = 0;
                 int nodeLimit = 150;
                 for (int index = 1; index <= last; ++index)
                 {
-                    StructNode node = cph.cqy[index];
+                    StructNode node = Database.Nodes[index];
                     if (node != null)
                     {
-                        node.__nac604c3ff41ee254e6d5d064(doc);
+                        node.modify(doc);
                         ++count;
                         if (count > nodeLimit)
                         {
@@ -738,55 +738,55 @@ namespace ZenviNia.Structure
             }
             // With both dummy and unused nodes allowed, every node is drawn and no use flags are
             // needed.
-            if (StructureModel.cpf.optDrawDummyNodes && StructureModel.cpf.optDrawUnused)
+            if (StructureModel.Options.optDrawDummyNodes && StructureModel.Options.optDrawUnused)
             {
                 for (int index1 = 1; index1 <= last; ++index1)
                 {
-                    StructNode node = cph.cqy[index1];
+                    StructNode node = Database.Nodes[index1];
                     if (node != null)
-                        node.__nac604c3ff41ee254e6d5d064(doc);
+                        node.modify(doc);
                 }
                 return true;
             }
-            int last1 = cph.cqu.Last;
+            int last1 = Database.Elements.Last;
             // Both flag arrays have size last + 1 so that node numbers 1..last index them
             // directly; out-of-range numbers are skipped.
             bool[] flagArray1 = new bool[last + 1];
             bool[] flagArray2 = new bool[last + 1];
             for (int index1 = 1; index1 <= last1; ++index1)
             {
-                ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index1];
+                ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index1];
                 if (structElem != null)
                 {
                     // Elements with cvt set mark their nodes in the second array unless dummy
                     // nodes are drawn; all other elements mark the first.
-                    if (structElem.cvt && !StructureModel.cpf.optDrawDummyNodes)
+                    if (structElem.mDummy && !StructureModel.Options.optDrawDummyNodes)
                     {
-                        int upperBound = structElem.dqj.GetUpperBound(0);
+                        int upperBound = structElem.Nodes.GetUpperBound(0);
                         for (int index2 = 0; index2 <= upperBound; ++index2)
                         {
-                            int index3 = structElem.dqj[index2];
+                            int index3 = structElem.Nodes[index2];
                             if (index3 <= last && index3 >= 0)
                                 flagArray2[index3] = true;
                         }
                     }
                     else
                     {
-                        int upperBound = structElem.dqj.GetUpperBound(0);
+                        int upperBound = structElem.Nodes.GetUpperBound(0);
                         for (int index2 = 0; index2 <= upperBound; ++index2)
                         {
-                            int index3 = structElem.dqj[index2];
+                            int index3 = structElem.Nodes[index2];
                             if (index3 <= last && index3 >= 0)
                                 flagArray1[index3] = true;
                         }
                     }
                 }
             }
-            int count2 = cph.cru.Count;
+            int count2 = Database.Links.Count;
             // Both node numbers of every cru entry count as used nodes.
             for (int index1 = 0; index1 < count2; ++index1)
             {
-                fh alignment = cph.cru[index1];
+                fh alignment = Database.Links[index1];
                 if (alignment != null)
                 {
                     int nodeIndex = alignment.cmi;
@@ -797,27 +797,27 @@ namespace ZenviNia.Structure
                         flagArray1[nodeIndex] = true;
                 }
             }
-            bool flag1 = StructureModel.cpf.optDrawUnused;
-            bool optDrawDummyNodes = StructureModel.cpf.optDrawDummyNodes;
+            bool flag1 = StructureModel.Options.optDrawUnused;
+            bool optDrawDummyNodes = StructureModel.Options.optDrawDummyNodes;
             for (int index1 = 1; index1 <= last; ++index1)
             {
-                StructNode node = cph.cqy[index1];
+                StructNode node = Database.Nodes[index1];
                 // A node is drawn if a normal element or alignment uses it, if dummy drawing is on
                 // and a cvt element uses it, or if unused drawing is on and no cvt element uses
                 // it.
                 if (node != null && (flagArray1[index1] || optDrawDummyNodes && flagArray2[index1] || (!flagArray2[index1] & flag1)))
-                    node.__nac604c3ff41ee254e6d5d064(doc);
+                    node.modify(doc);
             }
             return true;
         }
 
         internal bool DrawElementAxes(RhinoDoc doc, bool bDraw2DaxesInstead, bool bDraw3DaxesOnLayer)
         {
-            int last = cph.cqu.Last;
+            int last = Database.Elements.Last;
             int elementLimit = 150;
             // Without a Yes result from btp, each branch stops after 150 elements and returns
             // false.
-            bool licensed = ei.bsl.btp() == ei.ej.Yes;
+            bool licensed = LicenseManager.Instance.checkLicense() == LicenseManager.Status.Valid;
             int count = 0;
             if (!bDraw3DaxesOnLayer)
             {
@@ -825,19 +825,19 @@ namespace ZenviNia.Structure
                 {
                     for (int index2 = 1; index2 <= last; ++index2)
                     {
-                        ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                        ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index2];
                         if (structElem != null)
-                            structElem.__n7097acaff887f30a1ada2cdc(doc, StructureModel.cpg.cto.LayerIndex);
+                            structElem.createRhinoObjects(doc, StructureModel.RhinoContext.mCentreLineLayer.LayerIndex);
                     }
                 }
                 else
                 {
                     for (int index2 = 1; index2 <= last; ++index2)
                     {
-                        ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                        ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index2];
                         if (structElem != null)
                         {
-                            structElem.__n7097acaff887f30a1ada2cdc(doc, StructureModel.cpg.cto.LayerIndex);
+                            structElem.createRhinoObjects(doc, StructureModel.RhinoContext.mCentreLineLayer.LayerIndex);
                             ++count;
                             if (count > elementLimit)
                                 return false;
@@ -849,16 +849,16 @@ namespace ZenviNia.Structure
             {
                 for (int index2 = 1; index2 <= last; ++index2)
                 {
-                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                    ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index2];
                     if (structElem != null)
                     {
                         // The element's layer comes from its section; with no section, layer index
                         // 0 is used.
-                        StructPropSec section = cph.cqp[structElem.dqh];
+                        StructPropSec section = Database.Sections[structElem.m_prop];
                         int index3 = 0;
                         if (section != null)
                             index3 = section.get3DLayer(doc);
-                        structElem.__n7097acaff887f30a1ada2cdc(doc, index3);
+                        structElem.createRhinoObjects(doc, index3);
                     }
                 }
             }
@@ -866,14 +866,14 @@ namespace ZenviNia.Structure
             {
                 for (int index2 = 1; index2 <= last; ++index2)
                 {
-                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index2];
+                    ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index2];
                     if (structElem != null)
                     {
-                        StructPropSec section = cph.cqp[structElem.dqh];
+                        StructPropSec section = Database.Sections[structElem.m_prop];
                         int index3 = 0;
                         if (section != null)
                             index3 = section.get3DLayer(doc);
-                        structElem.__n7097acaff887f30a1ada2cdc(doc, index3);
+                        structElem.createRhinoObjects(doc, index3);
                         ++count;
                         if (count > elementLimit)
                             return false;
@@ -885,34 +885,34 @@ namespace ZenviNia.Structure
         }
         internal bool DrawLines(RhinoDoc doc)
         {
-            int last = cph.cqz.Last;
+            int last = Database.Lines.Last;
             for (int index = 1; index <= last; ++index)
             {
-                StructLine structLine = cph.cqz[index];
+                StructLine structLine = Database.Lines[index];
                 if (structLine != null)
-                    structLine.cnh(doc);
+                    structLine.modify(doc);
             }
             doc.Views.Redraw();
             return true;
         }
         internal bool DrawPolyLines(RhinoDoc doc)
         {
-            int last = cph.cri.Last;
+            int last = Database.PolyLines.Last;
             for (int index = 1; index <= last; ++index)
             {
-                StructPolyLine structPolyLine = cph.cri[index];
+                StructPolyLine structPolyLine = Database.PolyLines[index];
                 if (structPolyLine != null)
-                    structPolyLine.cww(doc, StructureModel.cpg.ctq.LayerIndex);
+                    structPolyLine.cww(doc, StructureModel.RhinoContext.ctq.LayerIndex);
             }
             doc.Views.Redraw();
             return true;
         }
         internal bool DrawGridLines(RhinoDoc doc)
         {
-            int last = cph.cqw.Last;
+            int last = Database.GridLines.Last;
             for (int index = 1; index <= last; ++index)
             {
-                StructGridLine structGridLine = cph.cqw[index];
+                StructGridLine structGridLine = Database.GridLines[index];
                 if (structGridLine != null)
                 {
                     structGridLine.cwp(doc);
@@ -923,12 +923,12 @@ namespace ZenviNia.Structure
                         // The plane's x axis follows the curve's start tangent and its y axis
                         // leans toward world Z.
                         Rhino.Geometry.Plane sketchPlane = new Rhino.Geometry.Plane(pointAtStart, pointAtStart + curve.TangentAt(curve.Domain.Min), pointAtStart + new Vector3d(0.0, 0.0, 1.0));
-                        string name = "GridLineCPlane" + structGridLine.cvq;
+                        string name = "GridLineCPlane" + structGridLine.Name;
                         // A named plane is updated if one with this name exists, so redrawing does
                         // not add duplicates.
                         int cplaneIndex = doc.NamedConstructionPlanes.Find(name);
                         if (cplaneIndex < 0)
-                            doc.NamedConstructionPlanes.Add("GridLineCPlane" + structGridLine.cvq, sketchPlane);
+                            doc.NamedConstructionPlanes.Add("GridLineCPlane" + structGridLine.Name, sketchPlane);
                         else
                             doc.NamedConstructionPlanes[cplaneIndex].Plane = sketchPlane;
                     }
@@ -940,15 +940,15 @@ namespace ZenviNia.Structure
 
         internal bool DrawAreas(RhinoDoc doc)
         {
-            int last = cph.cre.Last;
+            int last = Database.StructuralSurfaceMembers.Last;
             for (int index = 1; index <= last; ++index)
             {
-                StructArea structArea = cph.cre[index];
+                StructArea structArea = Database.StructuralSurfaceMembers[index];
                 if (structArea != null)
                 {
-                    structArea.ckk(doc);
-                    if (StructureModel.cpf.optDraw3D && StructureModel.cpf.optExtrudeArea)
-                        structArea.__n63af4b98098c7671d356ce63(doc);
+                    structArea.AddToActiveDocument(doc);
+                    if (StructureModel.Options.optDraw3D && StructureModel.Options.optExtrudeArea)
+                        structArea.AddToRhinoLayouts(doc);
                 }
             }
             doc.Views.Redraw();
@@ -957,26 +957,26 @@ namespace ZenviNia.Structure
 
         internal bool DrawSolids(RhinoDoc doc)
         {
-            if (ei.bsl.btp() == ei.ej.Yes)
+            if (LicenseManager.Instance.checkLicense() == LicenseManager.Status.Valid)
             {
-                int num1 = cph.cqu.Last;
+                int num1 = Database.Elements.Last;
                 for (int index = 1; index <= num1; ++index)
                 {
-                    ZenviNia.Structure.Elements.StructElem structElem = cph.cqu[index];
+                    ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index];
                     if (structElem != null)
                     {
                         if (structElem.dnp())
                         {
-                            if (StructureModel.cpf.optExtrude2d)
-                                structElem.__n63af4b98098c7671d356ce63(doc);
+                            if (StructureModel.Options.optExtrude2d)
+                                structElem.create3d(doc);
                         }
                         else
-                            index = structElem.__n63af4b98098c7671d356ce63(doc);
+                            structElem.create3d(doc);
                     }
                 }
             }
-            if (StructureModel.cpf.optContourLayers)
-                ZenviNia.GGRhino.GGRhino.contourSubLayers(doc, StructureModel.cpg.ctn, true, 0.0, 1.0);
+            if (StructureModel.Options.optContourLayers)
+                ZenviNia.GGRhino.GGRhino.contourSubLayers(doc, StructureModel.RhinoContext.ctn, true, 0.0, 1.0);
             doc.Views.Redraw();
             return true;
         }
@@ -1007,21 +1007,21 @@ namespace ZenviNia.Structure
             double num = ggBasic.DEGREES_TO_RADIANS * 45.0;
             double tinyTol = 0.00001;
             vDir.Unitize();
-            int last = cph.cqu.Last;
+            int last = Database.Elements.Last;
             for (int index = 1; index <= last; ++index)
             {
-                ZenviNia.Structure.Elements.StructElem elem = cph.cqu[index];
+                ZenviNia.Structure.Elements.StructElem elem = Database.Elements[index];
                 // Only elements for which dno() is true are candidates, and the main element is
                 // excluded.
-                if (elem != null && elem.dno() && elem.cvo != r_Main)
+                if (elem != null && elem.dno() && elem.ID != r_Main)
                 {
-                    if (elem.dqj[0] == s_Other)
+                    if (elem.Nodes[0] == s_Other)
                     {
                         Curve pwt = elem.pwt;
                         pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.cpf.dNodeTol)
+                        if (pwt.PointAtStart.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
                         {
-                            Vector3d tangentAtEnd = pwt.TangentAtEnd;
+                            Vector3d tangentAtEnd = pwt.TangentAtStart;
                             tangentAtEnd.Unitize();
                             Vector3d vector3d = tangentAtEnd - vDir;
                             // A near-exact direction match sets the angle to zero, so no later
@@ -1042,11 +1042,11 @@ namespace ZenviNia.Structure
                             }
                         }
                     }
-                    if (elem.dqj[1] == s_Other)
+                    if (elem.Nodes[1] == s_Other)
                     {
                         Curve pwt = elem.pwt;
                         pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.cpf.dNodeTol)
+                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
                         {
                             Vector3d vector3d = pwt.PointAtEnd - pwt.PointAtStart;
                             vector3d.Unitize();
@@ -1099,9 +1099,9 @@ namespace ZenviNia.Structure
                         doc.Objects.Show(obj, true);
                         // When an element is found, its model copy is looked up by number so the
                         // object it draws is shown too.
-                        ZenviNia.Structure.Elements.StructElem modelElem = cph.cqu[structElem.cvo];
+                        ZenviNia.Structure.Elements.StructElem modelElem = Database.Elements[structElem.ID];
                         if (modelElem != null)
-                            doc.Objects.Show(modelElem.cvw, true);
+                            doc.Objects.Show(modelElem.Guid, true);
                     }
                     else if (StructNode.Parse(this, str2) != null)
                         doc.Objects.Show(obj, true);
@@ -1113,7 +1113,7 @@ namespace ZenviNia.Structure
         internal bool ReadFile(string sFilePath)
         {
             // On any result but Yes from btp, nothing is read and false is returned.
-            if (ei.bsl.btp() != ei.ej.Yes)
+            if (LicenseManager.Instance.checkLicense() != LicenseManager.Status.Valid)
                 return false;
             ggBasic.printMessage("Optimised Scene");
             List<string> stringList1 = new List<string>();
@@ -1130,8 +1130,8 @@ namespace ZenviNia.Structure
             }
             // The path and name are stored before the null check, so a failed read still changes
             // them.
-            cph.cqs = str;
-            cph.cqr = Path.GetFileNameWithoutExtension(str);
+            Database.cqs = str;
+            Database.cqr = Path.GetFileNameWithoutExtension(str);
             if (stringList1 == null)
                 return false;
             this.ParseText(stringList1, StructObj.STATUS.ACTIVE, true, ref aActiveLogsList);
@@ -1139,12 +1139,12 @@ namespace ZenviNia.Structure
         }
         internal List<List<string>> GetModelLists(List<StructNode> nodeList, List<ZenviNia.Structure.Elements.IStructBeam> beamElemList, List<ZenviNia.Structure.Elements.IStructFiniteElement> elemList, List<StructMaterial> rlxMList, List<StructPropSec> sectionList, List<Struct2DProp> rigidList, List<StructList> setList, List<StructLoadCase> caseList, List<StructLoadCaseCombination> caseCombList)
         {
-            int last1 = cph.cqy.Last;
+            int last1 = Database.Nodes.Last;
             List<List<string>> stringListList = new List<List<string>>();
             List<string> stringList1 = new List<string>(last1 + 1);
             for (int index = 1; index <= last1; ++index)
             {
-                StructNode node = cph.cqy[index];
+                StructNode node = Database.Nodes[index];
                 if (node != null)
                 {
                     nodeList.Add(node);
@@ -1152,11 +1152,11 @@ namespace ZenviNia.Structure
                 }
             }
             stringListList.Add(stringList1);
-            int last2 = cph.cqp.Last;
+            int last2 = Database.Sections.Last;
             stringList1 = new List<string>(last2 + 1);
             for (int index = 1; index <= last2; ++index)
             {
-                StructPropSec structProp1D = cph.cqp[index];
+                StructPropSec structProp1D = Database.Sections[index];
                 if (structProp1D != null)
                 {
                     sectionList.Add(structProp1D);
@@ -1166,21 +1166,21 @@ namespace ZenviNia.Structure
             stringListList.Add(stringList1);
             // The material strings are collected in this list but not added to the result.
             stringList1 = new List<string>();
-            int last3 = cph.crf.Last;
+            int last3 = Database.Materials.Last;
             for (int index = 1; index <= last3; ++index)
             {
-                StructMaterial material = cph.crf[index];
+                StructMaterial material = Database.Materials[index];
                 if (material != null)
                 {
                     rlxMList.Add(material);
                     stringList1.Add(material.ToString());
                 }
             }
-            int last4 = cph.cqq.Last;
+            int last4 = Database.S2Dpropes.Last;
             List<string> stringList2 = new List<string>(last4 + 1);
             for (int index = 1; index <= last4; ++index)
             {
-                Struct2DProp struct2Dprop = cph.cqq[index];
+                Struct2DProp struct2Dprop = Database.S2Dpropes[index];
                 if (struct2Dprop != null)
                 {
                     rigidList.Add(struct2Dprop);
@@ -1188,11 +1188,11 @@ namespace ZenviNia.Structure
                 }
             }
             stringListList.Add(stringList2);
-            int last6 = cph.crx.Last;
+            int last6 = Database.Lists.Last;
             stringList1 = new List<string>(last6 + 1);
             for (int index = 1; index <= last6; ++index)
             {
-                StructList list = cph.crx[index];
+                StructList list = Database.Lists[index];
                 if (list != null)
                 {
                     setList.Add(list);
@@ -1200,11 +1200,11 @@ namespace ZenviNia.Structure
                 }
             }
             stringListList.Add(stringList1);
-            int last7 = cph.crk.Last;
+            int last7 = Database.Cases.Last;
             stringList1 = new List<string>(last7 + 1);
             for (int index = 1; index <= last7; ++index)
             {
-                StructLoadCase loadCase = cph.crk[index];
+                StructLoadCase loadCase = Database.Cases[index];
                 if (loadCase != null)
                 {
                     caseList.Add(loadCase);
@@ -1217,10 +1217,10 @@ namespace ZenviNia.Structure
 
         internal bool PrepareDocument(RhinoDoc Doc)
         {
-            bool flag = StructureModel.cpf.optMultipleModel;
+            bool flag = StructureModel.Options.optMultipleModel;
             if (!flag)
             {
-                if (StructureModel.cpf.optDeleteExisting)
+                if (StructureModel.Options.optDeleteExisting)
                 {
                     this.PrepareLayers(Doc, true);
                     return true;
@@ -1237,8 +1237,8 @@ namespace ZenviNia.Structure
             else
             {
                 this.PrepareLayers(Doc, false);
-                if (StructureModel.cpf.optDeleteExisting && StructureModel.cpg.ctm != null)
-                    fo.cty(this, StructureModel.cpg.ctm, Doc);
+                if (StructureModel.Options.optDeleteExisting && StructureModel.RhinoContext.ctm != null)
+                    fo.cty(this, StructureModel.RhinoContext.ctm, Doc);
             }
             return true;
         }
@@ -1246,7 +1246,7 @@ namespace ZenviNia.Structure
         internal bool BakeAndReport(RhinoDoc doc)
         {
             Rhino.Commands.Result res = this.DrawModel(doc);
-            if (!StructureModel.cpf.optDeleteExisting)
+            if (!StructureModel.Options.optDeleteExisting)
                 ggBasic.printMessage("Bake - Analytical Results do NOT match Architectural Rep!");
             ggBasic.printMessage("Bake Complete");
             return true;
@@ -1282,12 +1282,12 @@ namespace ZenviNia.Structure
             IfcProject project = new IfcProject(building, projectName, IfcUnitAssignment.Length.Metre);
             project.UnitsInContext.ira();
 
-            int count = cph.cqw.Last + 1;
+            int count = Database.GridLines.Last + 1;
             List<IfcGridAxis> uAxes = new List<IfcGridAxis>();
             List<IfcGridAxis> vAxes = new List<IfcGridAxis>();
             for (int index = 1; index < count; index++)
             {
-                StructGridLine gridLine = cph.cqw[index];
+                StructGridLine gridLine = Database.GridLines[index];
                 if (gridLine != null)
                 {
                     IfcGridAxis axis = gridLine.cwo(db);
@@ -1305,11 +1305,11 @@ namespace ZenviNia.Structure
             if (uAxes.Count > 0 || vAxes.Count > 0)
                 new IfcGrid(building, uAxes, vAxes, (List<IfcGridAxis>)null, new List<int>());
 
-            count = cph.crd.Last + 1;
+            count = Database.GridPlanes.Last + 1;
             List<IfcBuildingStorey> storeys = new List<IfcBuildingStorey>();
             for (int index = 1; index < count; index++)
             {
-                StructGridPlane gridPlane = cph.crd[index];
+                StructGridPlane gridPlane = Database.GridPlanes[index];
                 if (gridPlane != null && gridPlane.cxg)
                 {
                     int position = 0;
@@ -1325,10 +1325,10 @@ namespace ZenviNia.Structure
                     storeys.Insert(position, storey);
                 }
             }
-            count = cph.cqx.Last + 1;
+            count = Database.Storeys.Last + 1;
             for (int index = 1; index < count; index++)
             {
-                BuildingStory story = cph.cqx[index];
+                BuildingStory story = Database.Storeys[index];
                 if (story != null)
                 {
                     int position = 0;
@@ -1343,10 +1343,10 @@ namespace ZenviNia.Structure
                 }
             }
 
-            count = cph.crf.Last + 1;
+            count = Database.Materials.Last + 1;
             for (int index = 1; index < count; index++)
             {
-                StructMaterial material = cph.crf[index];
+                StructMaterial material = Database.Materials[index];
                 if (material != null)
                     material.cou(db, cache);
             }
@@ -1355,12 +1355,12 @@ namespace ZenviNia.Structure
             if (options.GenerateStructureAnalysis)
             {
                 analysisModel = new IfcStructuralAnalysisModel(building, "", IfcAnalysisModelTypeEnum.LOADING_3D);
-                count = cph.cqy.Last + 1;
+                count = Database.Nodes.Last + 1;
                 for (int index = 1; index < count; index++)
                 {
-                    StructNode node = cph.cqy[index];
+                    StructNode node = Database.Nodes[index];
                     if (node != null)
-                        node.coc(analysisModel, options, new List<int>());
+                        node.convertToIfc(analysisModel, options, new List<int>());
                 }
             }
 
@@ -1370,17 +1370,17 @@ namespace ZenviNia.Structure
             if (storeys.Count == 0)
                 storeyGroups.Add(new IfcStructuralSurfaceMember.abw(new IfcBuildingStorey(building, "Storey", 0.0)));
 
-            count = cph.cqu.Last + 1;
+            count = Database.Elements.Last + 1;
             List<ZenviNia.Structure.Elements.StructElem> physicalElements = new List<ZenviNia.Structure.Elements.StructElem>();
             for (int index = 1; index < count; index++)
             {
-                ZenviNia.Structure.Elements.StructElem elem = cph.cqu[index];
+                ZenviNia.Structure.Elements.StructElem elem = Database.Elements[index];
                 if (elem != null)
                 {
                     // These two are cleared so the conversion below does not reuse results from an
                     // earlier run.
                     elem.dnm = null;
-                    elem.dnl = null;
+                    elem.IfcMember = null;
                     elem.__ncf35563bb82f59cca8962952(analysisModel, options, cache);
                     // Only elements with pwr false get physical products in the second pass.
                     if (!elem.pwr)
@@ -1398,8 +1398,8 @@ namespace ZenviNia.Structure
                     host = building;
                 foreach (KeyValuePair<int, IfcConnectedFaceSet> pair in group.ihn)
                 {
-                    Struct2DProp prop = cph.cqq[pair.Key];
-                    StructMaterial material = prop == null ? null : cph.crf[prop.mMatIndex];
+                    Struct2DProp prop = Database.S2Dpropes[pair.Key];
+                    StructMaterial material = prop == null ? null : Database.Materials[prop.mMatIndex];
                     if (material != null)
                     {
                         IfcMaterial ifcMaterial = material.cou(db, cache);
@@ -1411,11 +1411,11 @@ namespace ZenviNia.Structure
                             cache.cqg[prop.ID] = slabType;
                         }
                         IfcMaterialLayerSet layerSet = slabType.gen();
-                        NodeOctree octree = new NodeOctree(cph.cqv, pair.Value.GetBoundingBox(false));
-                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(cph.cqv, db.Tolerance, db.ToleranceAngleRadians), octree);
+                        NodeOctree octree = new NodeOctree(Database.cqv, pair.Value.GetBoundingBox(false));
+                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(Database.cqv, db.Tolerance, db.ToleranceAngleRadians), octree);
                         foreach (IfcFace face in pair.Value.CfsFaces)
                         {
-                            Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(cph.cqv, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
+                            Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(Database.cqv, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
                             if (brep != null)
                             {
                                 try
@@ -1437,45 +1437,45 @@ namespace ZenviNia.Structure
 
             if (options.GenerateStructureAnalysis)
             {
-                count = cph.crk.Last + 1;
+                count = Database.Cases.Last + 1;
                 for (int index = 1; index < count; index++)
                 {
-                    StructLoadCase loadCase = cph.crk[index];
+                    StructLoadCase loadCase = Database.Cases[index];
                     if (loadCase != null)
-                        loadCase.dkw(analysisModel);
+                        loadCase.ifcLoadCase(analysisModel);
                 }
-                count = cph.crl.Last + 1;
+                count = Database.LoadTotal.Last + 1;
                 for (int index = 1; index < count; index++)
                 {
-                    StructLoad load = cph.crl[index];
+                    StructLoad load = Database.LoadTotal[index];
                     if (load != null)
                     {
                         try
                         {
                             // Loads whose case is missing or has no dkq are skipped, and errors
                             // during conversion are ignored.
-                            StructLoadCase loadCase = cph.crk[load.dlb];
-                            if (loadCase != null && loadCase.dkq != null)
-                                load.__n2ea3194cddcc1440ce9a69e7(analysisModel, loadCase.dkq);
+                            StructLoadCase loadCase = Database.Cases[load.mLoadCaseId];
+                            if (loadCase != null && loadCase.mIfcCase != null)
+                                load.triggerIFC(analysisModel, loadCase.mIfcCase);
                         }
                         catch (Exception)
                         {
                         }
                     }
                 }
-                count = cph.crm.Last + 1;
+                count = Database.Combinations.Last + 1;
                 for (int index = 1; index < count; index++)
                 {
-                    StructLoadCaseCombination combination = cph.crm[index];
+                    StructLoadCaseCombination combination = Database.Combinations[index];
                     if (combination != null)
-                        combination.dkz(analysisModel, new List<int>());
+                        combination.addToIfc(analysisModel, new List<int>());
                 }
-                count = cph.crx.Last + 1;
+                count = Database.Lists.Last + 1;
                 for (int index = 1; index < count; index++)
                 {
-                    StructList list = cph.crx[index];
+                    StructList list = Database.Lists[index];
                     if (list != null)
-                        list.dms(analysisModel);
+                        list.AddIFC(analysisModel);
                 }
             }
             return db;
@@ -1498,24 +1498,24 @@ namespace ZenviNia.Structure
                 if (curve.GetLength() < minLength)
                     continue;
                 Point3d point = curve.PointAtStart;
-                StructNode startNode = cph.csd(point, ref nodeIndex, tolerance, out created);
+                StructNode startNode = Database.getAllocate(point, ref nodeIndex, tolerance, out created);
                 point = curve.PointAtEnd;
-                StructNode endNode = cph.csd(point, ref nodeIndex, tolerance, out created);
+                StructNode endNode = Database.getAllocate(point, ref nodeIndex, tolerance, out created);
                 // When skipping duplicates, a curve whose start node already links to its end node
                 // adds no element.
-                if (skipDuplicates && startNode.cod(endNode.cvo) != null)
+                if (skipDuplicates && startNode.findElement(endNode.ID) != null)
                     continue;
                 ZenviNia.Structure.Elements.StructElem elem = ZenviNia.Structure.Elements.StructElem.dnt(elemIndex++);
-                elem.dqj = new int[] { startNode.cvo, endNode.cvo };
+                elem.Nodes = new int[] { startNode.ID, endNode.ID };
                 elem.mAxisCurve = curve;
-                cph.cso(elem);
+                Database.addElement(elem);
             }
             return true;
         }
 
         internal void CheckLicence()
         {
-            if (ei.bsl.btp() != ei.ej.Yes)
+            if (LicenseManager.Instance.checkLicense() != LicenseManager.Status.Valid)
                 MessageBox.Show("This feature is not available without a licence (" + ab.ahu + ")", "Licence", MessageBoxButtons.OK);
         }
 

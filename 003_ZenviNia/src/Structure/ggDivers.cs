@@ -67,7 +67,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Only the vehicle's id is stored, not the vehicle itself.
         /// </summary>
-        internal MovingLoadBridge(int id, string name, int pathID, PathVehicle v, string direction, double start, double end, double scaleV, double scaleF) : this(id, name, pathID, v.cvo, direction, start, end, scaleV, scaleF){ }
+        internal MovingLoadBridge(int id, string name, int pathID, PathVehicle v, string direction, double start, double end, double scaleV, double scaleF) : this(id, name, pathID, v.ID, direction, start, end, scaleV, scaleF){ }
         internal MovingLoadBridge(int id, string name, int pathID, int vehicleID, string direction, double start, double end, double scaleV, double scaleF) : base(id, name) { mPathID = pathID; mVehicleID = vehicleID; mDirection = direction; mStart = start; mEnd = end; mScaleV = scaleV; mScaleF = scaleF; }
     }
 }
@@ -101,7 +101,7 @@ internal class TiedTieConnection : StructObj
     {
         if (fields == null)
             return null;
-        if (string.Compare(fe.cja(fields[0]), "TIEC", true) == 0)
+        if (string.Compare(FieldParser.Keyword(fields[0]), "TIEC", true) == 0)
         {
             // The interface type has to match an enum name exactly, because Enum.Parse is case
             // sensitive here. A record with fewer than six fields throws.
@@ -146,7 +146,7 @@ namespace ZenviNia.Structure
         {
             // Numbers are written with niDOT and each part ends in a comma, so the prefix and the
             // suffix join without a separator between them.
-            return cvo.ToString() + "," + mMasterID.ToString() + "," + mSlaveID.ToString() + "," + mType + "," + mAngle.ToString(ggBasic.niDOT) + ",";
+            return ID.ToString() + "," + mMasterID.ToString() + "," + mSlaveID.ToString() + "," + mType + "," + mAngle.ToString(ggBasic.niDOT) + ",";
         }
         protected string stringSuffix()
         {
@@ -211,7 +211,7 @@ internal class UpliftCondition : StructObj
     {
         if (fields == null)
             return null;
-        if (string.Compare(fe.cja(fields[0]), "UPLD", true) != 0)
+        if (string.Compare(FieldParser.Keyword(fields[0]), "UPLD", true) != 0)
             return null;
         int material = 0;
         // An 11-field record has an extra leading field, so every index is shifted by one compared
@@ -238,7 +238,7 @@ internal class UpliftCondition : StructObj
             // In the 11-field layout the id is taken from fields[3], the same field that sets the
             // X flag, and the name is taken from fields[1]. The flags and the node sit one field
             // later than in the shorter layout.
-            return new UpliftCondition(int.Parse(fields[3]), x, y, z, xx, yy, zz, int.Parse(fields[9]), material) { cvq = fields[1] };
+            return new UpliftCondition(int.Parse(fields[3]), x, y, z, xx, yy, zz, int.Parse(fields[9]), material) { Name = fields[1] };
         }
         // In the short layout the material field is optional. A missing field, an empty one or
         // "NOMATERIAL" leaves material at 0, and text that is not a number also leaves it at 0
@@ -295,7 +295,7 @@ namespace ZenviNia.Structure
         public StructLine()
         {
         }
-        internal StructLine(int id, string name) : base(id){ cvq = name; }
+        internal StructLine(int id, string name) : base(id){ Name = name; }
         internal static StructLine Parse(string strDef){
             return null;
         }
@@ -337,9 +337,9 @@ namespace ZenviNia.Structure
             // CentLine does the same conversion on the copy it returns.
             c.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
-            attr.Name = StructureAnalysisModel.prefix + " " + cvo.ToString();
-            attr.SetUserString(StructureAnalysisModel.KEYCSINSTANCEID, summary);
-            attr.LayerIndex = StructureModel.mGlobalGeometry.mCentreLineLayer.LayerIndex;
+            attr.Name = StructureAnalysisModel.prefix + " " + ID.ToString();
+            attr.SetUserString(StructureAnalysisModel.ObjectUserKey, summary);
+            attr.LayerIndex = StructureModel.RhinoContext.mCentreLineLayer.LayerIndex;
             Guid = doc.Objects.AddCurve(c, attr);
             return true;
         }
@@ -360,14 +360,14 @@ namespace ZenviNia.Structure
                 // resolve to a node, otherwise no curve is returned.
                 if (mNodeIDs[0] > 0)
                 {
-                    StructNode n = cvx.cph.cqy[mNodeIDs[0]];
+                    StructNode n = mModel.Database.Nodes[mNodeIDs[0]];
                     if (n == null)
                         return null;
                     p1 = n.LocalPoint;
                 }
                 if (mNodeIDs[1] > 0)
                 {
-                    StructNode n = cvx.cph.cqy[mNodeIDs[1]];
+                    StructNode n = mModel.Database.Nodes[mNodeIDs[1]];
                     if (n == null)
                         return null;
                     p2 = n.LocalPoint;
@@ -376,7 +376,7 @@ namespace ZenviNia.Structure
                 // two end nodes, the lookup result here is not checked for null.
                 if (mNodeIDs.GetUpperBound(0) > 1 && mNodeIDs[2] > 0)
                 {
-                    StructNode startPt = cvx.cph.cqy[mNodeIDs[2]];
+                    StructNode startPt = mModel.Database.Nodes[mNodeIDs[2]];
                     p3 = startPt.LocalPoint;
                 }
             }
@@ -391,7 +391,7 @@ namespace ZenviNia.Structure
             // error message.
             if (mRadius > 0)
                 return new ArcCurve(new Circle(new Plane(mCentre, mNormal), mRadius));
-            ggBasic.printMessage("INCONSISTENT LINE STRING - CANNOT CREATE IN RHINO - STRUCTLINE :" + cvo.ToString() + ":");
+            ggBasic.printMessage("INCONSISTENT LINE STRING - CANNOT CREATE IN RHINO - STRUCTLINE :" + ID.ToString() + ":");
             return null;
         }
         /// <summary>
@@ -447,6 +447,15 @@ namespace ZenviNia.Structure
         internal int mConstraintAxis, mConstraintIndex;
         internal List<int> mElements = new List<int>(), mConnectedIDs = new List<int>();
         internal bool mDrawn = false;
+        /// <summary>
+        /// How many users hold the node; the release paths drop it at none.
+        /// </summary>
+        internal int Count;
+        internal HashSet<int> Faces = new HashSet<int>();
+        /// <summary>
+        /// True when the node was found within tolerance rather than made anew.
+        /// </summary>
+        internal bool LinkedStatus;
         internal StructNode(IStructNode n) : base(n) { Point = n.Point; }
         protected Point3d mPt;
         internal IfcStructuralPointConnection mIfcConnection;
@@ -486,7 +495,7 @@ namespace ZenviNia.Structure
         {
         }
         internal StructNode( int id, Point3d p) : base(id) { LocalPoint = new Point3d(p.X, p.Y, p.Z); }
-        internal StructNode(int id, string name, Point3d p) : this(id, p) { cvq = name; }
+        internal StructNode(int id, string name, Point3d p) : this(id, p) { Name = name; }
         internal StructNode(int id) : this(id, new Point3d()) { }
 
         internal void applyAttributes(StructNodeAttributes att)
@@ -497,8 +506,8 @@ namespace ZenviNia.Structure
             {
                 // Newlines are turned into "@n" and then back again, so the name that is stored
                 // still contains real newline characters.
-                cvq = att.Name.Replace("\n", "@n");
-                cvq = cvq.Replace("@n", "\n");
+                Name = att.Name.Replace("\n", "@n");
+                Name = Name.Replace("@n", "\n");
             }
             if (att.Restraint != null)
                 mRestraint = att.Restraint;
@@ -530,7 +539,7 @@ namespace ZenviNia.Structure
         /// The coordinates are written with the current culture, while parse reads them with the
         /// invariant format, so the text from this method does not always read back the same way.
         /// </summary>
-        public override string ToString() { return "NODE," + cvo.ToString() + "," + LocalPoint.X.ToString() + "," + LocalPoint.Y.ToString() + "," + LocalPoint.Z.ToString(); }
+        public override string ToString() { return "NODE," + ID.ToString() + "," + LocalPoint.X.ToString() + "," + LocalPoint.Y.ToString() + "," + LocalPoint.Z.ToString(); }
         protected string restraintToString()
         {
             if (mRestraint != null)
@@ -539,9 +548,9 @@ namespace ZenviNia.Structure
         }
         public override string genName()
         {
-            if (!string.IsNullOrEmpty(cvq))
-                return cvq;
-            return StructureAnalysisModel.prefix + "Node_" + cvo.ToString();
+            if (!string.IsNullOrEmpty(Name))
+                return Name;
+            return StructureAnalysisModel.prefix + "Node_" + ID.ToString();
         }
         public override string genNamePref() { return StructureAnalysisModel.prefix + "Node"; }
 
@@ -580,7 +589,7 @@ namespace ZenviNia.Structure
             // rather than written as false.
             if (mRestraint != null && (mRestraint.X || mRestraint.Y || mRestraint.Z || mRestraint.XX || mRestraint.YY || mRestraint.ZZ))
             {
-                bnc = new IfcBoundaryNodeCondition(db) { Name = cvq };
+                bnc = new IfcBoundaryNodeCondition(db) { Name = Name };
                 if (mRestraint.X)
                     bnc.TranslationalStiffnessX = new IfcTranslationalStiffnessSelect(mRestraint.X);
                 if (mRestraint.Y)
@@ -596,14 +605,14 @@ namespace ZenviNia.Structure
             }
             // The created connection is also kept in mIfcConnection, so a later call replaces the
             // stored reference.
-            IfcStructuralPointConnection psc = mIfcConnection = new IfcStructuralPointConnection(m, new IfcVertexPoint(db, LocalPoint, stages), cvo, stages){ Guid = Guid, Name = cvq, Description = cvo.ToString(), AppliedCondition = bnc };
+            IfcStructuralPointConnection psc = mIfcConnection = new IfcStructuralPointConnection(m, new IfcVertexPoint(db, LocalPoint, stages), ID, stages){ Guid = Guid, Name = Name, Description = ID.ToString(), AppliedCondition = bnc };
             return psc;
         }
         internal Elements.StructElem findElement(int id)
         {
             foreach (int p in mElements)
             {
-                Elements.StructElem e = cvx.cph.cqu[p];
+                Elements.StructElem e = mModel.Database.Elements[p];
                 if (e == null)
                     continue;
                 if (e.dnu(id))
@@ -616,14 +625,14 @@ namespace ZenviNia.Structure
         {
             // The node is removed from the model's lookup before the drawn object is deleted. This
             // step is skipped when the node belongs to no model.
-            if (cvx != null)
-                cvx.cph.css(cvo, false);
+            if (mModel != null)
+                mModel.Database.css(ID, false);
             return base.deleteObj(doc);
         }
         public override bool deleteObj(RhinoDoc doc, bool removeHigher)
         {
-            if (cvx != null)
-                cvx.cph.css(cvo, false);
+            if (mModel != null)
+                mModel.Database.css(ID, false);
             return base.deleteObj(doc, removeHigher);
         }
 
@@ -637,7 +646,7 @@ namespace ZenviNia.Structure
             Point3d p = LocalPoint;
             p.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
-            attr.LayerIndex = StructureModel.mGlobalGeometry.mNodeLayer.LayerIndex;
+            attr.LayerIndex = StructureModel.RhinoContext.mNodeLayer.LayerIndex;
             if (cvu != Color.Empty)
             {
                 attr.ColorSource = ObjectColorSource.ColorFromObject;

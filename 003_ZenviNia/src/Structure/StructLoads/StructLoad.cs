@@ -28,6 +28,12 @@ namespace ZenviNia.Structure.StructLoads
         /// </summary>
         internal double mLoad = 0;
         /// <summary>
+        /// Load group (code ID), written at the end of a record
+        /// </summary>
+        internal string m_sLoadName = "";
+        internal const char SYMB_LS = '"';
+        internal const string SYMB_LINE_DIST = "LD(", SYMB_BRACKET_CLOSE = ")";
+        /// <summary>
         /// Normal Constructor for StructLoad
         /// </summary>
         public StructLoad() { }
@@ -50,7 +56,7 @@ namespace ZenviNia.Structure.StructLoads
         public StructLoadCase getLoadCase()
         {
             // Looks up the load case by mLoadCaseId in crk.
-            return cvx.cph.crk[mLoadCaseId];
+            return mModel.Database.Cases[mLoadCaseId];
         }
         /// <summary>
         /// Get associated load magniture
@@ -76,7 +82,7 @@ namespace ZenviNia.Structure.StructLoads
         /// </summary>
         /// <param name="im">Ifc Structural Analysis Model to which results are written</param>
         /// <param name="lc">Ifc Structural Load Case</param>
-        internal virtual void addToIfc(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
+        internal virtual void triggerIFC(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
         { 
         }
         /// <summary>
@@ -91,11 +97,11 @@ namespace ZenviNia.Structure.StructLoads
             List<IfcStructuralPointConnection> ret = new List<IfcStructuralPointConnection>(ids.Count);
             foreach (int id in ids)
             {
-                StructNode no = cvx.cph.cqy[id];
+                StructNode no = mModel.Database.Nodes[id];
                 // Ids with no node in cqy are skipped, so the result can be empty.
                 if (no == null)
                     continue;
-                ret.Add(no.cnr);
+                ret.Add(no.mIfcConnection);
             }
             return ret;
         }
@@ -106,7 +112,7 @@ namespace ZenviNia.Structure.StructLoads
         internal List<IfcStructuralCurveMember> ifcCurveMembers()
         {
             // Always one entry; it is null when the member's dnl is not a curve member.
-            return new List<IfcStructuralCurveMember>() { cvx.cph.cqu[mAppliedTo].dnl as IfcStructuralCurveMember };
+            return new List<IfcStructuralCurveMember>() { mModel.Database.Elements[mAppliedTo].IfcMember as IfcStructuralCurveMember };
         }
         /// <summary>
         /// Get Surface Member
@@ -115,7 +121,7 @@ namespace ZenviNia.Structure.StructLoads
         internal List<IfcStructuralSurfaceMember> ifcSurfaces()
         {
             // Always one entry; it is null when the member's dnl is not a surface member.
-            return new List<IfcStructuralSurfaceMember>() { cvx.cph.cqu[mAppliedTo].dnl as IfcStructuralSurfaceMember };
+            return new List<IfcStructuralSurfaceMember>() { mModel.Database.Elements[mAppliedTo].IfcMember as IfcStructuralSurfaceMember };
         }
     }
 }

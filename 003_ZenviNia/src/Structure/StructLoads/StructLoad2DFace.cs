@@ -59,17 +59,17 @@ namespace ZenviNia.Structure.StructLoads
         /// </summary>
         /// <param name="im">FemIfcModel</param>
         /// <param name="lc">Ifc Structural Load Case</param>
-        internal override void addToIfc(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
+        internal override void triggerIFC(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
         {
             // Only mLoad is used; the per-node intensities are not included. Moment directions
             // give a zero vector. Example: mLoad 5 with Z gives (0, 0, 5).
             Vector3d v = (mDir == DIRECTION.X ? mLoad * Vector3d.XAxis : mDir == DIRECTION.Y ? mLoad * Vector3d.YAxis : (mDir == DIRECTION.Z ? mLoad * Vector3d.ZAxis : Vector3d.Zero));
-            IfcStructuralLoadPlanarForce l = new IfcStructuralLoadPlanarForce(im.dvn);
-            l.Name = cvq;
+            IfcStructuralLoadPlanarForce l = new IfcStructuralLoadPlanarForce(im.Database);
+            l.Name = Name;
             l.PlanarForce = v;
             // The global flag is true only for GLOBAL references; other references are passed as
             // local.
-            lc.ifu(cvq, ifcSurfaces(), l, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
+            lc.ifu(Name, ifcSurfaces(), l, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
         }
     }
 

@@ -95,14 +95,14 @@ namespace ZenviNia.Structure.StructLoads
         /// </summary>
         /// <param name="im">Ifc Structural Analysis Model to which the results are written</param>
         /// <param name="lc">Ifc Structural Load Case</param>
-        internal override void addToIfc(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
+        internal override void triggerIFC(IfcStructuralAnalysisModel im, IfcStructuralLoadCase lc)
         {
             // Only mLoad is passed as the temperature; the other two values are 0, so top, bottom
             // and lateral fields are not written.
-            IfcStructuralLoadTemperature l = new IfcStructuralLoadTemperature(im.dvn, mLoad, 0, 0);
-            l.Name = cvq;
+            IfcStructuralLoadTemperature l = new IfcStructuralLoadTemperature(im.Database, mLoad, 0, 0);
+            l.Name = Name;
             // Applied to curve members with a constant distribution, whatever mTempType is.
-            lc.ift(cvq, ifcCurveMembers(), l, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+            lc.AddStructuralCurveMemberLoad(Name, ifcCurveMembers(), l, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
         }
     }
 }

@@ -154,6 +154,10 @@ namespace ZenviNia.Structure.StructLoads
         /// </summary>
         internal string mText = "";
         /// <summary>
+        /// Load group (code ID) of the self weight
+        /// </summary>
+        internal string dkp = "";
+        /// <summary>
         /// Loads of the load case
         /// </summary>
         internal List<StructLoad> mLoads = new List<StructLoad>();
@@ -275,9 +279,9 @@ namespace ZenviNia.Structure.StructLoads
         {
             // The created case is also stored in mIfcCase, so calling this again replaces the
             // stored reference with a new IFC case.
-            IfcStructuralLoadCase lc = new IfcStructuralLoadCase(im, cvq);
+            IfcStructuralLoadCase lc = new IfcStructuralLoadCase(im, Name);
             lc.Guid = Guid;
-            lc.Description = cvo.ToString();
+            lc.Description = ID.ToString();
             mIfcCase = lc;
             // Action type and source are set after the case is stored, from the current mType.
             mIfcCase.ActionType = ifcActionType(mType);
@@ -319,13 +323,13 @@ namespace ZenviNia.Structure.StructLoads
             List<StructLoad> ret = new List<StructLoad>();
             // Scans every load in the collection, so cost grows with the total load count, not
             // just this case's loads.
-            foreach (StructLoad l in cvx.cph.crl)
+            foreach (StructLoad l in mModel.Database.LoadTotal)
             {
                 StructLoad sl = l as StructLoad;
                 if (sl == null)
                     continue;
-                // Keeps only loads whose case id equals cvo.
-                if (cvo != sl.mLoadCaseId)
+                // Keeps only loads whose case id equals ID.
+                if (ID != sl.mLoadCaseId)
                     continue;
                 // Adds the short class name, e.g. "StructLoad2DFace", to the caller's list in step
                 // with ret, so both lists share indices.

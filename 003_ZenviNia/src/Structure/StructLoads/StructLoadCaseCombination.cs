@@ -56,7 +56,7 @@ namespace ZenviNia.Structure.StructLoads
             if (fields == null)
                 return null;
             // The first field's keyword is compared case-insensitively, so "combo" also matches.
-            if (string.Compare(fe.cja(fields[0]), "COMBO", true) == 0)
+            if (string.Compare(FieldParser.Keyword(fields[0]), "COMBO", true) == 0)
                 return new StructLoadCaseCombination(int.Parse(fields[1]), fields[2], fields[3]);
             return null;
         }
@@ -100,7 +100,7 @@ namespace ZenviNia.Structure.StructLoads
                     {
                         // Case numbers are looked up in crk; only found cases are added, others
                         // are silently dropped.
-                        StructLoadCase sl = cvx.cph.crk[val];
+                        StructLoadCase sl = mModel.Database.Cases[val];
                         if (sl != null)
                             ret.Add(new Tuple<double, StructLoadCase>(factor*j, sl));
                     }

@@ -82,7 +82,7 @@ namespace ZenviNia.Structure.StructLoads
             if (mAxisRef != AxisReference.LOCAL)
                 return new StructAxis(0, "Global", STRUCTAXISTYPE.CART, Plane.WorldXY);
             // axId is looked up in crc only for LOCAL references.
-            return cvx.cph.crc[axId];
+            return mModel.Database.Axes[axId];
         }
         /// <summary>
         /// Get type string for load

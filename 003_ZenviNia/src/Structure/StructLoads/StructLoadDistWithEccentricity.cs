@@ -40,7 +40,7 @@ namespace ZenviNia.Structure.StructLoads
             if (fields == null)
                 return null;
             // The first field is normalised through cja, but the result is not used.
-            string s = fe.cja(fields[0]);
+            string s = FieldParser.Keyword(fields[0]);
             // Always returns null, whatever the fields hold.
             return null;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ifc = ZenviNia.Ifc;
+using ZenviNia.Structure.Elements;
 
 namespace ZenviNia.Structure.StructLoads
 {
@@ -30,11 +31,11 @@ namespace ZenviNia.Structure.StructLoads
         {
             // The position is written with its sign flipped, so a negative stored value is written
             // as a positive one and the reverse.
-            string type = typeDir(false), sPos = (-1 * m_dPos).ToString(valleBex.niDOT);
+            string type = typeDir(false), sPos = (-1 * m_dPos).ToString(ggBasic.niDOT);
             // The stored load is divided by 1000 for the record, for example 2500 is written as
             // 2.5.
-            double dLoad = m_dLoad / 1000;
-            return "BEAM\t" + mAppliedTo.ToString() + "\tPOINT\t" + type + "\t0.0\t" + sPos + '\t' + dLoad.ToString(valleBex.niDOT) + '\t' + (string.IsNullOrEmpty(m_sLoadName) ? "" : SYMB_LS + m_sLoadName + SYMB_LS) + '\n';
+            double dLoad = mLoad / 1000;
+            return "BEAM\t" + mAppliedTo.ToString() + "\tPOINT\t" + type + "\t0.0\t" + sPos + '\t' + dLoad.ToString(ggBasic.niDOT) + '\t' + (string.IsNullOrEmpty(m_sLoadName) ? "" : SYMB_LS + m_sLoadName + SYMB_LS) + '\n';
         }
         internal override void triggerIFC(Ifc.IfcStructuralAnalysisModel model, Ifc.IfcStructuralLoadCase ilc)
         {
@@ -42,14 +43,14 @@ namespace ZenviNia.Structure.StructLoads
             bool bLinear = true;
 
             Rhino.Geometry.Vector3d vForce = Rhino.Geometry.Vector3d.Zero, vMoment = Rhino.Geometry.Vector3d.Zero;
-            if (mDir == DIRECTION.X) vForce = new Rhino.Geometry.Vector3d(m_dLoad, 0, 0);
-            else if (mDir == DIRECTION.Y) vForce = new Rhino.Geometry.Vector3d(0, m_dLoad, 0);
-            else if (mDir == DIRECTION.Z) vForce = new Rhino.Geometry.Vector3d(0, 0, m_dLoad);
-            if (mDir == DIRECTION.XX) vMoment = new Rhino.Geometry.Vector3d(m_dLoad, 0, 0);
-            else if (mDir == DIRECTION.YY) vMoment = new Rhino.Geometry.Vector3d(0, m_dLoad, 0);
-            else if (mDir == DIRECTION.ZZ) vMoment = new Rhino.Geometry.Vector3d(0, 0, m_dLoad);
-            Ifc.IfcStructuralLoadSingleForce force = new Ifc.IfcStructuralLoadSingleForce(model.Model)
-            { Name = SYMB_LINE_DIST + m_iLoadID.ToString() + SYMB_BRACKET_CLOSE + m_sName, Force = vForce, Moment = vMoment };
+            if (mDir == DIRECTION.X) vForce = new Rhino.Geometry.Vector3d(mLoad, 0, 0);
+            else if (mDir == DIRECTION.Y) vForce = new Rhino.Geometry.Vector3d(0, mLoad, 0);
+            else if (mDir == DIRECTION.Z) vForce = new Rhino.Geometry.Vector3d(0, 0, mLoad);
+            if (mDir == DIRECTION.XX) vMoment = new Rhino.Geometry.Vector3d(mLoad, 0, 0);
+            else if (mDir == DIRECTION.YY) vMoment = new Rhino.Geometry.Vector3d(0, mLoad, 0);
+            else if (mDir == DIRECTION.ZZ) vMoment = new Rhino.Geometry.Vector3d(0, 0, mLoad);
+            Ifc.IfcStructuralLoadSingleForce force = new Ifc.IfcStructuralLoadSingleForce(model.Database)
+            { Name = SYMB_LINE_DIST + mID.ToString() + SYMB_BRACKET_CLOSE + m_sName, Force = vForce, Moment = vMoment };
             // A non-negative position is used directly as the distance along the member and is
             // shared by every action.
             double dX = m_dPos;
@@ -60,8 +61,8 @@ namespace ZenviNia.Structure.StructLoads
             for (int i = 0; i < ElemIDs.Count; i++)
             {
                 Ifc.IfcStructuralLoadConfiguration loadconf = conf;
-                // The dictionary indexer throws if the element ID has no entry.
-                StructElem scr = IModel.m_dictGSAElements[ElemIDs[i]];
+                // An element ID with no element throws at the member lookup below.
+                StructElem scr = mModel.Database.Elements[ElemIDs[i]];
                 Ifc.IfcStructuralCurveMember scm2 = scr.IfcMember as Ifc.IfcStructuralCurveMember;
                 // Members whose IFC object is not a curve member get no action.
                 if (scm2 == null)
@@ -86,13 +87,13 @@ namespace ZenviNia.Structure.StructLoads
         internal override void triggerIFC(Ifc.IfcStructuralAnalysisModel model, Ifc.IfcStructuralLoadCase ilc)
         {
             // Loads whose magnitude is 1e-8 or less produce no IFC entity.
-            double dabsLoad = Math.Abs(m_dLoad), dMin = 0.00000001;
+            double dabsLoad = Math.Abs(mLoad), dMin = 0.00000001;
             if (dabsLoad > dMin)
             {
 
                 // The prestress value is put only on the force X component.
-                Ifc.IfcStructuralLoadSingleForce isf = new Ifc.IfcStructuralLoadSingleForce(model.Model) { Name = "Prestress", ForceX = m_dLoad };
-                ilc.AddStructuralCurveMemberLoad(m_sName, appliedCurveMembers(), isf, true, false, Ifc.IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+                Ifc.IfcStructuralLoadSingleForce isf = new Ifc.IfcStructuralLoadSingleForce(model.Database) { Name = "Prestress", ForceX = mLoad };
+                ilc.AddStructuralCurveMemberLoad(m_sName, ifcCurveMembers(), isf, true, false, Ifc.IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
             }
         }
     }
@@ -102,7 +103,7 @@ namespace ZenviNia.Structure.StructLoads
         public StructLoadBeamUDL(int elem, int caseID, AxisReference axis, bool proj, DIRECTION dir, double load) : base(elem, caseID, axis, proj, dir, load)
         {
         }
-        internal StructLoadBeamUDL(int elem, StructLoadCase loadCase, AxisReference axis, bool proj, DIRECTION dir, double load) : base(elem, loadCase.m_iID, axis, proj, dir, load)
+        internal StructLoadBeamUDL(int elem, StructLoadCase loadCase, AxisReference axis, bool proj, DIRECTION dir, double load) : base(elem, loadCase.ID, axis, proj, dir, load)
         {
         }
 
@@ -112,24 +113,24 @@ namespace ZenviNia.Structure.StructLoads
             bool bGlobal = (mAxisRef != AxisReference.LOCAL);
             // Only X, Y and Z give a force and only XX, YY and ZZ give a moment, so each direction
             // fills at most one of the two vectors.
-            Rhino.Geometry.Vector3d v = m_dLoad * (mDir == DIRECTION.X ? Rhino.Geometry.Vector3d.XAxis : (mDir == DIRECTION.Y ? Rhino.Geometry.Vector3d.YAxis : (mDir == DIRECTION.Z ? Rhino.Geometry.Vector3d.ZAxis : Rhino.Geometry.Vector3d.Zero)));
-            Rhino.Geometry.Vector3d m = m_dLoad * (mDir == DIRECTION.XX ? Rhino.Geometry.Vector3d.XAxis : (mDir == DIRECTION.YY ? Rhino.Geometry.Vector3d.YAxis : (mDir == DIRECTION.ZZ ? Rhino.Geometry.Vector3d.ZAxis : Rhino.Geometry.Vector3d.Zero)));
+            Rhino.Geometry.Vector3d v = mLoad * (mDir == DIRECTION.X ? Rhino.Geometry.Vector3d.XAxis : (mDir == DIRECTION.Y ? Rhino.Geometry.Vector3d.YAxis : (mDir == DIRECTION.Z ? Rhino.Geometry.Vector3d.ZAxis : Rhino.Geometry.Vector3d.Zero)));
+            Rhino.Geometry.Vector3d m = mLoad * (mDir == DIRECTION.XX ? Rhino.Geometry.Vector3d.XAxis : (mDir == DIRECTION.YY ? Rhino.Geometry.Vector3d.YAxis : (mDir == DIRECTION.ZZ ? Rhino.Geometry.Vector3d.ZAxis : Rhino.Geometry.Vector3d.Zero)));
 
-            Ifc.IfcStructuralLoadLinearForce slLoad = new Ifc.IfcStructuralLoadLinearForce(model.Model) { Name = m_sName };
+            Ifc.IfcStructuralLoadLinearForce slLoad = new Ifc.IfcStructuralLoadLinearForce(model.Database) { Name = m_sName };
             // A zero vector is left unset, so the entity carries only the component that applies.
             if (!v.IsZero)
                 slLoad.LinearForce = v;
             if (!m.IsZero)
                 slLoad.LinearMoment = m;
-            ilc.AddStructuralCurveMemberLoad(m_sName, appliedCurveMembers(), slLoad, bGlobal, mProjected, new List<int>());
+            ilc.AddStructuralCurveMemberLoad(m_sName, ifcCurveMembers(), slLoad, bGlobal, mProjected, new List<int>());
         }
         public override string ToString()
         {
-            double dLoad = m_dLoad / 1000;
+            double dLoad = mLoad / 1000;
             string type = typeDir(true);
             // The same value is written twice, once as the start intensity and once as the end
             // intensity, so the load is uniform.
-            return "BEAM\t" + mAppliedTo.ToString() + "\tUDL\t" + type + (mProjected ? "\tYES" : "\tNO") + "\t" + dLoad.ToString(valleBex.niDOT) + '\t' + dLoad.ToString(valleBex.niDOT) + "\t" + (string.IsNullOrEmpty(m_sLoadName) ? "" : '\t' + m_sLoadName + '\t') + "\n";
+            return "BEAM\t" + mAppliedTo.ToString() + "\tUDL\t" + type + (mProjected ? "\tYES" : "\tNO") + "\t" + dLoad.ToString(ggBasic.niDOT) + '\t' + dLoad.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(m_sLoadName) ? "" : '\t' + m_sLoadName + '\t') + "\n";
         }
     }
     public class StructLoadBeamTemp : StructLoad
@@ -162,15 +163,15 @@ namespace ZenviNia.Structure.StructLoads
         }
         public override string ToString()
         {
-            return "BEAM\t" + mAppliedTo.ToString() + "\tTEMP\t" + m_dLoad.ToString(valleBex.niDOT) + (string.IsNullOrEmpty(m_sLoadName) ? "" : '\t' + m_sLoadName + '\t');
+            return "BEAM\t" + mAppliedTo.ToString() + "\tTEMP\t" + mLoad.ToString(ggBasic.niDOT) + (string.IsNullOrEmpty(m_sLoadName) ? "" : '\t' + m_sLoadName + '\t');
         }
         internal override void triggerIFC(Ifc.IfcStructuralAnalysisModel model, Ifc.IfcStructuralLoadCase ilc)
         {
             // The load value is passed as the first of three temperature values and the other two
             // are zero.
-            Ifc.IfcStructuralLoadTemperature slt = new Ifc.IfcStructuralLoadTemperature(model.Model, m_dLoad, 0, 0) { Name = m_sName };
+            Ifc.IfcStructuralLoadTemperature slt = new Ifc.IfcStructuralLoadTemperature(model.Database, mLoad, 0, 0) { Name = m_sName };
             if (slt != null)
-                ilc.AddStructuralCurveMemberLoad(m_sName, appliedCurveMembers(), slt, true, false, Ifc.IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+                ilc.AddStructuralCurveMemberLoad(m_sName, ifcCurveMembers(), slt, true, false, Ifc.IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
         }
     }
 }

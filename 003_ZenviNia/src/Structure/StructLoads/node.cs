@@ -28,8 +28,8 @@ namespace ZenviNia.Structure.StructLoads
             // A node with neither force nor moment adds nothing to the load case.
             if (dTest > 0.000001 || m_vMoment.Length > 0.000001)
             {
-                Ifc.IfcStructuralLoadSingleForce force = new Ifc.IfcStructuralLoadSingleForce(model.Model) { Force = m_vLoad, Moment = m_vMoment };
-                ilc.AddStructuralPointLoad(m_sName, appliedPointMembers(), force, true, new List<int>());
+                Ifc.IfcStructuralLoadSingleForce force = new Ifc.IfcStructuralLoadSingleForce(model.Database) { Force = m_vLoad, Moment = m_vMoment };
+                ilc.AddStructuralPointLoad(m_sName, ifcPointConnections(), force, true, new List<int>());
             }
         }
         protected StructLoadNode(int node, int caseID) : base(node, caseID, 0) { }
@@ -49,7 +49,7 @@ namespace ZenviNia.Structure.StructLoads
         {
             // Both vectors are divided by 1000 for output, in the same way as the beam records.
             Vector3d vLoad = m_vLoad / 1000, vMom = m_vMoment / 1000;
-            String s = "NODE\t" + mAppliedTo.ToString() + "\t" + vLoad.X.ToString(valleBex.niDOT) + '\t' + vLoad.Y.ToString(valleBex.niDOT) + '\t' + vLoad.Z.ToString(valleBex.niDOT) + '\t' + vMom.X.ToString(valleBex.niDOT) + '\t' + vMom.Y.ToString(valleBex.niDOT) + '\t' + vMom.Z.ToString(valleBex.niDOT);
+            String s = "NODE\t" + mAppliedTo.ToString() + "\t" + vLoad.X.ToString(ggBasic.niDOT) + '\t' + vLoad.Y.ToString(ggBasic.niDOT) + '\t' + vLoad.Z.ToString(ggBasic.niDOT) + '\t' + vMom.X.ToString(ggBasic.niDOT) + '\t' + vMom.Y.ToString(ggBasic.niDOT) + '\t' + vMom.Z.ToString(ggBasic.niDOT);
             if (string.IsNullOrEmpty(m_sLoadName) == false)
                 s += "\t\"" + m_sLoadName + "\"";
             return s;
@@ -92,7 +92,7 @@ namespace ZenviNia.Structure.StructLoads
             // and 0 otherwise, in the order of the three displacements followed by the three
             // rotations.
             String flags = ((Math.Abs(dispXYZ.X) > 0.0000001) ? "X" : "0") + ((Math.Abs(dispXYZ.Y) > 0.0000001) ? "X" : "0") + ((Math.Abs(dispXYZ.Z) > 0.0000001) ? "X" : "0") + ((Math.Abs(rotXYZ.X) > 0.0000001) ? "X" : "0") + ((Math.Abs(rotXYZ.Y) > 0.0000001) ? "X" : "0") + ((Math.Abs(rotXYZ.Z) > 0.0000001) ? "X" : "0");
-            return "NODE\t" + mAppliedTo.ToString() + "\t" + flags + '\t' + dispXYZ.X.ToString(valleBex.niDOT) + '\t' + dispXYZ.Y.ToString(valleBex.niDOT) + '\t' + dispXYZ.Z.ToString(valleBex.niDOT) + '\t' + rotXYZ.X.ToString(valleBex.niDOT) + '\t' + rotXYZ.Y.ToString(valleBex.niDOT) + '\t' + rotXYZ.Z.ToString(valleBex.niDOT) + (string.IsNullOrEmpty(m_sLoadName) ? "" : "\t\"" + m_sLoadName + "\"");
+            return "NODE\t" + mAppliedTo.ToString() + "\t" + flags + '\t' + dispXYZ.X.ToString(ggBasic.niDOT) + '\t' + dispXYZ.Y.ToString(ggBasic.niDOT) + '\t' + dispXYZ.Z.ToString(ggBasic.niDOT) + '\t' + rotXYZ.X.ToString(ggBasic.niDOT) + '\t' + rotXYZ.Y.ToString(ggBasic.niDOT) + '\t' + rotXYZ.Z.ToString(ggBasic.niDOT) + (string.IsNullOrEmpty(m_sLoadName) ? "" : "\t\"" + m_sLoadName + "\"");
         }
     }
 }

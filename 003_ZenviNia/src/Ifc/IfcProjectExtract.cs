@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Ifc
+{
+    public partial class IfcProject
+    {
+        /// <summary>
+        /// Reads the file's structural analysis into the model: point connections become nodes
+        /// (number from Description, restraint from the boundary condition), curve and surface
+        /// members elements on those nodes, load cases cases, and point and curve actions node
+        /// loads and beam UDLs. Lengths follow the file's length unit; a file without one is
+        /// read at the model's unitScaleLength.
+        /// </summary>
+        public void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
+        {
+            fk data = model.Database;
+            double scale = UnitsInContext == null ? double.NaN : UnitsInContext.LengthScale;
+            if (double.IsNaN(scale))
+                scale = data.unitScaleLength;
+            Dictionary<IfcVertexPoint, StructNode> nodes = new Dictionary<IfcVertexPoint, StructNode>();
+            Dictionary<IfcStructuralItem, int> ids = new Dictionary<IfcStructuralItem, int>();
+            foreach (IfcStructuralPointConnection pc in Database.Entities.OfType<IfcStructuralPointConnection>())
+            {
+                IfcVertexPoint v = pc.Topology<IfcVertexPoint>();
+                if (v == null || v.mPoint == null)
+                    continue;
+                int id;
+                if (!int.TryParse(pc.Description, out id) || data.Nodes[id] != null)
+                    id = data.Nodes.nextIndex(1);
+                StructNode n = new StructNode(id, v.mPoint.Location * scale) { Name = pc.Name ?? "", Guid = pc.Guid };
+                IfcBoundaryNodeCondition c = pc.AppliedCondition;
+                if (c != null)
+                    n.Restraint = new StructNodeRestraint(c.TranslationalStiffnessX != null, c.TranslationalStiffnessY != null, c.TranslationalStiffnessZ != null, c.RotationalStiffnessX != null, c.RotationalStiffnessY != null, c.RotationalStiffnessZ != null) { Name = c.Name };
+                data.addNode(n);
+                nodes[v] = n;
+                ids[pc] = id;
+            }
+            foreach (IfcStructuralMember m in Database.Entities.OfType<IfcStructuralMember>())
+            {
+                List<IfcVertexPoint> corners = new List<IfcVertexPoint>();
+                IfcEdge edge = m.Topology<IfcEdge>();
+                IfcFace face = m.Topology<IfcFace>();
+                if (edge != null)
+                    corners.AddRange(new[] { edge.mStart, edge.mEnd });
+                else if (face != null)
+                    foreach (IfcCartesianPoint p in face.mBounds.Count == 0 ? new List<IfcCartesianPoint>() : face.mBounds[0].mBound.mPolygon)
+                        corners.Add(nodes.Keys.FirstOrDefault(v => v.mPoint == p || v.mPoint.Location.DistanceTo(p.Location) < Database.Tolerance));
+                if (corners.Count < 2 || corners.Any(v => v == null || !nodes.ContainsKey(v)))
+                    continue;
+                int id;
+                if (!int.TryParse(m.Description, out id) || data.Elements[id] != null)
+                    id = data.Elements.nextIndex(1);
+                StructElem e = new StructElem(id, 0, corners.Select(v => nodes[v].ID).ToArray()) { Name = m.Name ?? "", Guid = m.Guid };
+                data.addElement(e);
+                ids[m] = id;
+            }
+            foreach (IfcStructuralLoadCase lc in Database.Entities.OfType<IfcStructuralLoadCase>())
+            {
+                int caseId;
+                if (!int.TryParse(lc.Description, out caseId) || data.Cases[caseId] != null)
+                    caseId = data.Cases.nextIndex(1);
+                data.Cases.Add(new StructLoadCase(caseId, lc.Name ?? "", StructLoadCase.typeFromIfc(lc.ActionSource), false) { Guid = lc.Guid });
+                foreach (IfcStructuralAction a in lc.Actions)
+                {
+                    int target;
+                    if (a.mItem == null || !ids.TryGetValue(a.mItem, out target))
+                        continue;
+                    StructLoad load = null;
+                    IfcStructuralLoadSingleForce f = a.mLoad as IfcStructuralLoadSingleForce;
+                    IfcStructuralLoadLinearForce lf = a.mLoad as IfcStructuralLoadLinearForce;
+                    if (f != null && a is IfcStructuralPointAction)
+                        load = new StructLoadNode(target, caseId, 0, f.Force, f.Moment);
+                    else if (lf != null && a is IfcStructuralCurveAction)
+                    {
+                        Vector3d v = lf.LinearForce.IsZero ? lf.LinearMoment : lf.LinearForce;
+                        int axis = System.Math.Abs(v.X) > 0 ? 0 : System.Math.Abs(v.Y) > 0 ? 1 : 2;
+                        DIRECTION dir = (DIRECTION)(axis + (lf.LinearForce.IsZero ? 3 : 0));
+                        load = new StructLoadBeamUDL(target, caseId, a.mGlobal ? AxisReference.GLOBAL : AxisReference.LOCAL, ((IfcStructuralCurveAction)a).mProjected, dir, axis == 0 ? v.X : axis == 1 ? v.Y : v.Z);
+                    }
+                    if (load == null)
+                        continue;
+                    load.ID = data.LoadTotal.nextIndex(1);
+                    load.Name = a.Name ?? "";
+                    data.LoadTotal.Add(load);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,544 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using ZenviNia.Ifc;
+using ZenviNia.Structure.Props;
+
+namespace ZenviNia.Structure.Elements
+{
+    public interface IStructElement
+    {
+        int ID { get; }
+    }
+
+    public interface IStructFiniteElement : IStructElement
+    {
+    }
+
+    public interface IStructBeam : IStructElement
+    {
+        /// <summary>
+        /// The axis in CAD units.
+        /// </summary>
+        Curve Curve { get; }
+        Mesh MeshRep { get; }
+        Brep GetBrep(bool toCAD);
+        Plane OrientationPlane();
+        string Name { get; }
+        System.Guid Guid { get; }
+        int NodeA { get; }
+        int NodeB { get; }
+        int PropID { get; }
+    }
+
+    /// <summary>
+    /// Fixity released at one end of an element; true is released.
+    /// </summary>
+    public class StructElementRelease
+    {
+        internal bool x, y, z, xx, yy, zz;
+
+        public StructElementRelease()
+        {
+        }
+
+        /// <summary>
+        /// The rotations come in the order ry, rz, rx, as the components give them.
+        /// </summary>
+        public StructElementRelease(bool x, bool y, bool z, bool ry, bool rz, bool rx)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            yy = ry;
+            zz = rz;
+            xx = rx;
+        }
+
+        internal StructElementRelease Duplicate()
+        {
+            return (StructElementRelease)MemberwiseClone();
+        }
+
+        public override string ToString()
+        {
+            return (x ? "R" : "F") + (y ? "R" : "F") + (z ? "R" : "F") + (xx ? "R" : "F") + (yy ? "R" : "F") + (zz ? "R" : "F");
+        }
+    }
+
+    public class LineAttributes
+    {
+        internal int mLoID = 1;
+        internal int mLoNodeID = 1;
+    }
+
+    /// <summary>
+    /// A model element: a beam between two nodes, or a finite element on three or four nodes.
+    /// </summary>
+    public class StructElem : StructObj, IStructBeam, IStructFiniteElement
+    {
+        public class StructCurveElemAtts : StructAtts
+        {
+            internal double mNodeTol;
+            internal System.Guid mGlobalID = System.Guid.Empty;
+            internal bool mOffsetModify;
+            internal int mPartNumber = 1;
+            internal StructElementRelease mStart, mEnd;
+            internal Vector3d mYAxis = Vector3d.Unset, mZAxis = Vector3d.Unset;
+            internal double mEndOffset;
+
+            public StructCurveElemAtts()
+            {
+            }
+
+            public StructCurveElemAtts(int group, string name, Color colour, bool offsetModify, int partNumber, StructElementRelease start, StructElementRelease end, Vector3d yAxis, Vector3d zAxis, double endOffset)
+                : base(1, name, group, colour, false)
+            {
+                mOffsetModify = offsetModify;
+                mPartNumber = partNumber;
+                mStart = start;
+                mEnd = end;
+                mYAxis = yAxis;
+                mZAxis = zAxis;
+                mEndOffset = endOffset;
+            }
+        }
+
+        public class StructFiniteElemAtts : StructAtts
+        {
+            internal int mElementType, mElementOption;
+            internal int mLowNodeID = 1;
+            internal double mCoincTol = 0.0005;
+            internal double mAngle;
+            internal List<Vector3d> mOffsets;
+            internal List<double> mEccentricities;
+
+            public StructFiniteElemAtts()
+            {
+            }
+
+            public StructFiniteElemAtts(int elementType, string name, int group, Color colour, bool dummy, int elementOption, List<Vector3d> offsets, List<double> eccentricities, double coincTol, int lowNodeID)
+                : base(1, name, group, colour, dummy)
+            {
+                mElementType = elementType;
+                mElementOption = elementOption;
+                mOffsets = offsets;
+                mEccentricities = eccentricities;
+                mCoincTol = coincTol;
+                mLowNodeID = Math.Max(1, lowNodeID);
+            }
+        }
+
+        internal int[] Nodes;
+        internal int m_prop;
+        internal int dnc;
+        internal int mMaterialID;
+        internal int refPt;
+        internal double Angle;
+        internal int grNo;
+        internal bool mDummy;
+        internal Vector3d[] Offsets;
+        internal StructElementRelease[] dqn;
+        internal Curve mAxisCurve;
+        internal Vector3d mOrientation = Vector3d.Unset;
+        internal Point3d mOrientPoint = Point3d.Unset;
+        internal double mEndOffset;
+        internal IfcStructuralMember IfcMember;
+        internal IfcProduct dnm;
+
+        public StructElem()
+        {
+        }
+
+        internal StructElem(int id) : base(id)
+        {
+            Nodes = new int[2];
+        }
+
+        internal StructElem(int id, int propId, int[] nodeIds) : base(id)
+        {
+            m_prop = propId;
+            Nodes = nodeIds;
+        }
+
+        internal StructElem(int id, int propId, int nodeA, int nodeB) : this(id, propId, new int[] { nodeA, nodeB })
+        {
+        }
+
+        internal StructElem(StructElem e) : base(e)
+        {
+            Nodes = e.Nodes == null ? null : (int[])e.Nodes.Clone();
+            m_prop = e.m_prop;
+            dnc = e.dnc;
+            mMaterialID = e.mMaterialID;
+            refPt = e.refPt;
+            Angle = e.Angle;
+            grNo = e.grNo;
+            mDummy = e.mDummy;
+            Offsets = e.Offsets == null ? null : (Vector3d[])e.Offsets.Clone();
+            dqn = e.dqn == null ? null : e.dqn.Select(r => r == null ? null : r.Duplicate()).ToArray();
+            mAxisCurve = e.mAxisCurve == null ? null : e.mAxisCurve.DuplicateCurve();
+            mOrientation = e.mOrientation;
+            mOrientPoint = e.mOrientPoint;
+            mEndOffset = e.mEndOffset;
+        }
+
+        internal StructElem(IStructElement e) : this(e as StructElem ?? new StructElem(e.ID))
+        {
+        }
+
+        internal StructElem(IStructBeam e) : this((IStructElement)e)
+        {
+        }
+
+        internal StructElem(IStructFiniteElement e) : this((IStructElement)e)
+        {
+        }
+
+        /// <summary>
+        /// A new two-node element whose axis curve is set by the caller.
+        /// </summary>
+        internal static StructElem dnt(int id)
+        {
+            return new StructElem(id);
+        }
+
+        public int NodeA { get { return Nodes != null && Nodes.Length > 0 ? Nodes[0] : 0; } }
+        public int NodeB { get { return Nodes != null && Nodes.Length > 1 ? Nodes[1] : 0; } }
+        public int PropID { get { return m_prop; } }
+
+        /// <summary>
+        /// A finite element (three or four nodes).
+        /// </summary>
+        internal bool dnp()
+        {
+            return Nodes != null && Nodes.Length > 2;
+        }
+
+        /// <summary>
+        /// A one-dimensional member (two nodes).
+        /// </summary>
+        internal bool dno()
+        {
+            return Nodes != null && Nodes.Length == 2;
+        }
+
+        internal bool dnu(int nodeId)
+        {
+            return Nodes != null && Nodes.Contains(nodeId);
+        }
+
+        /// <summary>
+        /// Physical products are not made, so every element is left out of that pass.
+        /// </summary>
+        internal bool pwr { get { return true; } }
+
+        private StructNode Node(int i)
+        {
+            return mModel == null || Nodes == null || i >= Nodes.Length ? null : mModel.Database.Nodes[Nodes[i]];
+        }
+
+        private List<Point3d> NodePoints()
+        {
+            List<Point3d> pts = new List<Point3d>();
+            for (int i = 0; Nodes != null && i < Nodes.Length; i++)
+            {
+                StructNode n = Node(i);
+                if (n == null)
+                    return null;
+                pts.Add(n.LocalPoint);
+            }
+            return pts;
+        }
+
+        /// <summary>
+        /// A copy of the axis in model units; null when a node is missing.
+        /// </summary>
+        internal Curve pwt
+        {
+            get
+            {
+                if (mAxisCurve != null)
+                    return mAxisCurve.DuplicateCurve();
+                List<Point3d> pts = NodePoints();
+                if (pts == null || pts.Count < 2)
+                    return null;
+                if (pts.Count == 2)
+                    return new LineCurve(pts[0], pts[1]);
+                pts.Add(pts[0]);
+                return new PolylineCurve(pts);
+            }
+        }
+
+        public Curve Curve
+        {
+            get
+            {
+                Curve c = pwt;
+                if (c != null)
+                    c.Transform(GGRhino.GGRhino.mXformToCAD);
+                return c;
+            }
+        }
+
+        public Mesh MeshRep
+        {
+            get
+            {
+                Brep b = GetBrep(true);
+                if (b == null)
+                    return null;
+                Mesh m = new Mesh();
+                foreach (Mesh part in Mesh.CreateFromBrep(b, MeshingParameters.Coarse) ?? new Mesh[0])
+                    m.Append(part);
+                return m;
+            }
+        }
+
+        internal Line getLine()
+        {
+            List<Point3d> pts = NodePoints();
+            return pts == null || pts.Count < 2 ? new Line() : new Line(pts[0], pts[1]);
+        }
+
+        /// <summary>
+        /// The element's local axes at its first node, in model units: x along the element, z
+        /// from the orientation (a node, a point or a vector, else global Z, or global X for a
+        /// vertical member), then turned by Angle degrees about x.
+        /// </summary>
+        public Plane OrientationPlane()
+        {
+            List<Point3d> pts = NodePoints();
+            if (pts == null || pts.Count < 2)
+                return Plane.Unset;
+            Point3d o = pts[0];
+            Vector3d x = pts[1] - o;
+            if (pts.Count > 2)
+                x = pts[1] - o;
+            x.Unitize();
+            Vector3d hint = Vector3d.ZAxis;
+            StructNode rn = refPt > 0 && mModel != null ? mModel.Database.Nodes[refPt] : null;
+            if (rn != null)
+                hint = rn.LocalPoint - o;
+            else if (mOrientPoint.IsValid)
+                hint = mOrientPoint - o;
+            else if (mOrientation.IsValid && !mOrientation.IsZero)
+                hint = mOrientation;
+            else if (pts.Count > 2)
+                hint = Vector3d.CrossProduct(pts[1] - o, pts[2] - o);
+            Vector3d z = hint - x * (hint * x);
+            if (z.IsTiny(1e-9))
+                z = Vector3d.XAxis - x * (Vector3d.XAxis * x);
+            z.Unitize();
+            Vector3d y = Vector3d.CrossProduct(z, x);
+            double a = Angle * Math.PI / 180;
+            Vector3d yr = y * Math.Cos(a) + z * Math.Sin(a);
+            return new Plane(o, x, yr);
+        }
+
+        internal void setOrientation(Point3d pt, double angle)
+        {
+            mOrientPoint = pt;
+            Angle = angle;
+        }
+
+        internal void setOrientation(Vector3d dir, double angle)
+        {
+            mOrientation = dir;
+            Angle = angle;
+        }
+
+        /// <summary>
+        /// Reverses the element, its end offsets and releases with it.
+        /// </summary>
+        internal void flipElem()
+        {
+            if (Nodes != null)
+                Array.Reverse(Nodes);
+            if (Offsets != null)
+                Array.Reverse(Offsets);
+            if (dqn != null)
+                Array.Reverse(dqn);
+            if (mAxisCurve != null)
+            {
+                Curve c = mAxisCurve;
+                mAxisCurve = new LineCurve(c.PointAtEnd, c.PointAtStart);
+            }
+        }
+
+        internal void setAtts(StructCurveElemAtts atts)
+        {
+            if (atts == null)
+                return;
+            if (!string.IsNullOrEmpty(atts.mName))
+                m_sName = atts.mName;
+            grNo = atts.mGroup;
+            cvu = atts.mColour;
+            mDummy = atts.mDummy;
+            if (atts.mStart != null || atts.mEnd != null)
+                dqn = new[] { atts.mStart ?? new StructElementRelease(), atts.mEnd ?? new StructElementRelease() };
+            if (atts.mZAxis.IsValid && !atts.mZAxis.IsZero)
+                mOrientation = atts.mZAxis;
+            else if (atts.mYAxis.IsValid && !atts.mYAxis.IsZero)
+            {
+                Plane p = OrientationPlane();
+                mOrientation = p.IsValid ? Vector3d.CrossProduct(p.XAxis, atts.mYAxis) : mOrientation;
+            }
+            mEndOffset = atts.mEndOffset;
+        }
+
+        private string TypeName()
+        {
+            return Nodes == null || Nodes.Length < 3 ? "BEAM" : Nodes.Length == 3 ? "TRI3" : "QUAD4";
+        }
+
+        /// <summary>
+        /// The element record: EL, number, name, type, section, group, nodes, orientation node
+        /// and angle.
+        /// </summary>
+        public override string ToString()
+        {
+            return "EL\t" + mID.ToString() + "\t" + m_sName + "\t" + TypeName() + "\t" + m_prop.ToString() + "\t" + grNo.ToString() + "\t"
+                + string.Join("\t", (Nodes ?? new int[0]).Select(n => n.ToString())) + "\t" + refPt.ToString() + "\t" + Angle.ToString(ggBasic.niDOT);
+        }
+
+        internal static StructElem Parse(string record, StructureAnalysisModel model)
+        {
+            List<string> f = getFields(record);
+            int id, prop, group, n;
+            if (f == null || f.Count < 8 || string.Compare(FieldParser.Keyword(f[0]), "EL", true) != 0 || !int.TryParse(f[1], out id))
+                return null;
+            int count = f[3] == "TRI3" ? 3 : f[3] == "QUAD4" ? 4 : 2;
+            List<int> nodes = new List<int>();
+            for (int i = 0; i < count && 6 + i < f.Count; i++)
+                if (int.TryParse(f[6 + i], out n))
+                    nodes.Add(n);
+            StructElem e = new StructElem(id, int.TryParse(f[4], out prop) ? prop : 0, nodes.ToArray()) { m_sName = f[2] };
+            if (int.TryParse(f[5], out group))
+                e.grNo = group;
+            return e;
+        }
+
+        private ObjectAttributes Attributes(RhinoDoc doc, int layerIndex)
+        {
+            ObjectAttributes attr = doc.CreateDefaultAttributes();
+            addAttributes(attr);
+            attr.LayerIndex = layerIndex;
+            if (cvu != Color.Empty)
+            {
+                attr.ColorSource = ObjectColorSource.ColorFromObject;
+                attr.ObjectColor = cvu;
+            }
+            return attr;
+        }
+
+        /// <summary>
+        /// Draws the element's axis (the outline of a finite element) on the layer.
+        /// </summary>
+        internal bool createRhinoObjects(RhinoDoc doc, int layerIndex)
+        {
+            deleteObj(doc);
+            Curve c = Curve;
+            if (c == null)
+                return false;
+            mGuid = doc.Objects.AddCurve(c, Attributes(doc, layerIndex));
+            return mGuid != System.Guid.Empty;
+        }
+
+        /// <summary>
+        /// The element as a solid: a beam's section swept along its axis, a finite element's face
+        /// given its property's thickness. Null without a section or thickness.
+        /// </summary>
+        public Brep GetBrep(bool toCAD)
+        {
+            List<Point3d> pts = NodePoints();
+            if (pts == null || pts.Count < 2 || mModel == null)
+                return null;
+            Brep b = null;
+            if (pts.Count == 2)
+            {
+                StructPropSec sec = mModel.Database.Sections[m_prop];
+                double h, w;
+                if (sec == null || !sec.Size(out h, out w))
+                    return null;
+                Plane p = OrientationPlane();
+                Plane sp = new Plane(p.Origin, p.YAxis, p.ZAxis);
+                Point3d[] c = { sp.PointAt(-w / 2, -h / 2), sp.PointAt(w / 2, -h / 2), sp.PointAt(w / 2, h / 2), sp.PointAt(-w / 2, h / 2) };
+                Brep face = Brep.CreateFromCornerPoints(c[0], c[1], c[2], c[3], 1e-9);
+                b = face == null ? null : Geometry.BasicOpenNurbs.ExtrudeDistToBrep(face, pts[1] - pts[0], true, 1e-9);
+            }
+            else
+            {
+                Struct2DProp prop = mModel.Database.S2Dpropes[m_prop];
+                if (prop == null || prop.mThickness <= 0)
+                    return null;
+                Brep face = pts.Count == 3 ? Brep.CreateFromCornerPoints(pts[0], pts[1], pts[2], 1e-9) : Brep.CreateFromCornerPoints(pts[0], pts[1], pts[2], pts[3], 1e-9);
+                if (face == null)
+                    return null;
+                Vector3d n = face.Faces[0].NormalAt(0.5, 0.5);
+                n.Unitize();
+                b = Geometry.BasicOpenNurbs.ExtrudeDistToBrep(face, n * prop.mThickness, true, 1e-9);
+            }
+            if (b != null && toCAD)
+                b.Transform(GGRhino.GGRhino.mXformToCAD);
+            return b;
+        }
+
+        internal System.Guid mSolidID = System.Guid.Empty;
+
+        /// <summary>
+        /// Draws the solid on its section's 3D layer.
+        /// </summary>
+        internal bool create3d(RhinoDoc doc)
+        {
+            if (mSolidID != System.Guid.Empty)
+                doc.Objects.Delete(mSolidID, true);
+            Brep b = GetBrep(true);
+            if (b == null)
+                return false;
+            StructPropSec sec = mModel.Database.Sections[m_prop];
+            int layer = dnp() || sec == null ? StructureModel.RhinoContext.mLayer3DAreas.LayerIndex : sec.get3DLayer(doc);
+            mSolidID = doc.Objects.AddBrep(b, Attributes(doc, layer));
+            return mSolidID != System.Guid.Empty;
+        }
+
+        /// <summary>
+        /// Makes the element's analysis member: a curve member between its nodes' point
+        /// connections, or a surface member through them, connected to each.
+        /// </summary>
+        internal void __ncf35563bb82f59cca8962952(IfcStructuralAnalysisModel am, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.fi cache)
+        {
+            if (am == null || (options.IgnoreDummyElements && mDummy))
+                return;
+            List<IfcStructuralPointConnection> connections = new List<IfcStructuralPointConnection>();
+            for (int i = 0; Nodes != null && i < Nodes.Length; i++)
+            {
+                StructNode n = Node(i);
+                if (n == null || n.mIfcConnection == null)
+                    return;
+                connections.Add(n.mIfcConnection);
+            }
+            if (connections.Count == 2)
+            {
+                Plane p = OrientationPlane();
+                IfcMember = new IfcStructuralCurveMember(am, connections[0], connections[1], p.ZAxis, mID) { Guid = mGuid, Name = m_sName };
+            }
+            else if (connections.Count > 2)
+            {
+                Struct2DProp prop = mModel.Database.S2Dpropes[m_prop];
+                IfcMember = new IfcStructuralSurfaceMember(am, connections, prop == null ? double.NaN : prop.mThickness, mID) { Guid = mGuid, Name = m_sName };
+            }
+        }
+
+        /// <summary>
+        /// Physical products are not made (see pwr).
+        /// </summary>
+        internal void dpd(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.fi cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
+        {
+        }
+    }
+}

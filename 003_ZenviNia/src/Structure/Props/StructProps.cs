@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using ZenviNia.Ifc;
+
+namespace ZenviNia.Structure.Props
+{
+    /// <summary>
+    /// A section shape, named by its title.
+    /// </summary>
+    public class StructBaseProperties
+    {
+        internal string Title = "";
+
+        public StructBaseProperties()
+        {
+        }
+
+        public StructBaseProperties(string name)
+        {
+            Title = name ?? "";
+        }
+
+        /// <summary>
+        /// Reads a shape given as its code and dimensions (metres), "STD" in front optional:
+        /// R h b, RHS h b tw tf, C d, CHS d t, I h b tw tf [r], A h dbf tw dbi b dbh. Null when the
+        /// text is no such shape.
+        /// </summary>
+        public static StructBaseProperties Parse(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                return null;
+            List<string> parts = text.Split(new[] { ' ', '\t', '%' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (parts.Count > 0 && string.Compare(parts[0], "STD", true) == 0)
+                parts.RemoveAt(0);
+            if (parts.Count < 2)
+                return null;
+            List<double> d = new List<double>();
+            foreach (string p in parts.Skip(1))
+            {
+                double v;
+                if (!double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
+                    return null;
+                d.Add(v);
+            }
+            StructBaseProperties sbp = null;
+            switch (parts[0].ToUpperInvariant())
+            {
+                case "R":
+                    if (d.Count >= 2) sbp = new StructRectProperties { h = d[0], b = d[1] };
+                    break;
+                case "RHS":
+                    if (d.Count >= 3) sbp = new StructRHSProperties { h = d[0], b = d[1], tw = d[2], tf = d.Count > 3 ? d[3] : double.NaN };
+                    break;
+                case "C":
+                    sbp = new StructCircProperties { d = d[0] };
+                    break;
+                case "CHS":
+                    if (d.Count >= 2) sbp = new StructCHSProperties { d = d[0], t = d[1] };
+                    break;
+                case "I":
+                    if (d.Count >= 4) sbp = new StructIProperties { h = d[0], b = d[1], tw = d[2], tf = d[3], r = d.Count > 4 ? d[4] : double.NaN };
+                    break;
+                case "A":
+                    if (d.Count >= 6) sbp = new StructAsymmetricIProperties { h = d[0], dbf = d[1], tw = d[2], dbi = d[3], b = d[4], dbh = d[5] };
+                    break;
+            }
+            if (sbp != null)
+                sbp.Title = text.Trim();
+            return sbp;
+        }
+
+        /// <summary>
+        /// Overall depth and width, when the shape has them.
+        /// </summary>
+        internal virtual bool Size(out double depth, out double width)
+        {
+            depth = width = 0;
+            return false;
+        }
+    }
+
+    public class StructRectProperties : StructBaseProperties
+    {
+        internal double h, b;
+        internal override bool Size(out double depth, out double width) { depth = h; width = b; return h > 0 && b > 0; }
+    }
+
+    public class StructRHSProperties : StructRectProperties
+    {
+        internal double tw, tf = double.NaN;
+    }
+
+    public class StructCircProperties : StructBaseProperties
+    {
+        internal double d;
+        internal override bool Size(out double depth, out double width) { depth = width = d; return d > 0; }
+    }
+
+    public class StructCHSProperties : StructCircProperties
+    {
+        internal double t;
+    }
+
+    public class StructIProperties : StructBaseProperties
+    {
+        internal double h, b, tw, tf, r = double.NaN, er = double.NaN;
+        internal override bool Size(out double depth, out double width) { depth = h; width = b; return h > 0 && b > 0; }
+    }
+
+    public class StructAsymmetricIProperties : StructIProperties
+    {
+        internal double dbf, dbi, dbh;
+    }
+
+    public class StructMaterial : StructObj
+    {
+        internal int coq;
+        internal string coo = "";
+        internal double E, cog, coj, coi;
+
+        public StructMaterial()
+        {
+        }
+
+        internal StructMaterial(int id, string name) : base(id, name)
+        {
+        }
+
+        /// <summary>
+        /// The material as IFC, made once an export.
+        /// </summary>
+        internal IfcMaterial cou(DatabaseIfc db, StructureModel.fi cache)
+        {
+            IfcMaterial m;
+            if (!cache.mMaterials.TryGetValue(mID, out m))
+                cache.mMaterials[mID] = m = new IfcMaterial(db, Name);
+            return m;
+        }
+
+        public override string ToString()
+        {
+            return "MAT\t" + mID.ToString() + "\t" + Name + "\t" + coo + "\t" + E.ToString(ggBasic.niDOT) + "\t" + cog.ToString(ggBasic.niDOT) + "\t" + coj.ToString(ggBasic.niDOT);
+        }
+    }
+
+    /// <summary>
+    /// A beam section: a name, its shape and material.
+    /// </summary>
+    public class StructPropSec : StructObj
+    {
+        public class Parameters
+        {
+            public int LowID = 1;
+            public double Tolerance;
+        }
+
+        internal StructBaseProperties GGLibProfile;
+        internal StructMaterial mMaterial;
+        internal Parameters mParameters = new Parameters();
+        internal bool IsGGProfile = true;
+        internal string SSsectionLabel = "";
+        internal bool mDummy;
+
+        public StructPropSec()
+        {
+        }
+
+        internal StructPropSec(int id) : base(id)
+        {
+        }
+
+        internal StructPropSec(int id, string name) : base(id, name)
+        {
+        }
+
+        internal StructPropSec(int id, string name, StructMaterial material, Parameters prms) : base(id, name)
+        {
+            mMaterial = material;
+            if (prms != null)
+                mParameters = prms;
+        }
+
+        internal StructPropSec(StructPropSec sp) : base(sp)
+        {
+            if (sp == null)
+                return;
+            GGLibProfile = sp.GGLibProfile;
+            mMaterial = sp.mMaterial;
+            mParameters = sp.mParameters;
+            IsGGProfile = sp.IsGGProfile;
+            SSsectionLabel = sp.SSsectionLabel;
+            mDummy = sp.mDummy;
+        }
+
+        /// <summary>
+        /// Reads the shape from the section's name when it has none yet.
+        /// </summary>
+        internal void initSection(bool force)
+        {
+            if (GGLibProfile == null || force)
+                GGLibProfile = StructBaseProperties.Parse(Name);
+        }
+
+        internal bool setGGLibProfile(StructBaseProperties profile, string name, int option)
+        {
+            GGLibProfile = profile ?? StructBaseProperties.Parse(name);
+            return GGLibProfile != null;
+        }
+
+        /// <summary>
+        /// The shape of a drawn closed planar outline: a circle gives a round section, anything
+        /// else the rectangle around it in its own plane.
+        /// </summary>
+        internal bool setGGLibProfile(GeometryBase profile, double tol, double angleTol)
+        {
+            Curve c = profile as Curve;
+            Plane pl;
+            if (c == null || !c.IsClosed || !c.TryGetPlane(out pl))
+                return false;
+            c = c.DuplicateCurve();
+            c.Transform(GGRhino.GGRhino.mXformFromCAD);
+            c.TryGetPlane(out pl);
+            if (c.IsArc())
+                GGLibProfile = new StructCircProperties { d = c.GetLength() / Math.PI, Title = Name };
+            else
+            {
+                c.Transform(Transform.ChangeBasis(Plane.WorldXY, pl));
+                BoundingBox bb = c.GetBoundingBox(true);
+                GGLibProfile = new StructRectProperties { h = bb.Max.Y - bb.Min.Y, b = bb.Max.X - bb.Min.X, Title = Name };
+            }
+            return true;
+        }
+
+        internal bool Size(out double depth, out double width)
+        {
+            initSection(false);
+            depth = width = 0;
+            return GGLibProfile != null && GGLibProfile.Size(out depth, out width);
+        }
+
+        /// <summary>
+        /// The sub-layer of the 3D layer named after the section.
+        /// </summary>
+        internal int get3DLayer(RhinoDoc doc)
+        {
+            return StructRhinoContext.Find(doc, string.IsNullOrEmpty(Name) ? "Section_" + mID.ToString() : Name, doc.Layers[StructureModel.RhinoContext.mLayer3DAreas.LayerIndex], System.Drawing.Color.Gray).Index;
+        }
+
+        public override string ToString()
+        {
+            return "PROP_SEC\t" + mID.ToString() + "\t" + Name + "\t" + (GGLibProfile == null ? "" : GGLibProfile.Title);
+        }
+    }
+
+    /// <summary>
+    /// A plate or shell property: its material and thickness.
+    /// </summary>
+    public class Struct2DProp : StructObj
+    {
+        public class Parameters
+        {
+            public int LowID = 1;
+            public double Thickness;
+        }
+
+        internal int mMatIndex;
+        internal double mThickness;
+
+        public Struct2DProp()
+        {
+        }
+
+        internal Struct2DProp(int id, string name) : base(id, name)
+        {
+        }
+
+        internal int get3DLayer(RhinoDoc doc)
+        {
+            return StructRhinoContext.Find(doc, string.IsNullOrEmpty(Name) ? "Prop2D_" + mID.ToString() : Name, doc.Layers[StructureModel.RhinoContext.mLayer3DAreas.LayerIndex], System.Drawing.Color.Gray).Index;
+        }
+
+        public override string ToString()
+        {
+            return "SET_PROP\tPROP_2D\t" + mID.ToString() + "\t" + mMatIndex.ToString() + "\t" + Name + "\tSHELL\t" + mThickness.ToString(ggBasic.niDOT);
+        }
+    }
+}
