@@ -76,6 +76,10 @@ namespace ZenviNia.Structure
         /// </summary>
         internal int color = 5;
         internal System.Drawing.Color Colour = System.Drawing.Color.Empty;
+        internal bool CreateOverallDisplacementConstructionStage = true, CreateUnitConstructionStage;
+        internal List<int> ColourElements = new List<int>();
+        internal List<string> DeactivationBoundaryConditions = new List<string>();
+        internal List<ConstructionStageLoads> IncrementLoads = new List<ConstructionStageLoads>();
         internal bool activateElements = true;
         internal bool activateSupports = true;
         internal bool activationCreepAndShrinkage = false;

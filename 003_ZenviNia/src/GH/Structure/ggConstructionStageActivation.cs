@@ -16,7 +16,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadConstructionStageActivationElement : ggGHComp
     {
-        public ggLoadConstructionStageActivationElement() : base(ggGHSettings.ComponentNamePrefix + "Construction Stage BC Activation", "StageElemActivation", "Element Lists for Construction Stage Activation", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadConstructionStageActivationElement() : base(Properties.Resources.ComponentPrefix + "Construction Stage BC Activation", "StageElemActivation", "Element Lists for Construction Stage Activation", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.primary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -60,7 +60,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadConstructionStageDeactivationElement : ggGHComp
     {
-        public ggLoadConstructionStageDeactivationElement() : base(ggGHSettings.ComponentNamePrefix + "Construction Stage BC Deactivation", "StageElemDeactivation", "Element Lists for Construction Stage Deactivation", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadConstructionStageDeactivationElement() : base(Properties.Resources.ComponentPrefix + "Construction Stage BC Deactivation", "StageElemDeactivation", "Element Lists for Construction Stage Deactivation", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.primary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -109,7 +109,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadConstructionStageActivationBoundary : ggGHComp
     {
-        public ggLoadConstructionStageActivationBoundary() : base(ggGHSettings.ComponentNamePrefix + "Construction Stage BC Activation", "StageBActivation", "Boundary Conditions in Construction Stage Activation", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadConstructionStageActivationBoundary() : base(Properties.Resources.ComponentPrefix + "Construction Stage BC Activation", "StageBActivation", "Boundary Conditions in Construction Stage Activation", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.primary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)

@@ -14,7 +14,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Constructor
         /// </summary>
-        public ggCreateArea() : base(ggRes.CategoryPrefix+"гужж", "гум", "гуо")
+        public ggCreateArea() : base(Properties.Resources.ComponentPrefix+"гужж", "гум", "гуо")
         {}
         /// <summary>
         /// Set exposure to Quinary
@@ -169,7 +169,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Provides an Icon for the component.
         /// </summary>
-        protected override System.Drawing.Bitmap Icon => ggRes.IconCreateArea;
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.IconCreateArea;
         /// <summary>
         /// Gets the unique ID for this component. Do not change this ID after release.
         /// </summary>

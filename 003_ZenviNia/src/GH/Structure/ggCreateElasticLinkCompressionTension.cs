@@ -13,7 +13,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Constructor
         /// </summary>
-        public ggCreateElasticLinkCompressionTension() : base(ggRes.CategoryPrefix+"gvи", "gvv", "гвц")
+        public ggCreateElasticLinkCompressionTension() : base(Properties.Resources.ComponentPrefix+"gvи", "gvv", "гвц")
         {}
         /// <summary>
         /// Set exposure to Tertiary
@@ -66,11 +66,11 @@ namespace ZenviNia.GH.Structure
                     DA.GetData(4, ref name);
                     // The link joins the two nodes by their IDs, so both nodes must already exist
                     // in the model.
-                    ElasticLinkAxial ela = new ElasticLinkAxial(ghn0.Value.mID, ghn1.Value.mID, cp, tens, name);
+                    ElasticLinkAxial ela = new ElasticLinkAxial(ghn0.Value.mID, ghn1.Value.mID, !cp, tens, name);
                     // The ID is taken from the model's next free constraint ID before the link is
                     // added, so it is unique among constraints.
-                    ela.mID = ggGHUtil.Active.Model.Constraints.NextID(1);
-                    ggGHUtil.Active.Model.Constraints.Add(ela);
+                    ela.mID = ggGHUtil.mModel.Database.Constraints.nextIndex(1);
+                    ggGHUtil.mModel.Database.Constraints.Add(ela);
                     mExistData.Add(ela.ID);
                     DA.SetData(0, new GH_StructObj(ela));
                 }

@@ -14,7 +14,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Constructor
         /// </summary>
-        public ggCreateGroup() : base(ggRes.CategoryPrefix+"gumи", "gun", "guo")
+        public ggCreateGroup() : base(Properties.Resources.ComponentPrefix+"gumи", "gun", "guo")
         {}
         /// <summary>
         /// Register Output Parameters
@@ -49,7 +49,7 @@ namespace ZenviNia.GH.Structure
             try
             {
                 string name = "";
-                List<GH_Struct2dRef> lines = new List<GH_Struct2dRef>();
+                List<GH_StructFiniteElement> lines = new List<GH_StructFiniteElement>();
                 List<GH_StructPointRef> nodes = new List<GH_StructPointRef>();
                 // An empty or missing name produces no group and records no ID.
                 if (DA.GetData(0, ref name) && !string.IsNullOrEmpty(name))
@@ -58,8 +58,8 @@ namespace ZenviNia.GH.Structure
                     DA.GetDataList(2, lines);
                     // The group takes the model's next free list ID. Members are stored by their
                     // node IDs and element IDs, not by object.
-                    ZenviNia.Structure.StructLists.StructList sl = new ZenviNia.Structure.StructLists.StructList(ggGHUtil.Active.Model.Lists.NextID(1), name, nodes.Select<GH_StructPointRef, int>(a => a.Value.ID), lines.Select<GH_Struct2dRef, int>(a => a.GetElement().ID));
-                    ggGHUtil.Active.Model.Lists.Add(sl);
+                    ZenviNia.Structure.StructLists.StructList sl = new ZenviNia.Structure.StructLists.StructList(ggGHUtil.mModel.Database.Lists.nextIndex(1), name, nodes.Select<GH_StructPointRef, int>(a => a.Value.ID), lines.Select<GH_StructFiniteElement, int>(a => a.Value.ID));
+                    ggGHUtil.mModel.Database.Lists.Add(sl);
                     // The ID is recorded so that ClearData removes this group from the model on
                     // the next solve.
                     mExistData.Add(sl.ID);
@@ -96,7 +96,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Provides an Icon for the component.
         /// </summary>
-        protected override System.Drawing.Bitmap Icon => ggRes.IconCreateGroup;
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.IconCreateGroup;
         /// <summary>
         /// Gets the unique ID for this component. Do not change this ID after release.
         /// </summary>

@@ -16,7 +16,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Constructor
         /// </summary>
-        public ggFEConvMesh() : base(ggRes.CategoryPrefix+"гукщ", "гукд", "гуку")
+        public ggFEConvMesh() : base(Properties.Resources.ComponentPrefix+"гукщ", "гукд", "гуку")
         {
             Hidden = true;
         }
@@ -111,7 +111,7 @@ namespace ZenviNia.GH.Structure
         /// <summary>
         /// Provides an Icon for the component.
         /// </summary>
-        protected override System.Drawing.Bitmap Icon => ggRes.IconConvertMesh;
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.IconConvertMesh;
         /// <summary>
         /// Gets the unique ID for this component. Do not change this ID after release.
         /// </summary>

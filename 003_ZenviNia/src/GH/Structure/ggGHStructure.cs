@@ -362,7 +362,7 @@ namespace ZenviNia.GH.Structure
                 ZenviNia.Structure.StructObj o = Value as ZenviNia.Structure.StructObj;
                 if (o != null)
                 {
-                    object guid = o.Uuid;
+                    object guid = o.Guid;
                     target = (T)guid;
                     return true;
                 }

@@ -4,6 +4,7 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Rhino.Collections;
+using ZenviNia.Unit;
 using ZenviNia.Structure;
 using ZenviNia.GGRhino;
 using ZenviNia.Structure.Elements;
@@ -16,7 +17,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadBeamConcentratedForce : ggGHComp
     {
-        public ggLoadBeamConcentratedForce():base(ggGHSettings.ComponentNamePrefix + "Concentrated force on Beam", "BeamForce", "Creates a Concentrated Force on Beam", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadBeamConcentratedForce():base(Properties.Resources.ComponentPrefix + "Concentrated force on Beam", "BeamForce", "Creates a Concentrated Force on Beam", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.quinary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -84,8 +85,8 @@ namespace ZenviNia.GH.Structure
                 // The location goes in negated, so 0.25 is passed as -0.25. The magnitude is
                 // divided by the unit factor, and the load case is passed by ID.
                 StructLoad slc = new StructLoadBeamPoint(gGoo.Value.ID, lc.Value.ID, local ? AxisReference.LOCAL : AxisReference.GLOBAL, dir, -loc, udl/udlFactor);
-                slc.ID = ggGHUtil.str.Settings.Assignment.NextID(1);
-                ggGHUtil.str.Settings.Assignment.Add(slc);
+                slc.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+                ggGHUtil.mModel.Database.LoadTotal.Add(slc);
                 slc.Description = desc;
                 // Tracked so ClearData removes this load from the shared assignment before the
                 // next solve.

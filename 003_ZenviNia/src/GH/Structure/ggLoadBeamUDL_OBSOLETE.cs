@@ -5,6 +5,7 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Rhino.Collections;
+using ZenviNia.Unit;
 using ZenviNia.Structure;
 using ZenviNia.GGRhino;
 using ZenviNia.Structure.Elements;
@@ -18,7 +19,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadBeamUDL_OBSOLETE: ggGHComp
     {
-        public ggLoadBeamUDL_OBSOLETE():base(ggGHSettings.ComponentNamePrefix + "UDL on Beam (OBSOLETE)", "BeamUDL", "Creates a Uniformly Distributed Load on Beam (deprecated, use Beam Load with Load Type)", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadBeamUDL_OBSOLETE():base(Properties.Resources.ComponentPrefix + "UDL on Beam (OBSOLETE)", "BeamUDL", "Creates a Uniformly Distributed Load on Beam (deprecated, use Beam Load with Load Type)", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.hidden; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -68,8 +69,8 @@ namespace ZenviNia.GH.Structure
             }
             bool projected = false, local = false;
             Units.ForcePerLength units = Units.ForcePerLength.KiloNewtonPerMetre;
-            DA.GetData<bool>(4, ref local);
-            DA.GetData<bool>(5, ref projected);
+            DA.GetData<bool>(4, ref projected);
+            DA.GetData<bool>(5, ref local);
             // This is only a warning. The load is still created with both flags as given.
             if (projected && local)
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Load projects only apply in global coordinate system");
@@ -87,8 +88,8 @@ namespace ZenviNia.GH.Structure
                 StructLoad slc = new StructLoadBeamUDL((gGoo as GH_Beam).Value.ID, lc.Value, local ? AxisReference.LOCAL : AxisReference.GLOBAL, projected, dir, udlFactor * udl);
                 // The ID is drawn from the assignment before Add, so the stored load already
                 // carries its final ID.
-                slc.ID = ggGHUtil.str.Settings.Assignment.NextID(1);
-                ggGHUtil.str.Settings.Assignment.Add(slc);
+                slc.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+                ggGHUtil.mModel.Database.LoadTotal.Add(slc);
                 // The ID is recorded so ClearData can remove this load from the shared assignment
                 // on the next solve.
                 mExistData.Add(slc.ID);

@@ -13,7 +13,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadCase : ggGHComp
     {
-        public ggLoadCase() : base(ah.aop + "Load Case", "Load Case", "Load case with", ah.anz, ah.aoq + "Analysis")
+        public ggLoadCase() : base(Properties.Resources.ComponentPrefix + "Load Case", "Load Case", "Load case with", Properties.Resources.Category, Properties.Resources.SubCategory + "Analysis")
         {
         }
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return GH_Exposure.primary; } }
@@ -29,8 +29,8 @@ namespace ZenviNia.GH.Structure
             string[] names = Enum.GetNames(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.TYPE));
             // The integer is cast straight to StructLoadCase.TYPE; names are listed in the
             // description so users can pick by index.
-            index = pManager.AddIntegerParameter("Enum", "Enum", "Hint Type" + ggGHBasic.amn(names), GH_ParamAccess.item, 1);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("Enum", "Enum", "Hint Type" + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, 1);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
 
             index = pManager.AddBooleanParameter("Geom", "Geom", "Automatically generate face and beam loads from analytical", GH_ParamAccess.item, false);
             index = pManager.AddTextParameter("Code ID", "ID", "ID", GH_ParamAccess.item);

@@ -19,7 +19,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadCase_OBSOLETE : ggGHComp
     {
-        public ggLoadCase_OBSOLETE() : base(ah.aop + "Load Case", "Load Case", "Load case with", ah.anz, ah.aoq + "Analysis")
+        public ggLoadCase_OBSOLETE() : base(Properties.Resources.ComponentPrefix + "Load Case", "Load Case", "Load case with", Properties.Resources.Category, Properties.Resources.SubCategory + "Analysis")
         { }
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return GH_Exposure.hidden; } }
 
@@ -29,8 +29,8 @@ namespace ZenviNia.GH.Structure
             index = pManager.AddIntegerParameter("Id", "Id", "Load Case Id", GH_ParamAccess.item, 1);
             index = pManager.AddTextParameter("Description", "Description", "Description", GH_ParamAccess.item);
             string[] names = Enum.GetNames(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.TYPE));
-            index = pManager.AddIntegerParameter("Enum", "Enum", "Hint Type" + ggGHBasic.amn(names), GH_ParamAccess.item, 1);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("Enum", "Enum", "Hint Type" + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, 1);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
             // Only Description is optional here; Geom gets its default false instead.
             pManager[2].Optional = true;
             pManager.AddBooleanParameter("Geom", "Geom", "Automatically generate face and beam loads from analytical", GH_ParamAccess.item, false);

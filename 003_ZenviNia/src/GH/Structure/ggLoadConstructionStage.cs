@@ -61,11 +61,11 @@ namespace ZenviNia.GH.Structure
             {
                 bool emptyData = false;
                 StructStage ss = new StructStage(name, n);
-                ss.Number = number;
+                ss.ID = number;
                 // Stage number 0 skips the duplicate check, so it is never rejected here; any
                 // positive number already present in the stage manager raises an error and returns
                 // before the stage is reserved or output.
-                if(number>0 && ggGHUtil.mDatabase.StageManager.Stages[number]!=null)
+                if(number>0 && ggGHUtil.mModel.Database.Stages[number]!=null)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, _structureClasses.awa + number.ToString());
                     return;
@@ -91,13 +91,13 @@ namespace ZenviNia.GH.Structure
                 // Each list input is appended only when retrieval succeeds; the wrapped values are
                 // unwrapped before being stored on the stage.
                 if (DA.GetDataList(7, listAE))
-                    ss.ActivationElements.AddRange(listAE.Select(a => a.Value));
+                    ss.activateElementsList.AddRange(listAE.Select(a => a.Value));
                 List<GH_StructStageDeactivationElement> listDE = new List<GH_StructStageDeactivationElement>();
                 if (DA.GetDataList(8, listDE))
-                    ss.DeactivationElements.AddRange(listDE.Select(a => a.Value));
+                    ss.deactivateElementsList.AddRange(listDE.Select(a => a.Value));
                 List<GH_StructStageActivationBoundary> listAB = new List<GH_StructStageActivationBoundary>();
                 if (DA.GetDataList(9, listAB))
-                    ss.ActivationBoundaryConditions.AddRange(listAB.Select(a => a.Value));
+                    ss.activationConditions.AddRange(listAB.Select(a => a.Value));
                 List<string> listDB = new List<string>();
                 if (DA.GetDataList(10, listDB))
                     ss.DeactivationBoundaryConditions.AddRange(listDB);
@@ -105,7 +105,7 @@ namespace ZenviNia.GH.Structure
                 List<GH_StructStageLoads> listSL = new List<GH_StructStageLoads>();
                 List<GH_StructStageLoads> listIL = new List<GH_StructStageLoads>();
                 if (DA.GetDataList(11, listSL))
-                    ss.StartLoads.AddRange(listSL.Select(a => a.Value));
+                    ss.activationStaticLoads.AddRange(listSL.Select(a => a.Value));
                 if (DA.GetDataList(12, listIL))
                     ss.IncrementLoads.AddRange(listIL.Select(a => a.Value));
 

@@ -15,7 +15,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadElementTemp : ggGHComp
     {
-        public ggLoadElementTemp() : base(ggGHSettings.ComponentNamePrefix + "Temp Change on Element", "ElemTemp", "Creates a Temperature change on Element.", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadElementTemp() : base(Properties.Resources.ComponentPrefix + "Temp Change on Element", "ElemTemp", "Creates a Temperature change on Element.", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.quinary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -36,10 +36,10 @@ namespace ZenviNia.GH.Structure
             GH_LoadCase lc = null;
             if (!DA.GetData<GH_LoadCase>(0, ref lc))
                 return;
-            GH_Element gGoo = null;
-            if (!DA.GetData<GH_Element>(1, ref gGoo))
+            GH_StructElement gGoo = null;
+            if (!DA.GetData<GH_StructElement>(1, ref gGoo))
                 return;
-            StructElem se = gGoo.getElement();
+            StructElem se = gGoo.Value;
             double force = 0;
             // The temperature is required. Without it, nothing is created and no message is shown.
             if (!DA.GetData<double>(2, ref force))
@@ -50,8 +50,8 @@ namespace ZenviNia.GH.Structure
                 // TYPE.CONS applies a uniform change. The value is passed exactly as entered, with
                 // no unit conversion.
                 StructLoad slc = new StructLoadBeamTemp(se.ID, lc.Value.ID, StructLoadBeamTemp.TYPE.CONS, force);
-                slc.ID = ggGHUtil.str.Settings.Assignment.NextID(1);
-                ggGHUtil.str.Settings.Assignment.Add(slc);
+                slc.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+                ggGHUtil.mModel.Database.LoadTotal.Add(slc);
                 // Description is assigned only when supplied.
                 if (DA.GetData<string>(3, ref desc))
                     slc.Description = desc;

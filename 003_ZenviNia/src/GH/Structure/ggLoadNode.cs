@@ -19,7 +19,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadNode : ggGHComp
     {
-        public ggLoadNode() : base(ah.aop + "Load Node", "Load Node", "Loads on StructNode as nodal truss in ", ah.anz, ah.aoq + "Analysis")
+        public ggLoadNode() : base(Properties.Resources.ComponentPrefix + "Load Node", "Load Node", "Loads on StructNode as nodal truss in ", Properties.Resources.Category, Properties.Resources.SubCategory + "Analysis")
         {
         }
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return GH_Exposure.quarternary; } }
@@ -33,8 +33,8 @@ namespace ZenviNia.GH.Structure
             // Default unit follows the active Rhino document: kip for imperial, kN otherwise.
             Units.Force ifc = isActiveRhinoImperial() ? Units.Force.kip : Units.Force.kN;
             string[] names = Enum.GetNames(typeof(Units.Force));
-            index = pManager.AddIntegerParameter("UnitForce", "UnitF", "Unit Force " + ggGHBasic.amn(names), GH_ParamAccess.item, (int)ifc);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("UnitForce", "UnitF", "Unit Force " + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, (int)ifc);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
             index = pManager.AddTextParameter("ID", "ID", "Code ID to identify the application of the load", GH_ParamAccess.item);
             // Force, moment and Code ID are optional, but at least one of force or moment is
             // checked for below.
@@ -47,12 +47,11 @@ namespace ZenviNia.GH.Structure
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             GH_LoadCase gHLoad = null;
-            // Index 0 is read as a load case and index 1 as a node, so the wires must match that
-            // order despite the registered input names.
-            if(DA.GetData(0, ref gHLoad))
+            // The node is read from input 0 and the load case from input 1, as registered.
+            if(DA.GetData(1, ref gHLoad))
             {
-                GH_StructNode node = null;
-                if(DA.GetData(1, ref node))
+                GH_StructPointRef node = null;
+                if(DA.GetData(0, ref node))
                 {
                     Vector3d F = Vector3d.Unset, M = Vector3d.Unset;
                     DA.GetData(2, ref F);
@@ -84,13 +83,13 @@ namespace ZenviNia.GH.Structure
                     StructLoadNode sln = new StructLoadNode(node.Value.ID, gHLoad.Value.ID, 0, F, M);
                     // The new load gets its number from the shared list before being added, so the
                     // number is taken before the list grows.
-                    sln.cvo = ggGHUtil.ahx.cph.crl.cgi(1);
-                    ggGHUtil.ahx.cph.crl.Add(sln);
+                    sln.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+                    ggGHUtil.mModel.Database.LoadTotal.Add(sln);
 
                     // The Code ID is set after the load is already in the shared list, on the same
                     // instance.
                     if (DA.GetData(5, ref descr))
-                        sln.dla = descr;
+                        sln.m_sLoadName = descr;
                     mExistData.Add(sln.ID);
                     DA.SetData(0, new GH_StructLoad(sln));
                 }
@@ -117,7 +116,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadNode_OBSOLETE : ggGHComp
     {
-        public ggLoadNode_OBSOLETE() : base(ah.aop + "Load Node", "Load Node", "Create an IFC truss node load", ah.anz, ah.aoq + "Analysis")
+        public ggLoadNode_OBSOLETE() : base(Properties.Resources.ComponentPrefix + "Load Node", "Load Node", "Create an IFC truss node load", Properties.Resources.Category, Properties.Resources.SubCategory + "Analysis")
         { }
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return GH_Exposure.hidden; } }
 
@@ -131,8 +130,8 @@ namespace ZenviNia.GH.Structure
             index = pManager.AddVectorParameter("Action", "Act", "External Action Loading in local Coord as Force/Density/Length", GH_ParamAccess.item);
             Units.Force ifc = isActiveRhinoImperial() ? Units.Force.kip : Units.Force.kN;
             string[] names = Enum.GetNames(typeof(Units.Force));
-            index = pManager.AddIntegerParameter("UnitForce", "UnitF", "Unit Force " + ggGHBasic.amn(names), GH_ParamAccess.item, (int)ifc);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("UnitForce", "UnitF", "Unit Force " + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, (int)ifc);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
             pManager[3].Optional = pManager[2].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -167,15 +166,15 @@ namespace ZenviNia.GH.Structure
                     }
                     // Anything other than a structural node is reported as an error and produces
                     // no load.
-                    GH_StructNode node = obj as GH_StructNode;
+                    GH_StructPointRef node = obj as GH_StructPointRef;
                     if (node != null)
                     {
                         StructLoadNode sln = new StructLoadNode(node.Value.ID, gHLoad.Value.ID, 0, F, M); 
-                        sln.cvo = ggGHUtil.ahx.cph.crl.cgi(1);
+                        sln.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
                         // Tracks cvo rather than ID, and the value is what ClearData passes to
                         // clearLoads.
-                        mExistData.Add(sln.cvo);
-                        ggGHUtil.ahx.cph.crl.Add(sln);
+                        mExistData.Add(sln.ID);
+                        ggGHUtil.mModel.Database.LoadTotal.Add(sln);
                         DA.SetData(0, new GH_StructLoad(sln));
                     }
                     else
@@ -199,7 +198,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadBeamUDL : ggGHComp
     {
-        public ggLoadBeamUDL() : base(ah.aop + "Load Beam UDL", "Load Beam UDL", "Create an uniformly distributed load on a beam", ah.anz, ah.aoq + "Analysis")
+        public ggLoadBeamUDL() : base(Properties.Resources.ComponentPrefix + "Load Beam UDL", "Load Beam UDL", "Create an uniformly distributed load on a beam", Properties.Resources.Category, Properties.Resources.SubCategory + "Analysis")
         { }
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return GH_Exposure.quinary; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -209,8 +208,8 @@ namespace ZenviNia.GH.Structure
             index = pManager.AddNumberParameter("Value", "F", "External Loading in W/m2 for area loads", GH_ParamAccess.item);
 
             string[] names = Enum.GetNames(typeof(DIRECTION));
-            index = pManager.AddIntegerParameter("Direction", "Direction", "Direction " + ggGHBasic.amn(names), GH_ParamAccess.item, (int)DIRECTION.Z);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("Direction", "Direction", "Direction " + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, (int)DIRECTION.Z);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
 
             index = pManager.AddBooleanParameter("IsGlobal", "IsGlobal", "IsGlobal", GH_ParamAccess.item, false);
 
@@ -219,8 +218,8 @@ namespace ZenviNia.GH.Structure
             names = Enum.GetNames(typeof(Units.ForcePerLength));
             // Default index 5 for imperial and 1 for metric selects the ForcePerLength entry by
             // position, so reordering that enum changes the defaults.
-            index = pManager.AddIntegerParameter("UnitLength", "UnitLength", "Enum " + ggGHBasic.amn(names), GH_ParamAccess.item, isActiveRhinoImperial() ? 5 : 1);
-            ggGHBasic.amp(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            index = pManager.AddIntegerParameter("UnitLength", "UnitLength", "Enum " + ggGHBasic.createEnumValueList(names), GH_ParamAccess.item, isActiveRhinoImperial() ? 5 : 1);
+            ggGHBasic.createEnumInput(pManager[index] as Grasshopper.Kernel.Parameters.Param_Integer, names);
 
             index = pManager.AddTextParameter("ID", "ID", "Code ID to identify the application of the load", GH_ParamAccess.item);
             // Only the Code ID is optional; every other input must be connected.
@@ -281,9 +280,9 @@ namespace ZenviNia.GH.Structure
                         StructLoad load = new StructLoadBeamUDL(ghSE.Value.ID, gH_LoadCase.Value, global ? AxisReference.GLOBAL : AxisReference.LOCAL, proj, dir, factor * udl);
                         // The ID is taken from the shared list before the load is added, as for
                         // node loads.
-                        load.ID = ggGHUtil.ahx.cph.crl.cgi(1);
-                        ggGHUtil.ahx.cph.crl.Add(load);
-                        load.dla = descr;
+                        load.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+                        ggGHUtil.mModel.Database.LoadTotal.Add(load);
+                        load.m_sLoadName = descr;
                         mExistData.Add(load.ID);
                         DA.SetData(0, new GH_StructLoad(load));
                     }

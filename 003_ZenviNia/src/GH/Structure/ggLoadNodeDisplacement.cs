@@ -15,7 +15,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadNodeDisplacement : ggGHComp
     {
-        public ggLoadNodeDisplacement() : base(ggGHSettings.ComponentNamePrefix + "Node Displacement", "NodeDisp", "Creates a Nodal Displacement", ggGHSettings.Category, ggGHSettings.SubCategoryPrefix + ggGHSettings.SubCategories[8])
+        public ggLoadNodeDisplacement() : base(Properties.Resources.ComponentPrefix + "Node Displacement", "NodeDisp", "Creates a Nodal Displacement", Properties.Resources.Category, Properties.Resources.SubCategory)
         { }
         public override GH_Exposure Exposure { get { return GH_Exposure.quarternary; } }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -38,8 +38,8 @@ namespace ZenviNia.GH.Structure
             GH_LoadCase lc = null;
             if (!DA.GetData<GH_LoadCase>(0, ref lc))
                 return;
-            GH_StructNode gnode = null;
-            if (!DA.GetData<GH_StructNode>(1, ref gnode))
+            GH_StructPointRef gnode = null;
+            if (!DA.GetData<GH_StructPointRef>(1, ref gnode))
                 return;
             Vector3d trans = Vector3d.Zero, rot = Vector3d.Zero;
             DA.GetData<Vector3d>(2, ref trans);
@@ -55,8 +55,8 @@ namespace ZenviNia.GH.Structure
             // Translation is scaled from CAD model units by mScaleFromCAD. Rotation is passed
             // without scaling.
             StructLoadNodeDisp slc = new StructLoadNodeDisp(gnode.Value.ID, lc.Value.ID, trans * GGRhino.GGRhino.mScaleFromCAD, rot);
-            slc.ID = ggGHUtil.str.Settings.Assignment.NextID(1);
-            ggGHUtil.str.Settings.Assignment.Add(slc);
+            slc.ID = ggGHUtil.mModel.Database.LoadTotal.nextIndex(1);
+            ggGHUtil.mModel.Database.LoadTotal.Add(slc);
             // Description is set only when one is supplied, so the load's own default is kept
             // otherwise.
             if (DA.GetData<string>(4, ref desc))

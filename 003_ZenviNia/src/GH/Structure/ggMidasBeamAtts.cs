@@ -68,7 +68,7 @@ namespace ZenviNia.GH.Structure
             DA.GetData(counter++, ref off);
             // The axis vectors and end offset are converted out of CAD units with mScaleFromCAD;
             // part and group numbers are passed unscaled.
-            double sc = SolviFen.SolviFen.mScaleFromCAD;
+            double sc = GGRhino.GGRhino.mScaleFromCAD;
             // The title and colour are always empty, and the offset-modify flag is always false.
             GH_BeamAtts obj = new GH_BeamAtts(new ZenviNia.Structure.Elements.StructElem.StructCurveElemAtts(gn, title, mycol.Value, soffModify, pn, startRelease.Value, endRelease.Value, y * sc, z * sc, off * sc));
             DA.SetData(0, obj);

@@ -78,7 +78,7 @@ namespace ZenviNia.GH.Structure
                 {
                     if (go1 is GH_Integer)
                         n1index = ((GH_Goo<int>)go1).Value;
-                    else if (go1 is GH_StructuralNode)
+                    else if (go1 is GH_StructPointRef)
                         n1index = ((GH_Goo<StructNode>)go1).Value.ID;
                     else if (GH_Convert.ToPoint3d(go1, ref pt, GH_Conversion.Both))
                         pt0 = pt;
@@ -101,7 +101,7 @@ namespace ZenviNia.GH.Structure
                 {
                     if (go2 is GH_Integer)
                         n2index = ((GH_Goo<int>)go2).Value;
-                    else if (go2 is GH_StructuralNode)
+                    else if (go2 is GH_StructPointRef)
                         n2index = ((GH_Goo<StructNode>)go2).Value.ID;
                     else
                     {
@@ -157,7 +157,7 @@ namespace ZenviNia.GH.Structure
                     // The orientation point is offset from ptPL along the face normal at the
                     // closest point, scaled by mScaleToCAD.
                     if (brep.ClosestPoint(ptPL, out ptBrep, out ci, out s, out t, 0, out normal))
-                        pt2 = ptPL + (normal * SolviFen.SolviFen.mScaleToCAD);
+                        pt2 = ptPL + (normal * GGRhino.GGRhino.mScaleToCAD);
                     else
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Orientation Geometry not near a face");
                 }
@@ -173,7 +173,7 @@ namespace ZenviNia.GH.Structure
                         if (vec.IsValid)
                         {
                             vec.Unitize();
-                            pt2 = ptPL + (vec * SolviFen.SolviFen.mScaleToCAD);
+                            pt2 = ptPL + (vec * GGRhino.GGRhino.mScaleToCAD);
                         }
                     }
                     else
@@ -192,7 +192,9 @@ namespace ZenviNia.GH.Structure
             // A default attribute object is used if no attributes are connected.
             GH_BeamAtts atts = new GH_BeamAtts();
             DA.GetData(5, ref atts);
-            GH_Beam beam = new GH_Beam((IStructBeam)ggGHUtil.allocateBeam(atts.Value, structkey, n1index, n2index, pt0, pt1, crv, plnodeindex, pt2, beamRotation));
+            // The StructKey is the number the beam is made (or remade) under; no section is given.
+            atts.Value.mLowID = structkey;
+            GH_Beam beam = new GH_Beam((IStructBeam)ggGHUtil.allocateBeam(atts.Value, 0, n1index, n2index, pt0, pt1, crv, plnodeindex, pt2, beamRotation));
             // Only a valid beam is output and recorded for release on the next ClearData.
             if (beam.IsValid)
             {

@@ -12,16 +12,16 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggMidasDecomposeBeam : ggGHCompStructureElement
     {
-        public ggMidasDecomposeBeam() : base(ggRes.CategoryPrefix+"джы"+ggRes.ProgramName, "джы"+ggRes.ProgramName, ""+ggRes.ProgramName+"|+")
+        public ggMidasDecomposeBeam() : base(Properties.Resources.ComponentPrefix+"джы"+ggGH.mApplication, "джы"+ggGH.mApplication, ""+ggGH.mApplication+"|+")
         {}            
         public override GH_Exposure Exposure => GH_Exposure.quarternary;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGeometryParameter(ggRes.ProgramName+" beam", "Curve", "Curve Geometry"+ggRes.ProgramName, GH_ParamAccess.item);
+            pManager.AddGeometryParameter(ggGH.mApplication+" beam", "Curve", "Curve Geometry"+ggGH.mApplication, GH_ParamAccess.item);
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddIntegerParameter("ID", "ID", "Midas Property ID"+ggRes.ProgramName+" ID", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("ID", "ID", "Midas Property ID"+ggGH.mApplication+" ID", GH_ParamAccess.item);
             pManager.AddCurveParameter("Curve", "C",  "Curve geometry", GH_ParamAccess.item);
             pManager.AddGenericParameter(" Node A", " Node", "Start Node", GH_ParamAccess.item);
             pManager.AddGenericParameter(" Node B", " Node", "End Node", GH_ParamAccess.item);
@@ -31,7 +31,7 @@ namespace ZenviNia.GH.Structure
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Midas_Beam be = null;
+            GH_Beam be = null;
             if (DA.GetData(0, ref be))
             {
                 IStructBeam m = be.Value;
@@ -56,6 +56,6 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override System.Guid ComponentGuid => new System.Guid("{5F66A331-A68C-4A33-817E-8FA8C76C0D1E}");
-        protected override System.Drawing.Bitmap Icon => ggRes.IconDecomposeBeam;
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.IconDecomposeBeam;
     }
 }

@@ -16,7 +16,7 @@ namespace ZenviNia.GH.Structure
    public class ggMidasNodeAtts_OBSOLETE : ggGHCompStructureAttributes
    {
       public ggMidasNodeAtts_OBSOLETE()
-        : base(ah.aop + ggMidasCreateOrFindNode.ars + afb.prh(45165), afb.prh(45160), afb.prh(45079) + ggMidasCreateOrFindNode.ars + afb.prh(45111)) { }
+        : base(Properties.Resources.ComponentPrefix + ggMidasCreateOrFindNode.ars + afb.prh(45165), afb.prh(45160), afb.prh(45079) + ggMidasCreateOrFindNode.ars + afb.prh(45111)) { }
         public override GH_Exposure Exposure
         {
             get { return GH_Exposure.hidden; }
@@ -96,7 +96,7 @@ namespace ZenviNia.GH.Structure
       }
         protected override Bitmap Icon
         {
-            get { return ah.aof; }
+            get { return Properties.Resources.NodeAttribute; }
         }
     }
     /// <summary>
@@ -110,7 +110,7 @@ namespace ZenviNia.GH.Structure
         /// </summary>
         protected List<GH_NodeRestraint> m_old_options = new List<GH_NodeRestraint>();
         public ggMidasParamNodeRestraint()
-            : base(new GH_InstanceDescription(afb.prh(45093), afb.prh(45451), afb.prh(46702), ah.anz, ah.aoq + afb.prh(46632))) { }
+            : base(new GH_InstanceDescription(afb.prh(45093), afb.prh(45451), afb.prh(46702), Properties.Resources.Category, Properties.Resources.SubCategory + afb.prh(46632))) { }
         public override Guid ComponentGuid
         {
             get { return new Guid(afb.prh(47069)); }

@@ -13,11 +13,11 @@ namespace ZenviNia.GH.Structure
    public class ggNodeRestraint : ggGHCompStructureAttributes
    {
       public ggNodeRestraint()
-        : base(ah.aop + ah.aos + afb.prh(45542), afb.prh(45468), afb.prh(45488) + ah.aos + afb.prh(45542)) { }
+        : base(Properties.Resources.ComponentPrefix + Properties.Resources.AnalysisPrefix + afb.prh(45542), afb.prh(45468), afb.prh(45488) + Properties.Resources.AnalysisPrefix + afb.prh(45542)) { }
 
       protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
       {
-         pManager.AddGenericParameter(afb.prh(45498), afb.prh(45381), ah.aos + afb.prh(45383), GH_ParamAccess.item);
+         pManager.AddGenericParameter(afb.prh(45498), afb.prh(45381), Properties.Resources.AnalysisPrefix + afb.prh(45383), GH_ParamAccess.item);
       }
         public override GH_Exposure Exposure
         {
@@ -79,7 +79,7 @@ namespace ZenviNia.GH.Structure
       }
         protected override Bitmap Icon
         {
-            get { return ah.aog; }
+            get { return Properties.Resources.NodeRestraint; }
         }
     }
 }

@@ -13,11 +13,11 @@ namespace ZenviNia.GH.Structure
    public class ggNodeRestraint_OBSOLETE : ggGHCompStructureAttributes
    {
       public ggNodeRestraint_OBSOLETE()
-        : base(ah.aop + ah.aos + afb.prh(47018), afb.prh(46939), afb.prh(46918) + ah.aos + afb.prh(47018)) { }
+        : base(Properties.Resources.ComponentPrefix + Properties.Resources.AnalysisPrefix + afb.prh(47018), afb.prh(46939), afb.prh(46918) + Properties.Resources.AnalysisPrefix + afb.prh(47018)) { }
 
       protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
       {
-         pManager.AddGenericParameter(afb.prh(46137), afb.prh(46556), ah.aos + afb.prh(41816), GH_ParamAccess.item);
+         pManager.AddGenericParameter(afb.prh(46137), afb.prh(46556), Properties.Resources.AnalysisPrefix + afb.prh(41816), GH_ParamAccess.item);
       }
         public override GH_Exposure Exposure
         {
@@ -71,7 +71,7 @@ namespace ZenviNia.GH.Structure
       }
         protected override Bitmap Icon
         {
-            get { return ah.aog; }
+            get { return Properties.Resources.NodeRestraint; }
         }
     }
 }

@@ -13,7 +13,7 @@ namespace ZenviNia.GH.Structure
    public class ggNodeSupport : ggGHCompStructureAttributes
    {
       public ggNodeSupport()
-        : base(ah.aop + afb.prh(47014), afb.prh(46940), afb.prh(47960)) { }
+        : base(Properties.Resources.ComponentPrefix + afb.prh(47014), afb.prh(46940), afb.prh(47960)) { }
 
       public override GH_Exposure Exposure
       {
@@ -116,7 +116,7 @@ namespace ZenviNia.GH.Structure
       }
       protected override System.Drawing.Bitmap Icon
       {
-         get {    return ah.aoh;  }
+         get {    return Properties.Resources.NodeSupport;  }
       }
    }
 }

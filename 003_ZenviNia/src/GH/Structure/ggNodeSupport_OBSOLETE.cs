@@ -51,17 +51,17 @@ namespace ZenviNia.GH.Structure
             // A value is copied onto the support only when GetData succeeds; otherwise the
             // StructNodeSupport keeps its own default for that component.
             if (DA.GetData(0, ref dX))
-                ns.DX = dX;
+                ns.kX = dX;
             if (DA.GetData(1, ref dY))
-                ns.DY = dY;
+                ns.kY = dY;
             if (DA.GetData(2, ref dZ))
-                ns.DZ = dZ;
+                ns.kZ = dZ;
             if (DA.GetData(3, ref rX))
-                ns.RX = rX;
+                ns.kXX = rX;
             if (DA.GetData(4, ref rY))
-                ns.RY = rY;
+                ns.kYY = rY;
             if (DA.GetData(5, ref rZ))
-                ns.RZ = rZ;
+                ns.kZZ = rZ;
             // Only the wrapped support is output; the component bakes nothing, as IsBakeCapable
             // returns false.
             var result = new GH_NodeSupport(ns);
