@@ -985,6 +985,12 @@ namespace Grasshopper.Kernel.Parameters
         public override Guid ComponentGuid { get { return new Guid("{CB95DB89-6165-43B6-9C41-5702BC5BF137}"); } }
     }
 
+    public class Param_Point : Param_Simple<GH_Point>
+    {
+        public Param_Point() : base("Point") { }
+        public override Guid ComponentGuid { get { return new Guid("{FBAC3E32-F100-4292-8692-77240A42FD1A}"); } }
+    }
+
     public class Param_Vector : Param_Simple<GH_Vector>
     {
         public Param_Vector() : base("Vector") { }

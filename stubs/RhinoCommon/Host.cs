@@ -125,6 +125,18 @@ namespace Rhino
             return mPending.Count > 0 ? mPending.Dequeue() : null;
         }
 
+        /// <summary>
+        /// Leaves a word that no prompt took for the next prompt.
+        /// </summary>
+        internal static void PutBack(string word)
+        {
+            List<string> rest = mPending.ToList();
+            mPending.Clear();
+            mPending.Enqueue(word);
+            foreach (string w in rest)
+                mPending.Enqueue(w);
+        }
+
         private static List<string> Split(string line)
         {
             List<string> words = new List<string>();
@@ -377,6 +389,24 @@ namespace Rhino.FileIO
 
 namespace Rhino.Input
 {
+    public static class RhinoGet
+    {
+        /// <summary>
+        /// The next word typed on the command line: Nothing when the line is used up (Cancel
+        /// unless acceptNothing), Cancel for Escape.
+        /// </summary>
+        public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
+        {
+            string word = RhinoApp.NextWord();
+            if (word == null || word.Equals("_Enter", StringComparison.OrdinalIgnoreCase))
+                return acceptNothing ? Result.Nothing : Result.Cancel;
+            if (word.Equals("_Escape", StringComparison.OrdinalIgnoreCase) || word.Equals("_Cancel", StringComparison.OrdinalIgnoreCase))
+                return Result.Cancel;
+            outputString = word;
+            return Result.Success;
+        }
+    }
+
     public enum GetResult
     {
         NoResult = 0,
@@ -405,8 +435,9 @@ namespace Rhino.Input.Custom
     }
 
     /// <summary>
-    /// Answers from the rest of the typed command line: "Name=Value" or "Name" sets a toggle and
-    /// gives Option; Enter or the end of the line gives Nothing; Escape gives Cancel.
+    /// Answers from the rest of the typed command line: "Name=Value", "Name" or a toggle's value
+    /// sets the toggle and gives Option; Enter, the end of the line or another word (left for the
+    /// next prompt) gives Nothing; Escape gives Cancel.
     /// </summary>
     public class GetOption
     {
@@ -432,10 +463,14 @@ namespace Rhino.Input.Custom
             string[] parts = word.Split(new[] { '=' }, 2);
             foreach (KeyValuePair<string, OptionToggle> t in mToggles)
             {
-                if (!string.Equals(parts[0], t.Key, StringComparison.OrdinalIgnoreCase))
-                    continue;
                 OptionToggle o = t.Value;
-                if (parts.Length == 1)
+                if (parts.Length == 1 && string.Equals(word, o.OnValue, StringComparison.OrdinalIgnoreCase))
+                    o.CurrentValue = true;
+                else if (parts.Length == 1 && string.Equals(word, o.OffValue, StringComparison.OrdinalIgnoreCase))
+                    o.CurrentValue = false;
+                else if (!string.Equals(parts[0], t.Key, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                else if (parts.Length == 1)
                     o.CurrentValue = !o.CurrentValue;
                 else if (string.Equals(parts[1], o.OnValue, StringComparison.OrdinalIgnoreCase))
                     o.CurrentValue = true;
@@ -443,7 +478,8 @@ namespace Rhino.Input.Custom
                     o.CurrentValue = false;
                 return GetResult.Option;
             }
-            return GetResult.Cancel;
+            RhinoApp.PutBack(word);
+            return GetResult.Nothing;
         }
     }
 }

@@ -76,6 +76,16 @@ namespace ZenviNia.Forms
         /// <summary>
         /// Only enables the button; unticking the box later leaves Accept enabled.
         /// </summary>
+        /// <summary>
+        /// Shows the agreement in a window of its own; true when it was accepted.
+        /// </summary>
+        internal static bool Ask()
+        {
+            if (Application.Instance == null)
+                new Application(Eto.Platforms.Gtk);
+            return new EulaForm().ShowModal();
+        }
+
         void Cb_CheckedChanged(object sender, EventArgs e)
         {
             var cb = sender as CheckBox;
