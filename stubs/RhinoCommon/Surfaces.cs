@@ -578,7 +578,7 @@ namespace Rhino.Geometry.Collections
     {
         public int Add(Point3d vertex)
         {
-            Add(new Point3f((float)vertex.X, (float)vertex.Y, (float)vertex.Z));
+            base.Add(new Point3f((float)vertex.X, (float)vertex.Y, (float)vertex.Z));
             return Count - 1;
         }
 

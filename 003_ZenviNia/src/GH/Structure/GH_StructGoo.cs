@@ -1,4 +1,5 @@
 using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.Props;
@@ -28,12 +29,43 @@ namespace ZenviNia.GH.Structure
     }
 
     /// <summary>
+    /// A model object that has a place in the document: shown, bounded, never moved by the host.
+    /// </summary>
+    public abstract class GH_StructGeometricGoo<T> : GH_GeometricGoo<T> where T : class
+    {
+        protected GH_StructGeometricGoo()
+        {
+        }
+
+        protected GH_StructGeometricGoo(T value) : base(value)
+        {
+        }
+
+        /// <summary>
+        /// The object's shape in CAD units, or null.
+        /// </summary>
+        protected abstract GeometryBase Shape { get; }
+
+        public override bool IsValid { get { return Value != null; } }
+        public override string TypeName { get { return typeof(T).Name; } }
+        public override string TypeDescription { get { return "Structural " + typeof(T).Name; } }
+        public override string ToString() { return Value == null ? "Null " + typeof(T).Name : Value.ToString(); }
+        public override IGH_Goo Duplicate() { return DuplicateGeometry(); }
+        public override IGH_GeometricGoo DuplicateGeometry() { return (IGH_GeometricGoo)MemberwiseClone(); }
+        public override BoundingBox Boundingbox { get { GeometryBase g = Shape; return g == null ? BoundingBox.Empty : g.GetBoundingBox(true); } }
+        public override BoundingBox GetBoundingBox(Transform xform) { GeometryBase g = Shape; return g == null ? BoundingBox.Empty : g.GetBoundingBox(xform); }
+        public override IGH_GeometricGoo Transform(Transform xform) { return null; }
+        public override IGH_GeometricGoo Morph(SpaceMorph xmorph) { return null; }
+    }
+
+    /// <summary>
     /// A node (or point) of the model.
     /// </summary>
-    public class GH_StructPointRef : GH_StructGoo<StructNode>
+    public class GH_StructPointRef : GH_StructGeometricGoo<StructNode>
     {
         public GH_StructPointRef() { }
         public GH_StructPointRef(StructNode node) : base(node) { }
+        protected override GeometryBase Shape { get { return Value == null ? null : new Point(Value.Point); } }
     }
 
     public class GH_StructElement : GH_StructGoo<StructElem>
@@ -42,10 +74,11 @@ namespace ZenviNia.GH.Structure
         public GH_StructElement(StructElem element) : base(element) { }
     }
 
-    public class GH_StructFiniteElement : GH_StructGoo<IStructFiniteElement>
+    public class GH_StructFiniteElement : GH_StructGeometricGoo<IStructFiniteElement>
     {
         public GH_StructFiniteElement() { }
         public GH_StructFiniteElement(IStructFiniteElement element) : base(element) { }
+        protected override GeometryBase Shape { get { StructElem e = Value as StructElem; return e == null ? null : e.Curve; } }
     }
 
     public class GH_StructProp : GH_StructGoo<StructPropSec>
