@@ -12,6 +12,8 @@ namespace ZenviNia.Examples
         private static void Main()
         {
             RhinoDoc.CreateHeadless(null);
+            // A scripted run has nobody to close the licence message box.
+            ggGHUtil.LicenseSuppression = true;
             RhinoApp.LoadPlugIn(typeof(ggPluginAssembly).Assembly);
             RhinoApp.WriteLine("Commands: " + string.Join(", ", System.Linq.Enumerable.Select(RhinoApp.Commands, c => c.EnglishName)));
             string line;

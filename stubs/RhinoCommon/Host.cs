@@ -31,6 +31,7 @@ namespace Rhino
         }
 
         public static IEnumerable<Command> Commands { get { return mCommands; } }
+        public static IEnumerable<PlugIn> PlugIns { get { return mPlugIns; } }
 
         /// <summary>
         /// Creates each PlugIn class of the assembly, runs its OnLoad and registers the Command
