@@ -34,7 +34,7 @@ namespace ZenviNia.Tests
             Assert.False(ggGHUtil.BakeFromIFC(new DatabaseIfc(ModelView.Ifc4NotAssigned), true, "", null, ref msg));
             Assert.Contains("No licence has been granted", msg);
             Assert.Empty(m.Database.Cases);
-            Assert.Empty(m.Database.Sections.Where(s => s.Name == "R"));
+            Assert.DoesNotContain(m.Database.Sections, s => s.Name == "R");
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace ZenviNia.Tests
             GGRhino.GGRhino.setScales(doc);
             ggGHUtil.LicenseSuppression = true;
             ggGHUtil.mModel = new StructureAnalysisModel();
+            StructureModel.RhinoContext = new StructRhinoContext();
             GGRhino.MelmeBexOptions.SettingsPath = Path.Combine(Path.GetTempPath(), "zenvinia-tests", "settings.txt");
             return doc;
         }
