@@ -717,19 +717,6 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public bool RemoveObject(IGH_DocumentObject obj, bool update)
-        {
-            GH_ActiveObject a = obj as GH_ActiveObject;
-            if (a == null || !mObjects.Remove(obj))
-                return false;
-            foreach (GH_ActiveObject o in Downstream(a))
-                Expire(o);
-            a.mDocument = null;
-            if (update)
-                NewSolution(false);
-            return true;
-        }
-
         private IEnumerable<GH_ActiveObject> Active { get { return mObjects.OfType<GH_ActiveObject>(); } }
 
         private IEnumerable<GH_ActiveObject> Downstream(GH_ActiveObject obj)
@@ -826,8 +813,6 @@ namespace Grasshopper.Kernel
 
         public event DocumentAddedEventHandler DocumentAdded;
         public event DocumentRemovedEventHandler DocumentRemoved;
-
-        public int DocumentCount { get { return mDocuments.Count; } }
 
         /// <summary>
         /// Opens the document and shows it on the canvas.

@@ -313,8 +313,6 @@ namespace Rhino.Geometry
             mPoints = new List<Point3d>(points);
         }
 
-        public int PointCount { get { return mPoints.Count; } }
-        public Point3d Point(int index) { return mPoints[index]; }
         public override Interval Domain { get { return new Interval(0, Math.Max(0, mPoints.Count - 1)); } }
 
         public override Point3d PointAt(double t)

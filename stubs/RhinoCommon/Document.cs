@@ -123,7 +123,6 @@ namespace Rhino.DocObjects
         public int LayerIndex { get; set; }
         public ObjectColorSource ColorSource { get; set; }
         public Color ObjectColor { get; set; }
-        public int UserStringCount { get { return mUserStrings.Count; } }
 
         public bool SetUserString(string key, string value)
         {
@@ -172,7 +171,6 @@ namespace Rhino.DocObjects
         public GeometryBase Geometry { get; internal set; }
         public ObjectAttributes Attributes { get; private set; }
         public bool Visible { get; internal set; }
-        public bool IsSelected(bool checkSubObjects) { return Selected; }
         internal bool Selected { get; set; }
 
         internal static RhinoObject Create(Guid id, GeometryBase geometry, ObjectAttributes attributes)
@@ -233,14 +231,8 @@ namespace Rhino.DocObjects.Tables
             return point.IsValid ? Add(new Point(point), attributes) : Guid.Empty;
         }
 
-        public Guid AddPoint(Point3d point)
-        {
-            return AddPoint(point, null);
-        }
-
         public Guid AddCurve(Curve curve, ObjectAttributes attributes) { return Add(curve, attributes); }
         public Guid AddBrep(Brep brep, ObjectAttributes attributes) { return Add(brep, attributes); }
-        public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) { return Add(mesh, attributes); }
 
         /// <summary>
         /// Null when no object has the id (Guid.Empty included).
@@ -427,11 +419,6 @@ namespace Rhino.DocObjects.Tables
             layer.Index = mLayers.Count;
             mLayers.Add(layer);
             return layer.Index;
-        }
-
-        public int Add(string layerName, Color layerColor)
-        {
-            return Add(new Layer { Name = layerName, Color = layerColor });
         }
 
         public int FindByFullPath(string layerPath, int notFoundReturnValue)

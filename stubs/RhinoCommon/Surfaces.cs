@@ -363,7 +363,6 @@ namespace Rhino.Geometry
         public int C { get; set; }
         public int D { get; set; }
         public bool IsTriangle { get { return C == D; } }
-        public bool IsQuad { get { return C != D; } }
     }
 
     public class Mesh : GeometryBase
@@ -580,11 +579,6 @@ namespace Rhino.Geometry.Collections
         {
             base.Add(new Point3f((float)vertex.X, (float)vertex.Y, (float)vertex.Z));
             return Count - 1;
-        }
-
-        public int Add(double x, double y, double z)
-        {
-            return Add(new Point3d(x, y, z));
         }
     }
 

@@ -152,7 +152,7 @@ namespace ZenviNia.Tests
             m.DrawModel(mDoc);
             foreach (Rhino.DocObjects.RhinoObject o in mDoc.Objects.Take(5))
                 mDoc.Objects.Select(o.Id);
-            mDoc.Objects.AddPoint(new Point3d(9, 9, 9));
+            mDoc.Objects.AddPoint(new Point3d(9, 9, 9), null);
             Assert.Equal("1 EL, 4 NODE\n", Run("ggMidasGetSelectSummary").Replace("\r", ""));
         }
 

@@ -50,11 +50,6 @@ namespace ZenviNia.STEP
     /// </summary>
     public static class ParserSTEP
     {
-        public static string IntOptionalToString(int value)
-        {
-            return value == int.MinValue ? "$" : value.ToString(CultureInfo.InvariantCulture);
-        }
-
         public static string DoubleOptionalToString(double value)
         {
             return double.IsNaN(value) ? "$" : DoubleToString(value);
@@ -71,11 +66,6 @@ namespace ZenviNia.STEP
             if (!mantissa.Contains("."))
                 mantissa += ".";
             return mantissa + exponent;
-        }
-
-        public static string LinkToString(int id)
-        {
-            return id <= 0 ? "$" : "#" + id.ToString(CultureInfo.InvariantCulture);
         }
 
         public static string BoolToString(bool value)
