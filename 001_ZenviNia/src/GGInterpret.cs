@@ -20,7 +20,7 @@ namespace ZenviNia
 
         protected override Result RunCommand(Rhino.RhinoDoc doc, RunMode mode)
         {
-            // The toggle starts on Clipboard; choosing File passes false to openModel.
+            // The toggle starts on File (true); choosing Clipboard passes false to openModel.
             Rhino.Input.Custom.GetOption go = new Rhino.Input.Custom.GetOption();
             Rhino.Input.Custom.OptionToggle tgl = new Rhino.Input.Custom.OptionToggle(true, "Clipboard", "File");
             int index = go.AddOptionToggle("Input", ref tgl);

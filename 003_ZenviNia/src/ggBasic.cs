@@ -201,26 +201,33 @@ namespace ZenviNia.GGRhino
     }
 
     /// <summary>
-    /// The plug-in's settings: the shared drawing options, saved to a file and read back.
+    /// The plug-in's settings: the drawing options every new model starts from, saved to a file
+    /// and read back.
     /// </summary>
     public class MelmeBexOptions
     {
         internal static string SettingsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZenviNia", "settings.txt");
+        private readonly Dictionary<string, string> mValues = new Dictionary<string, string>();
 
-        /// <summary>
-        /// Writes each drawing option as name=value.
-        /// </summary>
-        public void Save(string path)
+        private static IEnumerable<System.Reflection.FieldInfo> Fields
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            StringBuilder sb = new StringBuilder();
-            foreach (var f in typeof(StructDocOptions).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-                sb.AppendLine(f.Name + "=" + Convert.ToString(f.GetValue(StructureModel.Options), CultureInfo.InvariantCulture));
-            File.WriteAllText(path, sb.ToString());
+            get { return typeof(StructDocOptions).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic); }
         }
 
         /// <summary>
-        /// Reads the options a Save wrote; false when there is no such file.
+        /// Writes the current drawing options, one name=value a line.
+        /// </summary>
+        public void Save(string path)
+        {
+            foreach (var f in Fields)
+                mValues[f.Name] = Convert.ToString(f.GetValue(StructureModel.Options), CultureInfo.InvariantCulture);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, mValues.Select(kv => kv.Key + "=" + kv.Value));
+        }
+
+        /// <summary>
+        /// Reads what a Save wrote and applies it to the current options; false when there is no
+        /// such file.
         /// </summary>
         public bool Load(string path)
         {
@@ -229,11 +236,18 @@ namespace ZenviNia.GGRhino
             foreach (string line in File.ReadAllLines(path))
             {
                 string[] kv = line.Split(new[] { '=' }, 2);
-                var f = kv.Length == 2 ? typeof(StructDocOptions).GetField(kv[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) : null;
-                if (f != null)
-                    f.SetValue(StructureModel.Options, Convert.ChangeType(kv[1], f.FieldType, CultureInfo.InvariantCulture));
+                if (kv.Length == 2)
+                    mValues[kv[0]] = kv[1];
             }
+            Apply(StructureModel.Options);
             return true;
+        }
+
+        internal void Apply(StructDocOptions options)
+        {
+            foreach (var f in Fields)
+                if (mValues.TryGetValue(f.Name, out string v))
+                    f.SetValue(options, Convert.ChangeType(v, f.FieldType, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -236,6 +236,9 @@ namespace ZenviNia.Tests
             StructureModel.Options.optDraw3D = false;
             Assert.True(ggAssembly.mOptions.Load(GGRhino.MelmeBexOptions.SettingsPath));
             Assert.True(StructureModel.Options.optDraw3D);
+            StructureModel.Options.optDraw3D = false;
+            new StructureAnalysisModel();
+            Assert.True(StructureModel.Options.optDraw3D);
             Assert.False(ggAssembly.mOptions.Load(TestHost.Temp("none.txt")));
         }
     }

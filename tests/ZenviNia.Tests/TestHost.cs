@@ -24,9 +24,11 @@ namespace ZenviNia.Tests
             doc.ModelUnitSystem = UnitSystem.Meters;
             GGRhino.GGRhino.setScales(doc);
             ggGHUtil.LicenseSuppression = true;
+            GGRhino.MelmeBexOptions.SettingsPath = Temp("settings.txt");
+            File.Delete(GGRhino.MelmeBexOptions.SettingsPath);
+            ggAssembly.mOptions = new GGRhino.MelmeBexOptions();
             ggGHUtil.mModel = new StructureAnalysisModel();
             StructureModel.RhinoContext = new StructRhinoContext();
-            GGRhino.MelmeBexOptions.SettingsPath = Path.Combine(Path.GetTempPath(), "zenvinia-tests", "settings.txt");
             return doc;
         }
 

@@ -66,6 +66,14 @@ namespace ZenviNia.Structure
     /// </summary>
     public class StructDocOptions
     {
+        /// <summary>
+        /// New options start from the saved settings.
+        /// </summary>
+        public StructDocOptions()
+        {
+            ggAssembly.mOptions.Apply(this);
+        }
+
         internal double pointTol = 0.001, dNodeTol = 0.001;
         internal bool optDrawNodes = true, optDrawCL = true, optDrawCLon3dLayer, optDraw2DCL, optDraw3D;
         internal bool optDrawLines = true, optDrawArea = true, optDrawDummyNodes = true, optDrawUnused = true;
