@@ -24,7 +24,7 @@ namespace ZenviNia.Tests
         public void AnAreaOfFourLinesIsDrawnAsOnePlanarFace()
         {
             RhinoDoc doc = TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             StructArea a = Square(m);
             Curve outline = null;
             Brep face = a.GetFace(ref outline);
@@ -39,7 +39,7 @@ namespace ZenviNia.Tests
         public void AnOpenLoopHasNoNodeOrderAndAMissingLineNoFace()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             StructArea a = Square(m);
             m.Database.Lines[4].mNodeIDs = new[] { 4, 2, 0 };
             string text = TestHost.Output(() => Assert.Null(a.getFaceNodeIDs(a.getFaceLines())));
@@ -52,7 +52,7 @@ namespace ZenviNia.Tests
         public void InsertingANodeSplitsTheNearestBoundaryLine()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             StructArea a = Square(m);
             m.Database.addNode(new StructNode(5, new Point3d(2.5, 4, 0)));
             Assert.True(a.InsertNodeOnLine(5, new Point3d(2.5, 4, 0), 9));

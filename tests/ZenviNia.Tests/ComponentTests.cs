@@ -19,7 +19,7 @@ namespace ZenviNia.Tests
         private static StructureAnalysisModel Model()
         {
             TestHost.NewDoc();
-            return TestHost.ParseFile("model.txt");
+            return TestHost.ParseFile("model.mgt");
         }
 
         private static GH_StructPointRef Node(int id) { return new GH_StructPointRef(ggGHUtil.mModel.Database.Nodes[id]); }

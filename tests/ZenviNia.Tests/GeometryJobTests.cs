@@ -22,7 +22,7 @@ namespace ZenviNia.Tests
         public void ABeamBakesWithItsNodesAndSolidAndPreviewsItsMesh()
         {
             RhinoDoc doc = TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             m.Database.Sections[1].GGLibProfile = StructBaseProperties.Parse("R 0.3 0.2");
             StructureModel.Options.optDraw3D = true;
             GH_Beam beam = new GH_Beam(m.Database.Elements[1]);
@@ -47,7 +47,7 @@ namespace ZenviNia.Tests
         public void TributaryLoadsShareEachSurfacesForceBetweenTheBeamNodesOnIt()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             Brep floor = Brep.CreateFromCornerPoints(new Point3d(0, 0, 0), new Point3d(5, 0, 0), new Point3d(5, 4, 0), new Point3d(0, 4, 0), 1e-6);
             StructLoadGenerator g = new StructLoadGenerator(new List<IStructBeam> { m.Database.Elements[1], m.Database.Elements[2] }, m, false, true, true, 4);
             List<Curve> outlines = new List<Curve>();

@@ -15,7 +15,7 @@ namespace ZenviNia.Tests
         public void EveryLicencedModelCallStopsAtTheCheck()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             Action[] gated =
             {
                 () => ggGHUtil.allocateLoadCase(new StructLoadCase(1, "D", StructLoadCase.TYPE.DEAD, false)),

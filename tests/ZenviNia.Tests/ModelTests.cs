@@ -20,7 +20,7 @@ namespace ZenviNia.Tests
         public void ParseTextReadsNodesElementsSectionsAnd2DProperties()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             Assert.Equal(4, m.Database.Nodes.Count);
             Assert.Equal(new Point3d(5, 4, 0), m.Database.Nodes[3].LocalPoint);
             Assert.Equal(new[] { 2, 3 }, m.Database.Elements[2].Nodes);
@@ -44,7 +44,7 @@ namespace ZenviNia.Tests
 
         private static StructureAnalysisModel Frame()
         {
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             m.Database.Nodes[1].Restraint = new StructNodeRestraint(true, true, true, false, false, false) { Name = "Pin" };
             m.Database.Nodes[4].Restraint = new StructNodeSupport { Z = true, kX = 25000 };
             m.Database.Materials.Add(new StructMaterial(1, "Steel") { E = 2.1e11 });
@@ -175,7 +175,7 @@ namespace ZenviNia.Tests
         public void ElementsRegisterOnTheirNodesAndLeaveInTwoSteps()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             fk db = m.Database;
             StructElem e = new StructElem(db.Elements.nextIndex(1), 0, new[] { 1, 4 });
             Assert.Equal(3, e.ID);
@@ -197,7 +197,7 @@ namespace ZenviNia.Tests
         public void ElementOrientationFollowsItsReferenceNodeAndRoll()
         {
             TestHost.NewDoc();
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             StructElem e = m.Database.Elements[1];
             Plane p = e.OrientationPlane();
             Assert.Equal(Vector3d.XAxis, p.XAxis);

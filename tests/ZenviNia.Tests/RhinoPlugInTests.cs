@@ -136,7 +136,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void ExportPointsWritesTheNodesToAFileOrTheCommandLine()
         {
-            TestHost.ParseFile("model.txt");
+            TestHost.ParseFile("model.mgt");
             string path = TestHost.Temp("nodes.txt");
             Run("ggMidasExportPoints " + path);
             Assert.Equal(new[] { "NODE,1,0,0,0", "NODE,2,5,0,0", "NODE,3,5,4,0", "NODE,4,0,4,0" }, File.ReadAllLines(path));
@@ -148,7 +148,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void SelectionSummaryCountsTheSelectedModelObjectsByKind()
         {
-            StructureAnalysisModel m = TestHost.ParseFile("model.txt");
+            StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
             m.DrawModel(mDoc);
             foreach (Rhino.DocObjects.RhinoObject o in mDoc.Objects.Take(5))
                 mDoc.Objects.Select(o.Id);
@@ -173,7 +173,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void IfcCommandsNeedTheLicenceAndAnIfcFile()
         {
-            TestHost.ParseFile("model.txt");
+            TestHost.ParseFile("model.mgt");
             string ifc = TestHost.Temp("out.ifc");
             string text = Run("ggMidasConvertToIFC " + ifc);
             Assert.Contains("No licence has been granted", text);
