@@ -72,7 +72,7 @@ namespace Grasshopper.Kernel
             if ((level & GH_Conversion.Secondary) != 0 && Secondary(Unwrap(data), t, out result))
                 return true;
             if ((level & GH_Conversion.Primary) != 0 && typeof(IGH_Goo).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface
-                && t.GetConstructor(Type.EmptyTypes) != null && !(data is IGH_Goo && t.IsInstanceOfType(data)))
+                && t.GetConstructor(Type.EmptyTypes) != null)
             {
                 IGH_Goo goo = (IGH_Goo)Activator.CreateInstance(t);
                 if (goo.CastFrom(data))

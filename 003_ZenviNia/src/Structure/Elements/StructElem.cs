@@ -317,8 +317,6 @@ namespace ZenviNia.Structure.Elements
                 return Plane.Unset;
             Point3d o = pts[0];
             Vector3d x = pts[1] - o;
-            if (pts.Count > 2)
-                x = pts[1] - o;
             x.Unitize();
             Vector3d hint = Vector3d.ZAxis;
             StructNode rn = refPt > 0 && mModel != null ? mModel.Database.Nodes[refPt] : null;
