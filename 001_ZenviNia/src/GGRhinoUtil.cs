@@ -79,18 +79,22 @@ namespace ZenviNia
             StructureAnalysisModel model = ggGHUtil.mModel;
             string msg = "";
             bool ok;
-            if (fromFile)
+            string path = file;
+            if (fromFile && string.IsNullOrEmpty(path) && !interactive && RhinoGet.GetString("Midas file to import", false, ref path) != Result.Success)
             {
-                string path = file;
-                if (string.IsNullOrEmpty(path) && !interactive && RhinoGet.GetString("Midas file to import", false, ref path) != Result.Success)
-                {
-                    RhinoApp.WriteLine("No file given");
-                    return false;
-                }
-                ok = model.ReadFile(path);
+                RhinoApp.WriteLine("No file given");
+                return false;
             }
-            else if (LicenseManager.Instance.checkLicense(ref msg) != LicenseManager.Status.Valid)
-                ok = false;
+            if (LicenseManager.Instance.checkLicense(ref msg) != LicenseManager.Status.Valid)
+            {
+                RhinoApp.WriteLine(msg);
+                return false;
+            }
+            // What the model drew before goes while it is still known, so a second import
+            // replaces the first.
+            model.PrepareDocument(doc);
+            if (fromFile)
+                ok = model.ReadFile(path);
             else
             {
                 List<string> log = new List<string>();
@@ -106,12 +110,7 @@ namespace ZenviNia
                 ok = model.ParseText(text.Split('\n').ToList(), StructObj.STATUS.ACTIVE, true, ref log);
             }
             if (!ok)
-            {
-                if (LicenseManager.Instance.checkLicense(ref msg) != LicenseManager.Status.Valid)
-                    RhinoApp.WriteLine(msg);
                 return false;
-            }
-            model.PrepareDocument(doc);
             return model.BakeAndReport(doc);
         }
 

@@ -31,6 +31,8 @@ namespace ZenviNia.Tests
             Model();
             string licence = "No licence has been granted";
             Assert.Contains(licence, Errors(Solve(new ggMidasCreateBeam(), new GH_Integer(3), new GH_Point(new Point3d(0, 0, 0)), new GH_Point(new Point3d(1, 0, 0)))));
+            // A node as the orientation goes on to the allocation, as the other forms do.
+            Assert.Contains(licence, Errors(Solve(new ggMidasCreateBeam(), new GH_Integer(3), Node(1), Node(2), Node(3))));
             Assert.Contains(licence, Errors(Solve(new ggCreateArea(), new GH_Integer(1), new GH_Integer(1), new GH_Integer(1), new GH_Integer(2), new GH_Integer(3), new GH_Integer(4))));
             Mesh mesh = new Mesh();
             mesh.Vertices.Add(new Point3d(0, 0, 0));

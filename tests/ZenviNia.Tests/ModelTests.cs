@@ -92,6 +92,19 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void ImportingAgainReplacesWhatTheFirstImportDrew()
+        {
+            RhinoDoc doc = TestHost.NewDoc();
+            for (int i = 0; i < 2; i++)
+            {
+                // As openModel runs it behind the licence check: prepare, read, draw.
+                Assert.True(ggGHUtil.mModel.PrepareDocument(doc));
+                Assert.True(TestHost.ParseFile("model.mgt").BakeAndReport(doc));
+            }
+            Assert.Equal(6, doc.Objects.Count);
+        }
+
+        [Fact]
         public void UnlicensedNodeDrawingStopsAfterTheLimit()
         {
             RhinoDoc doc = TestHost.NewDoc();

@@ -61,11 +61,13 @@ namespace ZenviNia.GH.Structure
     /// <summary>
     /// A node (or point) of the model.
     /// </summary>
-    public class GH_StructPointRef : GH_StructGeometricGoo<StructNode>
+    public class GH_StructPointRef : GH_StructGeometricGoo<StructNode>, IStructNode
     {
         public GH_StructPointRef() { }
         public GH_StructPointRef(StructNode node) : base(node) { }
         protected override GeometryBase Shape { get { return Value == null ? null : new Point(Value.Point); } }
+        public int ID { get { return Value.ID; } }
+        public Point3d Point { get { return Value.Point; } }
     }
 
     public class GH_StructElement : GH_StructGoo<StructElem>
