@@ -265,7 +265,7 @@ namespace ZenviNia.Structure
                     string str2 = "";
                     string str3 = "SET_SECTION\tANGLE\t\tMAT\t" + structProp1D.ID.ToString() + "\t" + structProp1D.Name + str1;
                     if (structProp1D.GGLibProfile is StructRHSProperties structRhsProperties)
-                        str2 = str3 + "0\tCSC\t1\t" + structRhsProperties.h.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.b.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.tw.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structRhsProperties.tf) || System.Math.Abs(structRhsProperties.tf) < 0.000001 ? structRhsProperties.tw : structRhsProperties.tf).ToString(ggBasic.niDOT) + "";
+                        str2 = str3 + "0\tCSC\t1\t" + structRhsProperties.h.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.b.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.tw.ToString(ggBasic.niDOT) + "\t" + structRhsProperties.Flange.ToString(ggBasic.niDOT) + "";
                     else if (structProp1D.GGLibProfile is StructRectProperties structRectProperties)
                         str2 = str3 + "0\tCSR\t1\t" + structRectProperties.h.ToString(ggBasic.niDOT) + "\t" + structRectProperties.b.ToString(ggBasic.niDOT) + "";
                     else if (structProp1D.GGLibProfile is StructCHSProperties structChsProperties)

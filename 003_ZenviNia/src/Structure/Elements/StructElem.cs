@@ -448,8 +448,9 @@ namespace ZenviNia.Structure.Elements
         }
 
         /// <summary>
-        /// The element as a solid: a beam's section swept along its axis, a finite element's face
-        /// given its property's thickness. Null without a section or thickness.
+        /// The element as a solid: a beam's section outline swept along its axis from end to end,
+        /// a finite element's face given its property's thickness. Null without a section shape
+        /// or thickness.
         /// </summary>
         public Brep GetBrep(bool toCAD)
         {
@@ -460,14 +461,18 @@ namespace ZenviNia.Structure.Elements
             if (pts.Count == 2)
             {
                 StructPropSec sec = mModel.Database.Sections[m_prop];
-                double h, w;
-                if (sec == null || !sec.Size(out h, out w))
+                List<List<Point3d>> outline = sec == null ? null : sec.Outline();
+                if (outline == null)
                     return null;
+                // The section's outline stands in the plane across the axis, at the start as the
+                // end offsets move it, and is swept to the end.
+                for (int i = 0; Offsets != null && i < 2 && i < Offsets.Length; i++)
+                    if (Offsets[i].IsValid)
+                        pts[i] += Offsets[i];
                 Plane p = OrientationPlane();
-                Plane sp = new Plane(p.Origin, p.YAxis, p.ZAxis);
-                Point3d[] c = { sp.PointAt(-w / 2, -h / 2), sp.PointAt(w / 2, -h / 2), sp.PointAt(w / 2, h / 2), sp.PointAt(-w / 2, h / 2) };
-                Brep face = Brep.CreateFromCornerPoints(c[0], c[1], c[2], c[3], 1e-9);
-                b = face == null ? null : Geometry.BasicOpenNurbs.ExtrudeDistToBrep(face, pts[1] - pts[0], true, 1e-9);
+                Plane sp = new Plane(pts[0], p.YAxis, p.ZAxis);
+                Brep[] face = Brep.CreatePlanarBreps(outline.Select(l => (Curve)new PolylineCurve(l.Concat(l.Take(1)).Select(q => sp.PointAt(q.X, q.Y)))));
+                b = face == null ? null : Geometry.BasicOpenNurbs.ExtrudeDistToBrep(face[0], pts[1] - pts[0], true, 1e-9);
             }
             else
             {

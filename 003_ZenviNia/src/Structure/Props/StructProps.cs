@@ -75,46 +75,95 @@ namespace ZenviNia.Structure.Props
         }
 
         /// <summary>
-        /// Overall depth and width, when the shape has them.
+        /// The section's outline about its centre, across (X) and up (Y): the outer loop, then
+        /// any hole. Null when the shape has no outline.
         /// </summary>
-        internal virtual bool Size(out double depth, out double width)
+        internal virtual List<List<Point3d>> Outline()
         {
-            depth = width = 0;
-            return false;
+            return null;
+        }
+
+        protected static List<Point3d> Box(double width, double depth)
+        {
+            double x = width / 2, y = depth / 2;
+            return new List<Point3d> { new Point3d(-x, -y, 0), new Point3d(x, -y, 0), new Point3d(x, y, 0), new Point3d(-x, y, 0) };
+        }
+
+        protected static List<Point3d> Ring(double diameter)
+        {
+            return Enumerable.Range(0, 32).Select(i => new Point3d(diameter / 2 * Math.Cos(i * Math.PI / 16), diameter / 2 * Math.Sin(i * Math.PI / 16), 0)).ToList();
+        }
+
+        /// <summary>
+        /// An I: the top flange (width, thickness), the web, the bottom flange.
+        /// </summary>
+        protected static List<Point3d> IShape(double depth, double web, double topWidth, double topThickness, double bottomWidth, double bottomThickness)
+        {
+            double y = depth / 2, w = web / 2, t = topWidth / 2, b = bottomWidth / 2;
+            return new List<Point3d> { new Point3d(-b, -y, 0), new Point3d(b, -y, 0), new Point3d(b, -y + bottomThickness, 0), new Point3d(w, -y + bottomThickness, 0),
+                new Point3d(w, y - topThickness, 0), new Point3d(t, y - topThickness, 0), new Point3d(t, y, 0), new Point3d(-t, y, 0),
+                new Point3d(-t, y - topThickness, 0), new Point3d(-w, y - topThickness, 0), new Point3d(-w, -y + bottomThickness, 0), new Point3d(-b, -y + bottomThickness, 0) };
         }
     }
 
     public class StructRectProperties : StructBaseProperties
     {
         internal double h, b;
-        internal override bool Size(out double depth, out double width) { depth = h; width = b; return h > 0 && b > 0; }
+        internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { Box(b, h) } : null; }
     }
 
     public class StructRHSProperties : StructRectProperties
     {
         internal double tw, tf = double.NaN;
+
+        /// <summary>
+        /// The flange thickness; the wall thickness when none is given, as the text export
+        /// writes it.
+        /// </summary>
+        internal double Flange { get { return double.IsNaN(tf) || Math.Abs(tf) < 0.000001 ? tw : tf; } }
+
+        internal override List<List<Point3d>> Outline()
+        {
+            List<List<Point3d>> o = base.Outline();
+            if (o != null && tw > 0 && b > 2 * tw && h > 2 * Flange)
+                o.Add(Box(b - 2 * tw, h - 2 * Flange));
+            return o;
+        }
     }
 
     public class StructCircProperties : StructBaseProperties
     {
         internal double d;
-        internal override bool Size(out double depth, out double width) { depth = width = d; return d > 0; }
+        internal override List<List<Point3d>> Outline() { return d > 0 ? new List<List<Point3d>> { Ring(d) } : null; }
     }
 
     public class StructCHSProperties : StructCircProperties
     {
         internal double t;
+
+        internal override List<List<Point3d>> Outline()
+        {
+            List<List<Point3d>> o = base.Outline();
+            if (o != null && t > 0 && d > 2 * t)
+                o.Add(Ring(d - 2 * t));
+            return o;
+        }
     }
 
     public class StructIProperties : StructBaseProperties
     {
         internal double h, b, tw, tf, r = double.NaN, er = double.NaN;
-        internal override bool Size(out double depth, out double width) { depth = h; width = b; return h > 0 && b > 0; }
+        internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, b, tf, b, tf) } : null; }
     }
 
+    /// <summary>
+    /// An I whose flanges differ: the top flange dbf wide and dbi thick, the bottom flange b wide
+    /// and dbh thick, in the order the text export writes them.
+    /// </summary>
     public class StructAsymmetricIProperties : StructIProperties
     {
         internal double dbf, dbi, dbh;
+        internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, dbf, dbi, b, dbh) } : null; }
     }
 
     public class StructMaterial : StructObj
@@ -236,11 +285,10 @@ namespace ZenviNia.Structure.Props
             return true;
         }
 
-        internal bool Size(out double depth, out double width)
+        internal List<List<Point3d>> Outline()
         {
             initSection(false);
-            depth = width = 0;
-            return GGLibProfile != null && GGLibProfile.Size(out depth, out width);
+            return GGLibProfile == null ? null : GGLibProfile.Outline();
         }
 
         /// <summary>

@@ -28,7 +28,8 @@ namespace ZenviNia.Structure.StructLoads
     }
 
     /// <summary>
-    /// Turns surface loads into node loads on the beams' nodes that lie on each surface.
+    /// Turns surface loads into node loads on the beams' nodes that lie on each surface, each
+    /// node carrying its tributary area.
     /// </summary>
     public class StructLoadGenerator
     {
@@ -47,28 +48,45 @@ namespace ZenviNia.Structure.StructLoads
             mMaxEdges = iMaxEdges;
         }
 
-        private static double Area(Brep b, Plane projectOn, bool projected)
+        /// <summary>
+        /// The area of a polygon in its plane's coordinates.
+        /// </summary>
+        private static double Area(List<Point3d> poly)
         {
-            double area = 0;
-            foreach (Mesh m in Mesh.CreateFromBrep(b, MeshingParameters.Default) ?? new Mesh[0])
-                for (int i = 0; i < m.Faces.Count; i++)
-                {
-                    MeshFace f = m.Faces.GetFace(i);
-                    int[] c = f.IsTriangle ? new[] { f.A, f.B, f.C } : new[] { f.A, f.B, f.C, f.D };
-                    for (int k = 1; k + 1 < c.Length; k++)
-                    {
-                        Vector3d n = Vector3d.CrossProduct((Point3d)m.Vertices[c[k]] - m.Vertices[c[0]], (Point3d)m.Vertices[c[k + 1]] - m.Vertices[c[0]]);
-                        area += 0.5 * (projected ? Math.Abs(n * projectOn.ZAxis) : n.Length);
-                    }
-                }
-            return area;
+            double a = 0;
+            for (int i = 0; i < poly.Count; i++)
+                a += poly[i].X * poly[(i + 1) % poly.Count].Y - poly[(i + 1) % poly.Count].X * poly[i].Y;
+            return Math.Abs(a / 2);
         }
 
         /// <summary>
-        /// Each loading surface (CAD units) carries its case's pressure SIscale (N/m2) along
-        /// optLoadDir, or against the load plane's normal when that is unset; its total force is
-        /// shared equally between the beam nodes within tol of it. The surfaces' outlines (SI)
-        /// and areas (m2) are handed back.
+        /// The part of a polygon nearer to a than to b: the side of their perpendicular bisector
+        /// that a stands on.
+        /// </summary>
+        private static List<Point3d> Clip(List<Point3d> poly, Point3d a, Point3d b)
+        {
+            Vector3d n = b - a;
+            double c = (((Vector3d)b) * ((Vector3d)b) - ((Vector3d)a) * ((Vector3d)a)) / 2;
+            List<Point3d> kept = new List<Point3d>();
+            for (int i = 0; i < poly.Count; i++)
+            {
+                Point3d p = poly[i], q = poly[(i + 1) % poly.Count];
+                double dp = (Vector3d)p * n - c, dq = (Vector3d)q * n - c;
+                if (dp <= 0)
+                    kept.Add(p);
+                if ((dp < 0 && dq > 0) || (dp > 0 && dq < 0))
+                    kept.Add(p + (q - p) * (dp / (dp - dq)));
+            }
+            return kept;
+        }
+
+        /// <summary>
+        /// Each face of a loading surface (CAD units) carries its case's pressure SIscale (N/m2)
+        /// along optLoadDir, or against the load plane's normal when that is unset. Each beam node
+        /// within tol of the face carries the load of its tributary area: the part of the face
+        /// nearer to it than to the face's other such nodes. Those areas (m2, projected on the
+        /// load plane when projectedAreas) and their outlines (SI) are handed back in the order
+        /// of the loads.
         /// </summary>
         public List<StructLoadNode> tributaryAreaLoads(List<Brep> loadings, List<StructLoadCase> cases, Plane structureRef, Plane loadRef, Vector3d optLoadDir, bool projectedAreas, double SIscale, List<Curve> perimeters, List<double> areas, double tol)
         {
@@ -78,29 +96,50 @@ namespace ZenviNia.Structure.StructLoads
             HashSet<int> nodeIds = new HashSet<int>(mElements.SelectMany(e => new[] { e.NodeA, e.NodeB }));
             for (int i = 0; i < loadings.Count; i++)
             {
+                StructLoadCase lc = cases.Count == 0 ? null : cases[Math.Min(i, cases.Count - 1)];
                 Brep b = loadings[i].DuplicateBrep();
                 b.Transform(GGRhino.GGRhino.mXformFromCAD);
-                double area = Area(b, loadRef, projectedAreas);
-                areas.Add(area);
-                foreach (Curve edge in Curve.JoinCurves(b.DuplicateEdgeCurves(), tol))
-                    perimeters.Add(edge);
-                StructLoadCase lc = cases.Count == 0 ? null : cases[Math.Min(i, cases.Count - 1)];
-                List<StructNode> onSurface = new List<StructNode>();
-                foreach (int id in nodeIds)
+                for (int f = 0; lc != null && f < b.Faces.Count; f++)
                 {
-                    StructNode n = mModel.Database.Nodes[id];
-                    Point3d cp;
-                    ComponentIndex ci;
-                    double s, t;
-                    Vector3d normal;
-                    if (n != null && b.ClosestPoint(n.LocalPoint, out cp, out ci, out s, out t, tol, out normal))
-                        onSurface.Add(n);
+                    Brep face = b.Faces[f].ToBrep();
+                    List<List<Point3d>> loops = Curve.JoinCurves(face.DuplicateEdgeCurves(), tol).OfType<PolyCurve>()
+                        .Select(c => Enumerable.Range(0, c.SegmentCount).Select(k => c.PointAt(k)).ToList()).ToList();
+                    Plane pl;
+                    if (loops.Count == 0 || Plane.FitPlaneToPoints(loops.SelectMany(l => l), out pl) != PlaneFitResult.Success)
+                        continue;
+                    Func<Point3d, Point3d> flat = q =>
+                    {
+                        double s, t;
+                        pl.ClosestParameter(q, out s, out t);
+                        return new Point3d(s, t, 0);
+                    };
+                    // The outer loop first, the holes after it.
+                    loops = loops.Select(l => l.Select(flat).ToList()).OrderByDescending(Area).ToList();
+                    List<StructNode> onFace = new List<StructNode>();
+                    foreach (int id in nodeIds)
+                    {
+                        StructNode n = mModel.Database.Nodes[id];
+                        Point3d cp;
+                        ComponentIndex ci;
+                        double s, t;
+                        Vector3d normal;
+                        if (n != null && face.ClosestPoint(n.LocalPoint, out cp, out ci, out s, out t, tol, out normal))
+                            onFace.Add(n);
+                    }
+                    List<Point3d> at = onFace.Select(n => flat(n.LocalPoint)).ToList();
+                    double scale = projectedAreas ? Math.Abs(pl.ZAxis * loadRef.ZAxis) : 1;
+                    for (int k = 0; k < onFace.Count; k++)
+                    {
+                        List<List<Point3d>> cell = loops;
+                        for (int j = 0; j < at.Count; j++)
+                            if (j != k)
+                                cell = cell.Select(l => Clip(l, at[k], at[j])).ToList();
+                        double area = (Area(cell[0]) - cell.Skip(1).Sum(Area)) * scale;
+                        areas.Add(area);
+                        perimeters.Add(new PolylineCurve(cell[0].Concat(cell[0].Take(1)).Select(q => pl.PointAt(q.X, q.Y))));
+                        loads.Add(new StructLoadNode(onFace[k].ID, lc.ID, 0, dir * (SIscale * area), Vector3d.Zero));
+                    }
                 }
-                if (lc == null || onSurface.Count == 0)
-                    continue;
-                Vector3d share = dir * (SIscale * area / onSurface.Count);
-                foreach (StructNode n in onSurface)
-                    loads.Add(new StructLoadNode(n.ID, lc.ID, 0, share, Vector3d.Zero));
             }
             return loads;
         }
