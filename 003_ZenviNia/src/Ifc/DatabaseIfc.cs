@@ -106,7 +106,7 @@ namespace ZenviNia.Ifc
             sb.Append("FILE_DESCRIPTION(('ViewDefinition [" + (ModelView == ModelView.Ifc2x3Coordination ? "CoordinationView" : "notYetAssigned") + "]'),'2;1');\r\n");
             sb.Append("FILE_NAME(" + ParserSTEP.StringToString(fileName) + "," + ParserSTEP.StringToString(DateTime.Now.ToString("s")) + ",(''),(''),'ZenviNia','ZenviNia','');\r\n");
             sb.Append("FILE_SCHEMA(('" + (Release == ReleaseVersion.IFC4 ? "IFC4" : "IFC2X3") + "'));\r\nENDSEC;\r\n\r\nDATA;\r\n");
-            foreach (BaseClassIfc e in mEntities)
+            foreach (BaseClassIfc e in mEntities.Where(x => x.StepClassName != null))
                 sb.Append("#" + e.StepId + "=" + e.StepClassName + "(" + e.BuildStringSTEP() + ");\r\n");
             sb.Append("ENDSEC;\r\n\r\nEND-ISO-10303-21;\r\n");
             return sb.ToString();
@@ -116,9 +116,12 @@ namespace ZenviNia.Ifc
 
         private void ReadFile(string path)
         {
-            string text = File.ReadAllText(path);
+            string text = StripComments(File.ReadAllText(path));
             if (!text.TrimStart().StartsWith("ISO-10303-21;"))
                 throw new InvalidDataException(path + " is not an IFC (ISO 10303-21) file");
+            int schema = text.IndexOf("FILE_SCHEMA", StringComparison.OrdinalIgnoreCase);
+            if (schema >= 0 && text.IndexOf("IFC2X3", schema, StringComparison.OrdinalIgnoreCase) >= 0)
+                ModelView = ModelView.Ifc2x3NotAssigned;
             if (mTypes == null)
                 mTypes = typeof(BaseClassIfc).Assembly.GetTypes().Where(t => typeof(BaseClassIfc).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
                     .ToDictionary(t => ("IFC" + t.Name.Substring(3)).ToUpperInvariant());
@@ -142,6 +145,26 @@ namespace ZenviNia.Ifc
             foreach (BaseClassIfc e in mEntities.ToList())
                 e.linked();
             Context = mEntities.OfType<IfcProject>().FirstOrDefault();
+        }
+
+        // The text without its comments (/* to */, outside strings, across lines too).
+        private static string StripComments(string text)
+        {
+            StringBuilder sb = new StringBuilder(text.Length);
+            bool quoted = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\'')
+                    quoted = !quoted;
+                else if (!quoted && text[i] == '/' && i + 1 < text.Length && text[i + 1] == '*')
+                {
+                    int end = text.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? text.Length : end + 1;
+                    continue;
+                }
+                sb.Append(text[i]);
+            }
+            return sb.ToString();
         }
 
         // The records of the DATA section, each up to its closing semicolon outside strings.
@@ -205,7 +228,16 @@ namespace ZenviNia.Ifc
 
         public DatabaseIfc Database { get { return mDatabase; } }
         public int StepId { get { return mStepId; } }
-        internal string StepClassName { get { return ("IFC" + GetType().Name.Substring(3)).ToUpperInvariant(); } }
+        /// <summary>
+        /// The entity's name in the file's schema; null for an entity the schema has no form of.
+        /// </summary>
+        internal virtual string StepClassName { get { return ("IFC" + GetType().Name.Substring(3)).ToUpperInvariant(); } }
+
+        /// <summary>
+        /// The file is written in, or was read from, IFC2X3, whose entities often have fewer
+        /// attributes than their IFC4 forms.
+        /// </summary>
+        protected bool Ifc2x3 { get { return mDatabase != null && mDatabase.Release == ReleaseVersion.IFC2x3; } }
 
         public JObject getJson(BaseClassIfc host, SetJsonOptions options)
         {

@@ -106,6 +106,11 @@ namespace ZenviNia.Ifc
             mDecomposedBy.RelatedObjects.Add(child);
         }
 
+        /// <summary>
+        /// The height of the element's placement above the building's.
+        /// </summary>
+        internal virtual double Level { get { return 0; } }
+
         internal void AddElement(IfcProduct element)
         {
             if (mContains == null)
@@ -189,7 +194,7 @@ namespace ZenviNia.Ifc
         }
 
         /// <summary>
-        /// Metres per unit, for a length unit.
+        /// Base units (metres, newtons) per unit.
         /// </summary>
         internal double Scale { get { return mPrefix == "MILLI" ? 0.001 : mPrefix == "CENTI" ? 0.01 : mPrefix == "KILO" ? 1000 : 1; } }
 
@@ -243,6 +248,18 @@ namespace ZenviNia.Ifc
             }
         }
 
+        /// <summary>
+        /// Newtons per force unit; 1 when the file gives none.
+        /// </summary>
+        internal double ForceScale
+        {
+            get
+            {
+                IfcSIUnit u = Units.FirstOrDefault(x => x.mType == "FORCEUNIT" && x.mName == "NEWTON");
+                return u == null ? 1 : u.Scale;
+            }
+        }
+
         protected internal override string BuildStringSTEP() { return Refs(Units); }
         internal override void parseFields(List<object> f) { Units = Database.GetList<IfcSIUnit>(f[0]); }
     }
@@ -250,6 +267,7 @@ namespace ZenviNia.Ifc
     public class IfcCartesianPoint : BaseClassIfc
     {
         internal Point3d mPoint;
+        internal bool mFlat;
 
         public IfcCartesianPoint()
         {
@@ -264,9 +282,17 @@ namespace ZenviNia.Ifc
         {
         }
 
+        /// <summary>
+        /// A point of a profile's plane: x and y only.
+        /// </summary>
+        internal static IfcCartesianPoint Flat(DatabaseIfc db, double x, double y)
+        {
+            return new IfcCartesianPoint(db, x, y, 0) { mFlat = true };
+        }
+
         public Point3d Location { get { return mPoint; } }
 
-        protected internal override string BuildStringSTEP() { return "(" + Real(mPoint.X) + "," + Real(mPoint.Y) + "," + Real(mPoint.Z) + ")"; }
+        protected internal override string BuildStringSTEP() { return "(" + Real(mPoint.X) + "," + Real(mPoint.Y) + (mFlat ? "" : "," + Real(mPoint.Z)) + ")"; }
 
         internal override void parseFields(List<object> f)
         {
@@ -300,6 +326,7 @@ namespace ZenviNia.Ifc
     public class IfcAxis2Placement3D : BaseClassIfc
     {
         internal IfcCartesianPoint mLocation;
+        internal IfcDirection mAxis, mRefDirection;
 
         public IfcAxis2Placement3D()
         {
@@ -310,7 +337,32 @@ namespace ZenviNia.Ifc
             mLocation = location;
         }
 
-        protected internal override string BuildStringSTEP() { return Ref(mLocation) + ",$,$"; }
+        /// <summary>
+        /// The plane's origin, its normal as the local z axis and its x axis.
+        /// </summary>
+        internal IfcAxis2Placement3D(DatabaseIfc db, Plane plane) : this(new IfcCartesianPoint(db, plane.Origin))
+        {
+            mAxis = new IfcDirection(db, plane.ZAxis);
+            mRefDirection = new IfcDirection(db, plane.XAxis);
+        }
+
+        protected internal override string BuildStringSTEP() { return Ref(mLocation) + "," + Ref(mAxis) + "," + Ref(mRefDirection); }
+    }
+
+    public class IfcAxis2Placement2D : BaseClassIfc
+    {
+        internal IfcCartesianPoint mLocation;
+
+        public IfcAxis2Placement2D()
+        {
+        }
+
+        internal IfcAxis2Placement2D(DatabaseIfc db) : base(db)
+        {
+            mLocation = IfcCartesianPoint.Flat(db, 0, 0);
+        }
+
+        protected internal override string BuildStringSTEP() { return Ref(mLocation) + ",$"; }
     }
 
     public class IfcLocalPlacement : IfcObjectPlacement
@@ -345,6 +397,11 @@ namespace ZenviNia.Ifc
                 mPoints.Add(new IfcCartesianPoint(db, p));
         }
 
+        internal IfcPolyline(DatabaseIfc db, List<IfcCartesianPoint> points) : base(db)
+        {
+            mPoints = points;
+        }
+
         protected internal override string BuildStringSTEP() { return Refs(mPoints); }
     }
 
@@ -372,7 +429,7 @@ namespace ZenviNia.Ifc
 
     public class IfcTopologyRepresentation : BaseClassIfc
     {
-        internal string mType = "";
+        internal string mIdentifier = "Reference", mType = "";
         internal List<BaseClassIfc> mItems = new List<BaseClassIfc>();
 
         public IfcTopologyRepresentation()
@@ -388,10 +445,50 @@ namespace ZenviNia.Ifc
         protected internal override string BuildStringSTEP()
         {
             IfcProject p = Database.Context as IfcProject;
-            return Ref(p == null ? null : p.mContext) + ",'Reference'," + Str(mType) + "," + Refs(mItems);
+            return Ref(p == null ? null : p.mContext) + "," + Str(mIdentifier) + "," + Str(mType) + "," + Refs(mItems);
         }
 
         internal override void parseFields(List<object> f) { mItems = Database.GetList<BaseClassIfc>(f[3]); }
+    }
+
+    /// <summary>
+    /// A product's body: a solid swept from a profile.
+    /// </summary>
+    public class IfcShapeRepresentation : IfcTopologyRepresentation
+    {
+        public IfcShapeRepresentation()
+        {
+        }
+
+        internal IfcShapeRepresentation(IfcExtrudedAreaSolid body) : base(body, "SweptSolid")
+        {
+            mIdentifier = "Body";
+        }
+    }
+
+    /// <summary>
+    /// A profile swept along the z axis of its position by the depth.
+    /// </summary>
+    public class IfcExtrudedAreaSolid : BaseClassIfc
+    {
+        internal IfcProfileDef mSweptArea;
+        internal IfcAxis2Placement3D mPosition;
+        internal IfcDirection mDirection;
+        internal double mDepth;
+
+        public IfcExtrudedAreaSolid()
+        {
+        }
+
+        internal IfcExtrudedAreaSolid(IfcProfileDef profile, Plane position, double depth) : base(profile.Database)
+        {
+            mSweptArea = profile;
+            mPosition = new IfcAxis2Placement3D(Database, position);
+            mDirection = new IfcDirection(Database, Vector3d.ZAxis);
+            mDepth = depth;
+        }
+
+        protected internal override string BuildStringSTEP() { return Ref(mSweptArea) + "," + Ref(mPosition) + "," + Ref(mDirection) + "," + Real(mDepth); }
     }
 
     public class IfcVertexPoint : BaseClassIfc

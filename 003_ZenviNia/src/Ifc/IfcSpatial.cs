@@ -41,6 +41,7 @@ namespace ZenviNia.Ifc
         }
 
         public double Elevation { get; set; }
+        internal override double Level { get { return Elevation; } }
 
         protected internal override string BuildStringSTEP() { return ProductString() + ",$,.ELEMENT.," + Real(Elevation); }
     }
@@ -115,7 +116,7 @@ namespace ZenviNia.Ifc
 
         protected internal override string BuildStringSTEP()
         {
-            return ProductString() + "," + Refs(mU) + "," + Refs(mV) + "," + (mW == null || mW.Count == 0 ? "$" : Refs(mW)) + ",.NOTDEFINED.";
+            return ProductString() + "," + Refs(mU) + "," + Refs(mV) + "," + (mW == null || mW.Count == 0 ? "$" : Refs(mW)) + (Ifc2x3 ? "" : ",.NOTDEFINED.");
         }
     }
 
@@ -132,7 +133,8 @@ namespace ZenviNia.Ifc
             mName = name ?? "";
         }
 
-        protected internal override string BuildStringSTEP() { return Str(mName) + ",$,$"; }
+        protected internal override string BuildStringSTEP() { return Str(mName) + (Ifc2x3 ? "" : ",$,$"); }
+        internal override void parseFields(List<object> f) { mName = Text(f[0]) ?? ""; }
     }
 
     public class IfcMaterialLayer : BaseClassIfc
@@ -152,7 +154,7 @@ namespace ZenviNia.Ifc
             mName = name;
         }
 
-        protected internal override string BuildStringSTEP() { return Ref(mMaterial) + "," + Real(mThickness) + ",$," + Str(mName) + ",$,$,$"; }
+        protected internal override string BuildStringSTEP() { return Ref(mMaterial) + "," + Real(mThickness) + ",$" + (Ifc2x3 ? "" : "," + Str(mName) + ",$,$,$"); }
     }
 
     public class IfcMaterialLayerSet : BaseClassIfc
@@ -175,7 +177,95 @@ namespace ZenviNia.Ifc
         /// </summary>
         internal double pyp { get { return mLayers.Sum(l => l.mThickness) / 2; } }
 
-        protected internal override string BuildStringSTEP() { return Refs(mLayers) + "," + Str(mName) + ",$"; }
+        protected internal override string BuildStringSTEP() { return Refs(mLayers) + "," + Str(mName) + (Ifc2x3 ? "" : ",$"); }
+    }
+
+    /// <summary>
+    /// A layer set as a slab uses it: the layers run up its normal from the offset.
+    /// </summary>
+    public class IfcMaterialLayerSetUsage : BaseClassIfc
+    {
+        internal IfcMaterialLayerSet mLayerSet;
+        internal double mOffset;
+
+        public IfcMaterialLayerSetUsage()
+        {
+        }
+
+        internal IfcMaterialLayerSetUsage(IfcMaterialLayerSet layerSet, double offset) : base(layerSet.Database)
+        {
+            mLayerSet = layerSet;
+            mOffset = offset;
+        }
+
+        protected internal override string BuildStringSTEP() { return Ref(mLayerSet) + ",.AXIS3.,.POSITIVE.," + Real(mOffset) + (Ifc2x3 ? "" : ",$"); }
+    }
+
+    public class IfcRelDefinesByType : IfcRoot
+    {
+        internal List<IfcObjectDefinition> RelatedObjects = new List<IfcObjectDefinition>();
+        internal IfcObjectDefinition RelatingType;
+
+        public IfcRelDefinesByType()
+        {
+        }
+
+        internal IfcRelDefinesByType(IfcObjectDefinition related, IfcObjectDefinition type) : base(type.Database)
+        {
+            RelatedObjects.Add(related);
+            RelatingType = type;
+        }
+
+        protected internal override string BuildStringSTEP() { return RootString() + "," + Refs(RelatedObjects) + "," + Ref(RelatingType); }
+    }
+
+    /// <summary>
+    /// A beam or column in a storey, its body a profile swept along its axis: the position's
+    /// z axis, in the document's coordinates.
+    /// </summary>
+    public abstract class IfcBuildingElement : IfcProduct
+    {
+        protected IfcBuildingElement()
+        {
+        }
+
+        protected IfcBuildingElement(IfcSpatialElement host, IfcProfileDef profile, Plane position, double length) : base(host.Database)
+        {
+            ObjectPlacement = host.ObjectPlacement;
+            position.Origin -= new Vector3d(0, 0, host.Level);
+            Representation = new IfcProductDefinitionShape(new IfcShapeRepresentation(new IfcExtrudedAreaSolid(profile, position, length)));
+            host.AddElement(this);
+        }
+
+        protected abstract string PredefinedType { get; }
+
+        protected internal override string BuildStringSTEP() { return ProductString() + ",$" + (Ifc2x3 ? "" : "," + Enum(PredefinedType)); }
+    }
+
+    public class IfcBeam : IfcBuildingElement
+    {
+        public IfcBeam()
+        {
+        }
+
+        internal IfcBeam(IfcSpatialElement host, IfcProfileDef profile, Plane position, double length) : base(host, profile, position, length)
+        {
+        }
+
+        protected override string PredefinedType { get { return "BEAM"; } }
+    }
+
+    public class IfcColumn : IfcBuildingElement
+    {
+        public IfcColumn()
+        {
+        }
+
+        internal IfcColumn(IfcSpatialElement host, IfcProfileDef profile, Plane position, double length) : base(host, profile, position, length)
+        {
+        }
+
+        protected override string PredefinedType { get { return "COLUMN"; } }
     }
 
     public enum IfcSlabTypeEnum
@@ -219,8 +309,8 @@ namespace ZenviNia.Ifc
         }
 
         /// <summary>
-        /// A slab of the type in the host; its shape, the face and the layer offset, is not
-        /// written (no geometry is made for products).
+        /// A slab of the type in the host: its body the face's outline swept up the face's
+        /// normal (upward where it can be) by the type's layers, from the layer offset.
         /// </summary>
         public IfcSlab(IfcSpatialElement host, IfcSlabType type, Brep face, double offset, bool flag, List<Plane> planes, IfcRepresentationItem.ConvertCurveOptions options, List<int> stages) : base(host.Database)
         {
@@ -228,6 +318,25 @@ namespace ZenviNia.Ifc
             mOffset = offset;
             Name = type.Name;
             ObjectPlacement = host.ObjectPlacement;
+            PolyCurve outline = Curve.JoinCurves(face.DuplicateEdgeCurves(), Database.Tolerance).OfType<PolyCurve>().FirstOrDefault();
+            Plane plane;
+            if (outline == null || Plane.FitPlaneToPoints(Enumerable.Range(0, outline.SegmentCount).Select(i => outline.PointAt(i)), out plane) != PlaneFitResult.Success)
+                throw new ArgumentException("The slab's face has no planar outline");
+            if (plane.ZAxis.Z < 0)
+                plane = new Plane(plane.Origin, plane.XAxis, -plane.YAxis);
+            List<IfcCartesianPoint> points = new List<IfcCartesianPoint>();
+            for (int i = 0; i < outline.SegmentCount; i++)
+            {
+                double s, t;
+                plane.ClosestParameter(outline.PointAt(i), out s, out t);
+                points.Add(IfcCartesianPoint.Flat(Database, s, t));
+            }
+            points.Add(points[0]);
+            plane.Origin += plane.ZAxis * offset - new Vector3d(0, 0, host.Level);
+            IfcMaterialLayerSet layers = type.gen();
+            Representation = new IfcProductDefinitionShape(new IfcShapeRepresentation(new IfcExtrudedAreaSolid(new IfcArbitraryClosedProfileDef(new IfcPolyline(Database, points)), plane, 2 * layers.pyp)));
+            new IfcRelDefinesByType(this, type);
+            new IfcRelAssociatesMaterial(new IfcMaterialLayerSetUsage(layers, offset)).RelatedObjects.Add(this);
             host.AddElement(this);
         }
 

@@ -120,7 +120,7 @@ namespace ZenviNia.Ifc
         }
 
         internal IfcAnalysisModelTypeEnum mType = IfcAnalysisModelTypeEnum.LOADING_3D;
-        internal List<IfcStructuralLoadCase> LoadedBy = new List<IfcStructuralLoadCase>();
+        internal List<IfcStructuralLoadGroup> LoadedBy = new List<IfcStructuralLoadGroup>();
         internal IfcObjectPlacement mSharedPlacement;
 
         public IfcStructuralAnalysisModel()
@@ -142,13 +142,13 @@ namespace ZenviNia.Ifc
 
         protected internal override string BuildStringSTEP()
         {
-            return RootString() + ",$," + Enum(mType) + ",$," + (LoadedBy.Count == 0 ? "$" : Refs(LoadedBy)) + ",$," + Ref(mSharedPlacement);
+            return RootString() + ",$," + Enum(mType) + ",$," + (LoadedBy.Count == 0 ? "$" : Refs(LoadedBy)) + ",$" + (Ifc2x3 ? "" : "," + Ref(mSharedPlacement));
         }
 
         internal override void parseFields(List<object> f)
         {
             base.parseFields(f);
-            LoadedBy = Database.GetList<IfcStructuralLoadCase>(f[7]);
+            LoadedBy = Database.GetList<IfcStructuralLoadGroup>(f[7]);
         }
     }
 
@@ -194,7 +194,8 @@ namespace ZenviNia.Ifc
         public IfcRotationalStiffnessSelect RotationalStiffnessY { get; set; }
         public IfcRotationalStiffnessSelect RotationalStiffnessZ { get; set; }
 
-        private static string S(object v) { return v == null ? "$" : v.ToString(); }
+        // IFC2X3 gives a stiffness as a number only: a rigid direction is written as -1.
+        private string S(object v) { return v == null ? "$" : Ifc2x3 ? "-1." : v.ToString(); }
 
         protected internal override string BuildStringSTEP()
         {
@@ -205,7 +206,7 @@ namespace ZenviNia.Ifc
         {
             StepTyped t = o as StepTyped;
             StepEnum e = t == null ? null : t.Value as StepEnum;
-            return e != null && e.Name == "T";
+            return (e != null && e.Name == "T") || Number(o) < 0;
         }
 
         internal override void parseFields(List<object> f)
@@ -256,7 +257,7 @@ namespace ZenviNia.Ifc
 
         public IfcBoundaryNodeCondition AppliedCondition { get; set; }
 
-        protected internal override string BuildStringSTEP() { return ProductString() + "," + Ref(AppliedCondition) + ",$"; }
+        protected internal override string BuildStringSTEP() { return ProductString() + "," + Ref(AppliedCondition) + (Ifc2x3 ? "" : ",$"); }
 
         internal override void parseFields(List<object> f)
         {
@@ -293,7 +294,7 @@ namespace ZenviNia.Ifc
             mAxis = new IfcDirection(Database, zAxis);
         }
 
-        protected internal override string BuildStringSTEP() { return ProductString() + ",.RIGID_JOINED_MEMBER.," + Ref(mAxis); }
+        protected internal override string BuildStringSTEP() { return ProductString() + ",.RIGID_JOINED_MEMBER." + (Ifc2x3 ? "" : "," + Ref(mAxis)); }
     }
 
     public class IfcStructuralSurfaceMember : IfcStructuralMember
@@ -346,14 +347,31 @@ namespace ZenviNia.Ifc
         protected internal override string BuildStringSTEP() { return RootString() + "," + Ref(mMember) + "," + Ref(mConnection) + ",$,$,$,$"; }
     }
 
+    /// <summary>
+    /// A group of loads; in IFC2X3 a load case is one of these of the type LOAD_CASE.
+    /// </summary>
     public class IfcStructuralLoadGroup : IfcGroup
     {
+        internal string mPredefinedType = "";
+
         public IfcStructuralLoadGroup()
         {
         }
 
         protected IfcStructuralLoadGroup(DatabaseIfc db) : base(db)
         {
+        }
+
+        public IfcActionTypeEnum ActionType { get; set; }
+        public IfcActionSourceTypeEnum ActionSource { get; set; }
+        internal IEnumerable<IfcStructuralAction> Actions { get { return Members.OfType<IfcStructuralAction>(); } }
+
+        internal override void parseFields(List<object> f)
+        {
+            base.parseFields(f);
+            mPredefinedType = f[5] is StepEnum ? ((StepEnum)f[5]).Name : "";
+            ActionType = EnumValue(f[6], IfcActionTypeEnum.NOTDEFINED);
+            ActionSource = EnumValue(f[7], IfcActionSourceTypeEnum.NOTDEFINED);
         }
     }
 
@@ -369,12 +387,11 @@ namespace ZenviNia.Ifc
         public IfcStructuralLoadCase(IfcStructuralAnalysisModel model, string name) : base(model.Database)
         {
             Name = name;
+            mPredefinedType = "LOAD_CASE";
             model.LoadedBy.Add(this);
         }
 
-        public IfcActionTypeEnum ActionType { get; set; }
-        public IfcActionSourceTypeEnum ActionSource { get; set; }
-        internal IEnumerable<IfcStructuralAction> Actions { get { return Members.OfType<IfcStructuralAction>(); } }
+        internal override string StepClassName { get { return Ifc2x3 ? "IFCSTRUCTURALLOADGROUP" : base.StepClassName; } }
 
         public void AddStructuralPointLoad(string name, List<IfcStructuralPointConnection> points, IfcStructuralLoadSingleForce load, bool global, List<int> stages)
         {
@@ -404,14 +421,7 @@ namespace ZenviNia.Ifc
 
         protected internal override string BuildStringSTEP()
         {
-            return RootString() + ",$,.LOAD_CASE.," + Enum(ActionType) + "," + Enum(ActionSource) + ",$,$,$";
-        }
-
-        internal override void parseFields(List<object> f)
-        {
-            base.parseFields(f);
-            ActionType = EnumValue(f[6], IfcActionTypeEnum.NOTDEFINED);
-            ActionSource = EnumValue(f[7], IfcActionSourceTypeEnum.NOTDEFINED);
+            return RootString() + ",$,.LOAD_CASE.," + Enum(ActionType) + "," + Enum(ActionSource) + ",$,$" + (Ifc2x3 ? "" : ",$");
         }
     }
 
@@ -538,6 +548,9 @@ namespace ZenviNia.Ifc
             mDistance = distance;
         }
 
+        // IFC2X3 has no load configuration: its action carries the force itself.
+        internal override string StepClassName { get { return Ifc2x3 ? null : base.StepClassName; } }
+
         protected internal override string BuildStringSTEP() { return Str(Name) + ",(" + Ref(mLoad) + "),((" + Real(mDistance) + "))"; }
     }
 
@@ -565,7 +578,8 @@ namespace ZenviNia.Ifc
 
         protected string ActionString()
         {
-            return ProductString() + "," + Ref(mLoad) + "," + (mGlobal ? ".GLOBAL_COORDS." : ".LOCAL_COORDS.") + ",.F.";
+            IfcStructuralLoadConfiguration conf = mLoad as IfcStructuralLoadConfiguration;
+            return ProductString() + "," + Ref(Ifc2x3 && conf != null ? conf.mLoad : mLoad) + "," + (mGlobal ? ".GLOBAL_COORDS." : ".LOCAL_COORDS.") + ",.F." + (Ifc2x3 ? ",$" : "");
         }
 
         internal override void parseFields(List<object> f)
@@ -603,15 +617,48 @@ namespace ZenviNia.Ifc
         {
             mProjected = projected;
             mType = type;
+            // In IFC2X3 a load at a distance along the member is a point action at that point.
+            IfcStructuralLoadConfiguration conf = load as IfcStructuralLoadConfiguration;
+            IfcEdge edge = member.Topology<IfcEdge>();
+            if (Ifc2x3 && conf != null && edge != null)
+            {
+                Point3d a = edge.mStart.mPoint.Location, b = edge.mEnd.mPoint.Location;
+                Point3d at = a + (b - a) * (a.DistanceTo(b) > 0 ? conf.mDistance / a.DistanceTo(b) : 0);
+                Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(new IfcVertexPoint(new IfcCartesianPoint(Database, at)), "Vertex"));
+            }
         }
 
-        protected internal override string BuildStringSTEP() { return ActionString() + "," + (mProjected ? ".PROJECTED_LENGTH." : ".TRUE_LENGTH.") + "," + Enum(mType); }
+        internal override string StepClassName
+        {
+            get { return !Ifc2x3 ? base.StepClassName : mLoad is IfcStructuralLoadConfiguration ? "IFCSTRUCTURALPOINTACTION" : "IFCSTRUCTURALLINEARACTION"; }
+        }
+
+        protected internal override string BuildStringSTEP()
+        {
+            string projected = mProjected ? ".PROJECTED_LENGTH." : ".TRUE_LENGTH.";
+            if (Ifc2x3)
+                return ActionString() + (mLoad is IfcStructuralLoadConfiguration ? "" : "," + projected);
+            return ActionString() + "," + projected + "," + Enum(mType);
+        }
 
         internal override void parseFields(List<object> f)
         {
             base.parseFields(f);
             mProjected = f[10] is StepEnum && ((StepEnum)f[10]).Name == "PROJECTED_LENGTH";
             mType = EnumValue(f[11], IfcStructuralCurveActivityTypeEnum.CONST);
+        }
+    }
+
+    /// <summary>
+    /// IFC2X3's constant load along a curve member.
+    /// </summary>
+    public class IfcStructuralLinearAction : IfcStructuralCurveAction
+    {
+        internal override void parseFields(List<object> f)
+        {
+            base.parseFields(f);
+            mProjected = f[11] is StepEnum && ((StepEnum)f[11]).Name == "PROJECTED_LENGTH";
+            mType = IfcStructuralCurveActivityTypeEnum.CONST;
         }
     }
 
@@ -628,7 +675,7 @@ namespace ZenviNia.Ifc
             mProjected = projected;
         }
 
-        protected internal override string BuildStringSTEP() { return ActionString() + "," + (mProjected ? ".PROJECTED_LENGTH." : ".TRUE_LENGTH.") + ",.CONST."; }
+        protected internal override string BuildStringSTEP() { return ActionString() + "," + (mProjected ? ".PROJECTED_LENGTH." : ".TRUE_LENGTH.") + (Ifc2x3 ? "" : ",.CONST."); }
     }
 
     public class IfcRelConnectsStructuralActivity : IfcRoot

@@ -58,6 +58,28 @@ namespace ZenviNia.Structure
         {
             internal Dictionary<int, Ifc.IfcSlabType> cqg = new Dictionary<int, Ifc.IfcSlabType>();
             internal Dictionary<int, Ifc.IfcMaterial> mMaterials = new Dictionary<int, Ifc.IfcMaterial>();
+            internal Dictionary<int, Ifc.IfcProfileDef> mProfiles = new Dictionary<int, Ifc.IfcProfileDef>();
+            internal Dictionary<StructObj, List<Ifc.IfcRelAssociates>> mAssociations = new Dictionary<StructObj, List<Ifc.IfcRelAssociates>>();
+
+            /// <summary>
+            /// Ties the item to what the owner (a section or 2D property) is made of: the
+            /// relationships are made with the first item, named and numbered as the owner.
+            /// </summary>
+            internal void Associate(StructObj owner, Ifc.IfcObjectDefinition item, Func<List<Ifc.IfcRelAssociates>> make)
+            {
+                List<Ifc.IfcRelAssociates> rels;
+                if (!mAssociations.TryGetValue(owner, out rels))
+                {
+                    mAssociations[owner] = rels = make();
+                    foreach (Ifc.IfcRelAssociates r in rels)
+                    {
+                        r.Name = owner.Name;
+                        r.Description = owner.ID.ToString();
+                    }
+                }
+                foreach (Ifc.IfcRelAssociates r in rels)
+                    r.RelatedObjects.Add(item);
+            }
         }
     }
 

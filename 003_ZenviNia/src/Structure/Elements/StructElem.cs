@@ -233,13 +233,34 @@ namespace ZenviNia.Structure.Elements
         }
 
         /// <summary>
-        /// Physical products are not made, so every element is left out of that pass.
+        /// The element has no physical shape to export: only a curve element with a section of a
+        /// known shape and a surface element with a 2D property have one.
         /// </summary>
-        internal bool pwr { get { return true; } }
+        internal bool pwr
+        {
+            get
+            {
+                if (mModel == null)
+                    return true;
+                if (dnp())
+                    return mModel.Database.S2Dpropes[m_prop] == null;
+                StructPropSec sec = mModel.Database.Sections[m_prop];
+                return !dno() || sec == null || sec.Outline() == null;
+            }
+        }
 
         private StructNode Node(int i)
         {
             return mModel == null || Nodes == null || i >= Nodes.Length ? null : mModel.Database.Nodes[Nodes[i]];
+        }
+
+        /// <summary>
+        /// The end (0 or 1) of a beam as its offset moves it from its node.
+        /// </summary>
+        private Point3d EndPoint(int i)
+        {
+            Point3d p = Node(i).LocalPoint;
+            return Offsets != null && i < Offsets.Length && Offsets[i].IsValid ? p + Offsets[i] : p;
         }
 
         private List<Point3d> NodePoints()
@@ -466,9 +487,7 @@ namespace ZenviNia.Structure.Elements
                     return null;
                 // The section's outline stands in the plane across the axis, at the start as the
                 // end offsets move it, and is swept to the end.
-                for (int i = 0; Offsets != null && i < 2 && i < Offsets.Length; i++)
-                    if (Offsets[i].IsValid)
-                        pts[i] += Offsets[i];
+                pts = new List<Point3d> { EndPoint(0), EndPoint(1) };
                 Plane p = OrientationPlane();
                 Plane sp = new Plane(pts[0], p.YAxis, p.ZAxis);
                 Brep[] face = Brep.CreatePlanarBreps(outline.Select(l => (Curve)new PolylineCurve(l.Concat(l.Take(1)).Select(q => sp.PointAt(q.X, q.Y)))));
@@ -529,19 +548,88 @@ namespace ZenviNia.Structure.Elements
             {
                 Plane p = OrientationPlane();
                 IfcMember = new IfcStructuralCurveMember(am, connections[0], connections[1], p.ZAxis, mID) { Guid = mGuid, Name = m_sName };
+                StructPropSec sec = mModel.Database.Sections[m_prop];
+                if (sec != null)
+                    sec.ifcAssociate(IfcMember, am.Database, cache);
             }
             else if (connections.Count > 2)
             {
                 Struct2DProp prop = mModel.Database.S2Dpropes[m_prop];
                 IfcMember = new IfcStructuralSurfaceMember(am, connections, prop == null ? double.NaN : prop.mThickness, mID) { Guid = mGuid, Name = m_sName };
+                if (prop != null)
+                    prop.ifcAssociate(IfcMember, am.Database, cache);
             }
         }
 
         /// <summary>
-        /// Physical products are not made (see pwr).
+        /// The element that runs on from this one through the node: a curve element of the same
+        /// section, in line with it, that no product holds yet, when no other element uses the
+        /// node. Null when there is none.
+        /// </summary>
+        private StructElem RunsOn(int node, Vector3d dir, StructureAnalysisModel.ConvertToIfcOptions options)
+        {
+            List<StructElem> users = mModel.Database.Elements.Where(e => e.dnu(node)).ToList();
+            StructElem next = users.Count == 2 ? users.First(e => e != this) : null;
+            if (next == null || !next.dno() || next.m_prop != m_prop || next.dnm != null || (options.IgnoreDummyElements && next.mDummy))
+                return null;
+            Vector3d d = next.EndPoint(1) - next.EndPoint(0);
+            d.Unitize();
+            return Vector3d.CrossProduct(dir, d).Length < 1e-6 ? next : null;
+        }
+
+        /// <summary>
+        /// The element's physical product, in the storey it stands in (the highest at or below
+        /// its lowest node). A surface element's face joins its 2D property's face set there,
+        /// from which the slabs are made; a curve element becomes a beam, or a column when it is
+        /// vertical and options.VerticalElementsAsColumns, its body the section's profile swept
+        /// along its axis in its orientation plane. With options.MergeAdjacentCurveElements the
+        /// elements that run on from it in line make one product with it.
         /// </summary>
         internal void dpd(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.fi cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
         {
+            List<Point3d> pts = NodePoints();
+            if (pts == null || dnm != null || (options.IgnoreDummyElements && mDummy))
+                return;
+            double low = pts.Min(q => q.Z);
+            IfcStructuralSurfaceMember.abw group = storeyGroups.LastOrDefault(g => g.ihl.Level <= low + mModel.Database.cqv) ?? storeyGroups[0];
+            DatabaseIfc db = building.Database;
+            if (dnp())
+            {
+                IfcConnectedFaceSet faces;
+                if (!group.ihn.TryGetValue(m_prop, out faces))
+                    group.ihn[m_prop] = faces = new IfcConnectedFaceSet(db);
+                faces.CfsFaces.Add(new IfcFace(new IfcPolyLoop(db, pts.Select(q => new IfcCartesianPoint(db, q)))));
+                return;
+            }
+            Point3d a = EndPoint(0), b = EndPoint(1);
+            Vector3d dir = b - a;
+            dir.Unitize();
+            List<StructElem> run = new List<StructElem> { this };
+            for (int end = 0; end < 2 && options.MergeAdjacentCurveElements; end++)
+            {
+                int node = Nodes[end];
+                for (StructElem next = RunsOn(node, dir, options); next != null && !run.Contains(next); next = next.RunsOn(node, dir, options))
+                {
+                    run.Add(next);
+                    int far = next.Nodes[0] == node ? 1 : 0;
+                    node = next.Nodes[far];
+                    if (end == 0)
+                        a = next.EndPoint(far);
+                    else
+                        b = next.EndPoint(far);
+                }
+            }
+            StructPropSec sec = mModel.Database.Sections[m_prop];
+            Plane p = OrientationPlane();
+            Plane position = new Plane(a, p.YAxis, p.ZAxis);
+            IfcProduct product;
+            if (options.VerticalElementsAsColumns && Math.Abs(dir.Z) >= Math.Cos(db.ToleranceAngleRadians))
+                product = new IfcColumn(group.ihl, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
+            else
+                product = new IfcBeam(group.ihl, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
+            sec.ifcAssociate(product, db, cache);
+            foreach (StructElem e in run)
+                e.dnm = product;
         }
     }
 }

@@ -83,6 +83,14 @@ namespace ZenviNia.Structure.Props
             return null;
         }
 
+        /// <summary>
+        /// The shape as an IFC profile of the name; null when it has none.
+        /// </summary>
+        internal virtual IfcProfileDef ifcProfile(DatabaseIfc db, string name)
+        {
+            return null;
+        }
+
         protected static List<Point3d> Box(double width, double depth)
         {
             double x = width / 2, y = depth / 2;
@@ -110,6 +118,7 @@ namespace ZenviNia.Structure.Props
     {
         internal double h, b;
         internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { Box(b, h) } : null; }
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcRectangleProfileDef(db, name, b, h); }
     }
 
     public class StructRHSProperties : StructRectProperties
@@ -129,12 +138,15 @@ namespace ZenviNia.Structure.Props
                 o.Add(Box(b - 2 * tw, h - 2 * Flange));
             return o;
         }
+
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcRectangleHollowProfileDef(db, name, b, h, tw); }
     }
 
     public class StructCircProperties : StructBaseProperties
     {
         internal double d;
         internal override List<List<Point3d>> Outline() { return d > 0 ? new List<List<Point3d>> { Ring(d) } : null; }
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcCircleProfileDef(db, name, d / 2); }
     }
 
     public class StructCHSProperties : StructCircProperties
@@ -148,12 +160,15 @@ namespace ZenviNia.Structure.Props
                 o.Add(Ring(d - 2 * t));
             return o;
         }
+
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcCircleHollowProfileDef(db, name, d / 2, t); }
     }
 
     public class StructIProperties : StructBaseProperties
     {
         internal double h, b, tw, tf, r = double.NaN, er = double.NaN;
         internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, b, tf, b, tf) } : null; }
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcIShapeProfileDef(db, name, b, h, tw, tf, r); }
     }
 
     /// <summary>
@@ -164,6 +179,7 @@ namespace ZenviNia.Structure.Props
     {
         internal double dbf, dbi, dbh;
         internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, dbf, dbi, b, dbh) } : null; }
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcAsymmetricIShapeProfileDef(db, name, b, h, tw, dbh, dbf, dbi); }
     }
 
     public class StructMaterial : StructObj
@@ -292,6 +308,42 @@ namespace ZenviNia.Structure.Props
         }
 
         /// <summary>
+        /// The section's profile, made once an export; null when the section has no shape.
+        /// </summary>
+        internal IfcProfileDef ifcProfile(DatabaseIfc db, StructureModel.fi cache)
+        {
+            IfcProfileDef p;
+            initSection(false);
+            if (!cache.mProfiles.TryGetValue(mID, out p))
+                cache.mProfiles[mID] = p = GGLibProfile == null ? null : GGLibProfile.ifcProfile(db, Name);
+            return p;
+        }
+
+        /// <summary>
+        /// Ties the item to the section's profile and material: in IFC4 a material profile set,
+        /// in IFC2X3 the profile's properties and the material.
+        /// </summary>
+        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.fi cache)
+        {
+            cache.Associate(this, item, () =>
+            {
+                IfcProfileDef profile = ifcProfile(db, cache);
+                IfcMaterial material = mMaterial == null ? null : mMaterial.cou(db, cache);
+                List<IfcRelAssociates> rels = new List<IfcRelAssociates>();
+                if (profile != null && db.Release != ReleaseVersion.IFC2x3)
+                    rels.Add(new IfcRelAssociatesMaterial(new IfcMaterialProfileSet(new IfcMaterialProfile(Name, material, profile))));
+                else
+                {
+                    if (profile != null)
+                        rels.Add(new IfcRelAssociatesProfileProperties(new IfcGeneralProfileProperties(Name, profile)));
+                    if (material != null)
+                        rels.Add(new IfcRelAssociatesMaterial(material));
+                }
+                return rels;
+            });
+        }
+
+        /// <summary>
         /// The sub-layer of the 3D layer named after the section.
         /// </summary>
         internal int get3DLayer(RhinoDoc doc)
@@ -325,6 +377,16 @@ namespace ZenviNia.Structure.Props
 
         internal Struct2DProp(int id, string name) : base(id, name)
         {
+        }
+
+        /// <summary>
+        /// Ties the item to the property's material.
+        /// </summary>
+        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.fi cache)
+        {
+            StructMaterial material = mModel == null ? null : mModel.Database.Materials[mMatIndex];
+            if (material != null)
+                cache.Associate(this, item, () => new List<IfcRelAssociates> { new IfcRelAssociatesMaterial(material.cou(db, cache)) });
         }
 
         internal int get3DLayer(RhinoDoc doc)
