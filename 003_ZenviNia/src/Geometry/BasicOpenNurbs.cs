@@ -28,6 +28,15 @@ namespace ZenviNia.Geometry
         }
 
         /// <summary>
+        /// The corners of each closed loop of the brep's edges.
+        /// </summary>
+        public static List<List<Point3d>> Loops(Brep brep, double tol)
+        {
+            return Curve.JoinCurves(brep.DuplicateEdgeCurves(), tol).OfType<PolyCurve>()
+                .Select(c => Enumerable.Range(0, c.SegmentCount).Select(k => c.PointAt(k)).ToList()).ToList();
+        }
+
+        /// <summary>
         /// The solid swept by moving a face along dir: the face, a side face on every edge and,
         /// with cap, the moved face.
         /// </summary>

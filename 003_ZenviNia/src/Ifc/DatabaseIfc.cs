@@ -120,7 +120,8 @@ namespace ZenviNia.Ifc
             if (!text.TrimStart().StartsWith("ISO-10303-21;"))
                 throw new InvalidDataException(path + " is not an IFC (ISO 10303-21) file");
             int schema = text.IndexOf("FILE_SCHEMA", StringComparison.OrdinalIgnoreCase);
-            if (schema >= 0 && text.IndexOf("IFC2X3", schema, StringComparison.OrdinalIgnoreCase) >= 0)
+            int schemaEnd = schema < 0 ? -1 : text.IndexOf(';', schema);
+            if (schemaEnd > 0 && text.Substring(schema, schemaEnd - schema).IndexOf("IFC2X3", StringComparison.OrdinalIgnoreCase) >= 0)
                 ModelView = ModelView.Ifc2x3NotAssigned;
             if (mTypes == null)
                 mTypes = typeof(BaseClassIfc).Assembly.GetTypes().Where(t => typeof(BaseClassIfc).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)

@@ -318,17 +318,17 @@ namespace ZenviNia.Ifc
             mOffset = offset;
             Name = type.Name;
             ObjectPlacement = host.ObjectPlacement;
-            PolyCurve outline = Curve.JoinCurves(face.DuplicateEdgeCurves(), Database.Tolerance).OfType<PolyCurve>().FirstOrDefault();
+            List<Point3d> outline = Geometry.BasicOpenNurbs.Loops(face, Database.Tolerance).FirstOrDefault();
             Plane plane;
-            if (outline == null || Plane.FitPlaneToPoints(Enumerable.Range(0, outline.SegmentCount).Select(i => outline.PointAt(i)), out plane) != PlaneFitResult.Success)
+            if (outline == null || Plane.FitPlaneToPoints(outline, out plane) != PlaneFitResult.Success)
                 throw new ArgumentException("The slab's face has no planar outline");
             if (plane.ZAxis.Z < 0)
                 plane = new Plane(plane.Origin, plane.XAxis, -plane.YAxis);
             List<IfcCartesianPoint> points = new List<IfcCartesianPoint>();
-            for (int i = 0; i < outline.SegmentCount; i++)
+            foreach (Point3d corner in outline)
             {
                 double s, t;
-                plane.ClosestParameter(outline.PointAt(i), out s, out t);
+                plane.ClosestParameter(corner, out s, out t);
                 points.Add(IfcCartesianPoint.Flat(Database, s, t));
             }
             points.Add(points[0]);

@@ -102,8 +102,7 @@ namespace ZenviNia.Structure.StructLoads
                 for (int f = 0; lc != null && f < b.Faces.Count; f++)
                 {
                     Brep face = b.Faces[f].ToBrep();
-                    List<List<Point3d>> loops = Curve.JoinCurves(face.DuplicateEdgeCurves(), tol).OfType<PolyCurve>()
-                        .Select(c => Enumerable.Range(0, c.SegmentCount).Select(k => c.PointAt(k)).ToList()).ToList();
+                    List<List<Point3d>> loops = Geometry.BasicOpenNurbs.Loops(face, tol);
                     Plane pl;
                     if (loops.Count == 0 || Plane.FitPlaneToPoints(loops.SelectMany(l => l), out pl) != PlaneFitResult.Success)
                         continue;
