@@ -29,6 +29,8 @@ namespace ZenviNia
             // cancels.
             while (res == Rhino.Input.GetResult.Option)
                 res = go.Get();
+            if (res == Rhino.Input.GetResult.Cancel)
+                return Result.Cancel;
             // The empty file name and the interactive flag are forwarded; scripted runs pass
             // false.
             return GGRhinoUtil.Instance.openModel(doc,"", tgl.CurrentValue, mode == Rhino.Commands.RunMode.Interactive) ? Result.Success : Result.Failure;

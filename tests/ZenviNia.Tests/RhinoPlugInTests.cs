@@ -111,6 +111,7 @@ namespace ZenviNia.Tests
             Assert.Contains("Unable to import", text);
             Assert.Contains("ggImportMidas: Failure", Run("ggImportMidas File " + model));
             Assert.Contains("No licence has been granted", Run("ggImportMidas Input=Clipboard"));
+            Assert.Contains("ggImportMidas: Cancel", Run("ggImportMidas Input=Clipboard _Escape"));
             Assert.Empty(ggGHUtil.mModel.Database.Nodes);
             Assert.Empty(mDoc.Objects);
         }
