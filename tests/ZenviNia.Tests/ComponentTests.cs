@@ -34,6 +34,7 @@ namespace ZenviNia.Tests
             // A node as the orientation goes on to the allocation, as the other forms do.
             Assert.Contains(licence, Errors(Solve(new ggMidasCreateBeam(), new GH_Integer(3), Node(1), Node(2), Node(3))));
             Assert.Contains(licence, Errors(Solve(new ggCreateArea(), new GH_Integer(1), new GH_Integer(1), new GH_Integer(1), new GH_Integer(2), new GH_Integer(3), new GH_Integer(4))));
+            Assert.Contains(licence, Errors(Solve(new ggCreateArea(), new GH_Integer(1), new GH_Integer(1), new GH_ObjectWrapper(new Rhino.Geometry.Point(new Point3d(5, 5, 0))), new GH_Integer(2), new GH_Integer(3), new GH_Integer(4))));
             Mesh mesh = new Mesh();
             mesh.Vertices.Add(new Point3d(0, 0, 0));
             mesh.Vertices.Add(new Point3d(1, 0, 0));
@@ -221,15 +222,27 @@ namespace ZenviNia.Tests
             Assert.Empty(Out(wrong, 0));
         }
 
+        private class Release : ggMidasParamBeamRelease
+        {
+            internal void CloseThenEscape()
+            {
+                Menu_LoftOptionsClosed(null, System.EventArgs.Empty);
+                Menu_LoftOptionsKeyDown(null, new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Escape));
+            }
+        }
+
         [Fact]
         public void ParamsKeepTheirDataAndRestoreItOnEscape()
         {
             Model();
-            ggMidasParamBeamRelease p = new ggMidasParamBeamRelease();
+            Release p = new Release();
             GH_ElemRelease first = new GH_ElemRelease(new StructElementRelease(true, false, false, false, false, false));
             p.SetPersistentData(first);
             System.Windows.Forms.ToolStripDropDown menu = new System.Windows.Forms.ContextMenuStrip();
             Assert.True(p.AppendMenuItems(menu));
+            // The menu may close before the Escape key reaches it.
+            p.CloseThenEscape();
+            Assert.True(p.PersistentData.get_FirstItem(true).Value.x);
             Assert.Equal(GH_GetterResult.success, p.PromptSingular());
             Assert.False(p.PersistentData.get_FirstItem(true).Value.x);
             ggMidasParamNodeRestraint r = new ggMidasParamNodeRestraint();

@@ -19,7 +19,7 @@ namespace ZenviNia.SectionCatalogue
         return mRegions;
       }
     }
-    public void getTitles()
+    public string getTitles()
     {
       string title = "";
       if (mRegions == null)
@@ -36,6 +36,7 @@ namespace ZenviNia.SectionCatalogue
             title = title + "\t\t" + sp.Title + "\n";
         }
       }
+      return title;
     }
   }
 }

@@ -158,10 +158,10 @@ namespace ZenviNia.DSTV
                 // reset it to Plane.Unset to rebuild it.
                 if (workingPlane.IsValid == false)
                 {
-                    // KJ gives the X direction; crossing the KR offset with X gives the plane's Y
-                    // direction, so KR only needs to lie off the X line.
+                    // KJ gives the X direction; the KR offset, squared to X by the plane, gives its
+                    // Y direction, so KR only needs to lie off the X line.
                     Vector3d axisX = KJ.point - KI.point, pt = KR.point - KI.point;
-                    workingPlane = new Plane(KI.point, axisX, Vector3d.CrossProduct(pt, axisX));
+                    workingPlane = new Plane(KI.point, axisX, pt);
                 }
                 return workingPlane;
             }
@@ -196,13 +196,13 @@ namespace ZenviNia.DSTV
         }
         protected override string BuildStringSTEP()
         {
-            // Fields are joined with '.' while Parse reads them back through ParserSTEP, so both
+            // Fields are joined with ',' as Parse reads them back through ParserSTEP, so both
             // sides must use the same separator.
             string output = ParserSTEP.IntOptionalToString(mNO) +
-                                '.' + ParserSTEP.DoubleOptionalToString(X) +
-                                '.' + ParserSTEP.DoubleOptionalToString(Y) +
-                                '.' + ParserSTEP.DoubleOptionalToString(Z) +
-                                '.' + ParserSTEP.DoubleOptionalToString(mZr);
+                                ',' + ParserSTEP.DoubleOptionalToString(X) +
+                                ',' + ParserSTEP.DoubleOptionalToString(Y) +
+                                ',' + ParserSTEP.DoubleOptionalToString(Z) +
+                                ',' + ParserSTEP.DoubleOptionalToString(mZr);
             return output;
         }
         internal static Vertex Parse(string str)

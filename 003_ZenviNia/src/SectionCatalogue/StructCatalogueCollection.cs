@@ -32,7 +32,7 @@ namespace ZenviNia.SectionCatalogue
         /// <summary>
         /// Collects all registry, profile and section titles in the catalogue.
         /// </summary>
-        public void getTitles()
+        public string getTitles()
         {
             string titles = "";
             // This repeats the lazy check from regCollection because the loop below reads the
@@ -52,6 +52,7 @@ namespace ZenviNia.SectionCatalogue
                         titles += ("," + section.Title + ";");
                 }
             }
+            return titles;
         }
     }
 }

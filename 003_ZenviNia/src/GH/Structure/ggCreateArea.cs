@@ -103,9 +103,8 @@ namespace ZenviNia.GH.Structure
                         node0 = (ghn0 as GH_StructPointRef).Value.ID;
                     else
                     {
-                        // Corner P0 only tries the secondary conversion, whereas P1 to P3 try
-                        // primary first and then secondary.
-                        if (!Grasshopper.Kernel.GH_Convert.ToPoint3d(ghn0, ref p0, GH_Conversion.Secondary))
+                        // Each corner tries the primary conversion first and then the secondary.
+                        if (!Grasshopper.Kernel.GH_Convert.ToPoint3d(ghn0, ref p0, GH_Conversion.Both))
                             return;
                     }
                 }

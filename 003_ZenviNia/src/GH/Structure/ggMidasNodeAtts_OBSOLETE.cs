@@ -147,9 +147,9 @@ namespace ZenviNia.GH.Structure
         }
         protected void Menu_LoftOptionsClosed(System.Object sender, EventArgs e)
         {
-            // The snapshot is dropped on close, so a later Escape without reopening restores
-            // nothing.
-            m_old_options.Clear();
+            // The snapshot is dropped on close, so a later Escape without reopening keeps the
+            // data as it is.
+            m_old_options = null;
         }
         protected override GH_GetterResult Prompt_Plural(ref List<GH_NodeRestraint> values)
         {
@@ -170,9 +170,11 @@ namespace ZenviNia.GH.Structure
                 // opened.
                 case System.Windows.Forms.Keys.Escape:
                 case System.Windows.Forms.Keys.Cancel:
-                    PersistentData.Clear();
                     if (m_old_options != null)
+                    {
+                        PersistentData.Clear();
                         PersistentData.AppendRange(m_old_options);
+                    }
                     break;
                 // Return replaces all persistent data with the one restraint read back from the
                 // editor.

@@ -55,8 +55,9 @@ namespace ZenviNia.GH.Structure
         }
         protected void Menu_LoftOptionsClosed(object sender, EventArgs e)
         {
-            // The snapshot is only needed while the menu is open.
-            this.m_old_options.Clear();
+            // The snapshot is only needed while the menu is open; an Escape after the close keeps
+            // the data as it is.
+            this.m_old_options = null;
         }
         protected override GH_GetterResult Prompt_Plural(ref List<GH_ElemRelease> values)
         {
@@ -84,9 +85,11 @@ namespace ZenviNia.GH.Structure
                 case Keys.Escape:
                     {
                         // The previous values are put back and the solution recomputes.
-                        base.PersistentData.Clear();
                         if (this.m_old_options != null)
+                        {
+                            base.PersistentData.Clear();
                             base.PersistentData.AppendRange(this.m_old_options);
+                        }
                         this.ExpireSolution(true);
                         return;
                     }
