@@ -604,23 +604,25 @@ namespace ZenviNia.Structure
             vals.Add(l1.mID);
             vals.Add(newLineID);
             int k;
-            // Other areas sharing the split line get the same pair of line IDs. This area is
-            // skipped here because its loop is rebuilt just below.
+            // Other areas sharing the split line get the same pair of line IDs, in order from the
+            // end of l1 away from the new node. This area is skipped here because its loop is
+            // rebuilt just below.
+            int far = l1.mNodeIDs[0] == nodeID ? l1.mNodeIDs[1] : l1.mNodeIDs[0];
             for (k=0; k < mID; k++)
             {
                 StructArea a1 = mModel.Database.StructuralSurfaceMembers[k];
                 if (a1 != null)
-                    a1.InsertNewLineOnBranch(l1.mID, vals, l1.mNodeIDs[0]);
+                    a1.InsertNewLineOnBranch(l1.mID, vals, far);
             }
             fc = mModel.Database.StructuralSurfaceMembers.Last;
             for (k = mID+1; k <= fc; k++)
             {
                 StructArea a1 = mModel.Database.StructuralSurfaceMembers[k];
                 if (a1 != null)
-                    a1.InsertNewLineOnBranch(l1.mID, vals, l1.mNodeIDs[0]);
+                    a1.InsertNewLineOnBranch(l1.mID, vals, far);
             }
-            // Rebuilds the loop with newLineID placed right after the split line. The area is then
-            // left with only this one loop.
+            // Rebuilds the split loop with newLineID placed right after the split line; the other
+            // loops stay as they are.
             List<int> temp = new List<int>(mFaces.Count + 1);
             k = 0;
             for (; k <= line; k++)
@@ -628,8 +630,7 @@ namespace ZenviNia.Structure
             temp.Add(newLineID);
             for (int i = old.mLines.Count; k < i; k++)
                 temp.Add(old.mLines[k]);
-            mFaces = new List<FaceLoop>();
-            mFaces.Add(new FaceLoop(temp));
+            mFaces[loop] = new FaceLoop(temp);
             Rhino.RhinoDoc doc = Rhino.RhinoDoc.ActiveDoc;
             if (doc != null)
             {
@@ -686,7 +687,8 @@ namespace ZenviNia.Structure
                         while (line < cnt)
                             temp.Add(f.mLines[line++]);
                         f.mLines = temp;
-                        AddToActiveDocument(doc);
+                        if (doc != null)
+                            AddToActiveDocument(doc);
                     }
                     else
                         temp.Add(f.mLines[line]);
