@@ -189,6 +189,7 @@ namespace ZenviNia.Tests
             ggCreateElasticLinkCompressionTension l = Solve(new ggCreateElasticLinkCompressionTension(), Node(1), Node(3), new GH_Boolean(false), new GH_Number(500), new GH_String("L"));
             ElasticLinkAxial link = (ElasticLinkAxial)One<GH_StructObj>(l).Value;
             Assert.Equal("Tension_Only_Link", link.mType);
+            Assert.Equal(11, link.ToString().Split(',').Length);
             Assert.Equal(3, link.mSlaveID);
             Assert.Same(link, m.Database.Constraints[link.ID]);
             Assert.Empty(Out(Solve(new ggCreateElasticLinkCompressionTension(), Node(1), Node(3), new GH_Boolean(true), new GH_Number(0)), 0));

@@ -68,11 +68,34 @@ namespace ZenviNia.Tests
             Assert.Equal("GEN_REV\t", lines[1]);
             Assert.Contains("MAT\t1\t0\tSteel\t\t210000000000\t0\t0\t0\t0", lines);
             Assert.Contains("MEMBER\tSUPPORT\t1\t111000\t\"Pin\"", lines);
-            Assert.Contains(lines, l => l.StartsWith("NODE\tREST\t4\tFIXFIXFREEFIXFIXFIX25\t0"));
+            Assert.Contains(lines, l => l.StartsWith("NODE\tREST\t4\tFIX\tFIX\tFREE\tFIX\tFIX\tFIX\t25\t0"));
             Assert.Contains("SET_SECTION\tANGLE\t\tMAT\t1\tIPE200\t0\tCSI\t1\t0.2\t0.1\t0.0056\t0.0085\t0.1\t0.0085\t0\t0\t", lines);
             Assert.Contains("NODE\t2\t0\t0\t-10\t0\t0\t0\t\"G\"", lines);
             Assert.Contains("\"G\"", lines);
             Assert.Contains("SET\tRELAX_STAGE\tS1\t10\t20\t30", lines);
+            // A path with no extension, a load of a missing case and a comma culture.
+            m.Database.Materials[1].cog = 0.3;
+            m.Database.Nodes[2].LocalPoint = new Point3d(5.5, 0, 0);
+            m.Database.LoadTotal.Add(new StructLoadNode(2, 7, 0, new Vector3d(0, 0, -1), Vector3d.Zero) { ID = 3 });
+            path = TestHost.Temp("export");
+            InCommaCulture(() => Assert.True(m.ExportText(new StructureAnalysisModel.BakeOptions { DocumentPath = path }, ref none)));
+            lines = File.ReadAllLines(path);
+            Assert.Contains("MAT\t1\t0\tSteel\t\t210000000000\t0.3\t0\t0\t0", lines);
+            Assert.Contains("NODE,2,5.5,0,0", lines);
+        }
+
+        private static void InCommaCulture(Action action)
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -132,7 +155,7 @@ namespace ZenviNia.Tests
             Assert.Single(lists);
             Assert.Equal(5, text.Count);
             Assert.Equal("NODE,3,5,4,0", text[0][2]);
-            Assert.Equal("@name:Dead@type:DEAD@type:", text[4][0]);
+            Assert.Equal("@name:Dead@type:DEAD@description:", text[4][0]);
         }
 
         [Fact]
@@ -235,7 +258,7 @@ namespace ZenviNia.Tests
             Assert.Equal("BEAM\t1\tUDL\tFY_GZ\tNO\t-2\t-2\t\n", m.Database.LoadTotal[2].ToString());
             StructLoadCaseCombination combo = new StructLoadCaseCombination(1, "ULS", "1.35A1 + 1.5A2");
             m.Database.Combinations.Add(combo);
-            Assert.Equal(new[] { 1.35, 1.5 }, combo.Cases().Select(t => t.Item1));
+            InCommaCulture(() => Assert.Equal(new[] { 1.35, 1.5 }, combo.Cases().Select(t => t.Item1)));
             Assert.Equal(new[] { "Dead", "Live" }, combo.Cases().Select(t => t.Item2.Name));
             Assert.Single(m.Database.Cases[1].getLoads(new List<string>()).OfType<StructLoadNode>());
         }

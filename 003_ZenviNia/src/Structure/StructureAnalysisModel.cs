@@ -49,9 +49,9 @@ namespace ZenviNia.Structure
             }
             // UTF8Encoding(false) writes no byte-order mark at the start of the file.
             UTF8Encoding encoding = new UTF8Encoding(false);
-            // Substring(1) drops the leading dot from the extension; a path with no extension
-            // gives an empty string, and Substring(1) on it throws.
-            string ext = Path.GetExtension(str).Substring(1);
+            // The leading dot is dropped from the extension; a path with no extension gives an
+            // empty string.
+            string ext = Path.GetExtension(str).TrimStart('.');
             StreamWriter writer = new StreamWriter(str, false, encoding);
             writer.WriteLine("! Written by calleVex");
             // A .gwa target gets a different revision line from every other format; the comparison
@@ -112,18 +112,18 @@ namespace ZenviNia.Structure
                         strArray[7] = material.coo.ToString();
                         strArray[8] = "\t";
                         double num2 = material.E;
-                        strArray[9] = num2.ToString();
+                        strArray[9] = num2.ToString(ggBasic.niDOT);
                         strArray[10] = "\t";
-                        strArray[11] = material.cog.ToString();
+                        strArray[11] = material.cog.ToString(ggBasic.niDOT);
                         strArray[12] = "\t";
-                        strArray[13] = material.coj.ToString();
+                        strArray[13] = material.coj.ToString(ggBasic.niDOT);
                         strArray[14] = "\t";
-                        strArray[15] = material.coi.ToString();
+                        strArray[15] = material.coi.ToString(ggBasic.niDOT);
                         strArray[16] = "\t";
                         // The last field is the value of coi divided by 9.806 (standard gravity);
                         // for example, 7850 becomes about 800.5.
                         num2 = material.coi / 9.806;
-                        strArray[17] = num2.ToString();
+                        strArray[17] = num2.ToString(ggBasic.niDOT);
                         string str3 = string.Concat(strArray);
                         streamWriter.WriteLine(str3);
                         stringList.Add("SET\tRELAX_MAT\t" + index.ToString() + "\t0\t0");
@@ -170,9 +170,8 @@ namespace ZenviNia.Structure
                             double d4 = structNodeSupport.cvj / 1000.0;
                             double d5 = structNodeSupport.cvk / 1000.0;
                             double d6 = structNodeSupport.cvl / 1000.0;
-                            // The six FREE/FIX words are joined with no separator between them,
-                            // and the spring values follow straight after the last word.
-                            string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE" : "FIX") + (structNodeSupport.Y ? "FREE" : "FIX") + (structNodeSupport.Z ? "FREE" : "FIX") + (structNodeSupport.XX ? "FREE" : "FIX") + (structNodeSupport.YY ? "FREE" : "FIX") + (structNodeSupport.ZZ ? "FREE" : "FIX") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
+                            // The six FREE/FIX words and the spring values are separated by tabs.
+                            string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE\t" : "FIX\t") + (structNodeSupport.Y ? "FREE\t" : "FIX\t") + (structNodeSupport.Z ? "FREE\t" : "FIX\t") + (structNodeSupport.XX ? "FREE\t" : "FIX\t") + (structNodeSupport.YY ? "FREE\t" : "FIX\t") + (structNodeSupport.ZZ ? "FREE\t" : "FIX\t") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
                             stringList2.Add(str1);
                         }
                         else if (restraint.X || restraint.Y || restraint.Z || restraint.XX || restraint.YY || restraint.ZZ)
@@ -399,10 +398,12 @@ namespace ZenviNia.Structure
             {
                 if (structLoad != null)
                 {
-                    // A load is routed to the writer of its case number; loads of any type not
-                    // listed below are skipped by the continue and do not mark their case as
-                    // having loads.
-                    LoadCaseWriter key = structLoadCaseArray[structLoad.mLoadCaseId];
+                    // A load is routed to the writer of its case number; loads of a missing case
+                    // or of any type not listed below are skipped by the continue and do not mark
+                    // their case as having loads.
+                    LoadCaseWriter key = structLoad.mLoadCaseId > 0 && structLoad.mLoadCaseId < structLoadCaseArray.Length ? structLoadCaseArray[structLoad.mLoadCaseId] : null;
+                    if (key == null)
+                        continue;
                     if (structLoad is StructLoadNode structLoadNode)
                         key.NodeLoads.Add(structLoadNode);
                     else if (structLoad is StructLoadBeamPoint structLoadBeamPoint)

@@ -164,9 +164,8 @@ namespace ZenviNia.Structure
         internal ElasticLinkGeneral(int masterID, int slaveID, bool axialOnly, string upliftType) : base(masterID, slaveID, "General_Link", upliftType) { }
         public override string ToString()
         {
-            // The six FIXED/FREE words are run together with no commas between them, and no comma
-            // follows the last one before the stiffness values.
-            return stringPrefix() + (mRestraint.X ? "FIXED" : "FREE") + (mRestraint.Y ? "FIXED" : "FREE") + (mRestraint.Z ? "FIXED" : "FREE") + (mRestraint.XX ? "FIXED" : "FREE") + (mRestraint.YY ? "FIXED" : "FREE") + (mRestraint.ZZ ? "FIXED" : "FREE") + mSupport.X.ToString(ggBasic.niDOT) + "," + mSupport.Y.ToString(ggBasic.niDOT) + "," + mSupport.Z.ToString(ggBasic.niDOT) + "," + mSupport.XX.ToString(ggBasic.niDOT) + "," + mSupport.YY.ToString(ggBasic.niDOT) + "," + mSupport.ZZ.ToString(ggBasic.niDOT) + stringSuffix();
+            // The six FIXED/FREE words and the six stiffness values each end in a comma.
+            return stringPrefix() + (mRestraint.X ? "FIXED," : "FREE,") + (mRestraint.Y ? "FIXED," : "FREE,") + (mRestraint.Z ? "FIXED," : "FREE,") + (mRestraint.XX ? "FIXED," : "FREE,") + (mRestraint.YY ? "FIXED," : "FREE,") + (mRestraint.ZZ ? "FIXED," : "FREE,") + mSupport.X.ToString(ggBasic.niDOT) + "," + mSupport.Y.ToString(ggBasic.niDOT) + "," + mSupport.Z.ToString(ggBasic.niDOT) + "," + mSupport.XX.ToString(ggBasic.niDOT) + "," + mSupport.YY.ToString(ggBasic.niDOT) + "," + mSupport.ZZ.ToString(ggBasic.niDOT) + "," + stringSuffix();
         }
     }
 
@@ -177,7 +176,7 @@ namespace ZenviNia.Structure
 
         public override string ToString()
         {
-            return stringPrefix() + mStiffness.ToString(ggBasic.niDOT) + stringSuffix();
+            return stringPrefix() + mStiffness.ToString(ggBasic.niDOT) + "," + stringSuffix();
         }
 
     }
@@ -235,10 +234,9 @@ internal class UpliftCondition : StructObj
                 yy = true;
             if (int.Parse(fields[8]) == 1)
                 zz = true;
-            // In the 11-field layout the id is taken from fields[3], the same field that sets the
-            // X flag, and the name is taken from fields[1]. The flags and the node sit one field
-            // later than in the shorter layout.
-            return new UpliftCondition(int.Parse(fields[3]), x, y, z, xx, yy, zz, int.Parse(fields[9]), material) { Name = fields[1] };
+            // In the 11-field layout the id is taken from fields[2] and the name from fields[1].
+            // The flags and the node sit one field later than in the shorter layout.
+            return new UpliftCondition(int.Parse(fields[2]), x, y, z, xx, yy, zz, int.Parse(fields[9]), material) { Name = fields[1] };
         }
         // In the short layout the material field is optional. A missing field, an empty one or
         // "NOMATERIAL" leaves material at 0, and text that is not a number also leaves it at 0
@@ -372,11 +370,13 @@ namespace ZenviNia.Structure
                         return null;
                     p2 = n.LocalPoint;
                 }
-                // A third node is read only when the array has at least three entries. Unlike the
-                // two end nodes, the lookup result here is not checked for null.
+                // A third node is read only when the array has at least three entries; like the
+                // two end nodes, a missing one gives no curve.
                 if (mNodeIDs.GetUpperBound(0) > 1 && mNodeIDs[2] > 0)
                 {
                     StructNode startPt = mModel.Database.Nodes[mNodeIDs[2]];
+                    if (startPt == null)
+                        return null;
                     p3 = startPt.LocalPoint;
                 }
             }
@@ -530,16 +530,15 @@ namespace ZenviNia.Structure
             {
                 // Only the coordinates are multiplied by factor; the scale argument is accepted
                 // but not applied here. The X, Y and Z fields are read with the invariant number
-                // format, so a record written with a comma decimal separator will fail to parse.
-                return new StructNode(int.Parse(fields[1])) { LocalPoint = new Point3d(double.Parse(fields[2], ggBasic.ni) * factor, double.Parse(fields[3], ggBasic.ni) * factor, double.Parse(fields[4], ggBasic.ni) * factor) };
+                // format, as ToString writes them.
+                return new StructNode(int.Parse(fields[1])) { LocalPoint = new Point3d(double.Parse(fields[2], ggBasic.niDOT) * factor, double.Parse(fields[3], ggBasic.niDOT) * factor, double.Parse(fields[4], ggBasic.niDOT) * factor) };
             }
             return null;
         }
         /// <summary>
-        /// The coordinates are written with the current culture, while parse reads them with the
-        /// invariant format, so the text from this method does not always read back the same way.
+        /// The coordinates are written with the invariant format, as parse reads them.
         /// </summary>
-        public override string ToString() { return "NODE," + ID.ToString() + "," + LocalPoint.X.ToString() + "," + LocalPoint.Y.ToString() + "," + LocalPoint.Z.ToString(); }
+        public override string ToString() { return "NODE," + ID.ToString() + "," + LocalPoint.X.ToString(ggBasic.niDOT) + "," + LocalPoint.Y.ToString(ggBasic.niDOT) + "," + LocalPoint.Z.ToString(ggBasic.niDOT); }
         protected string restraintToString()
         {
             if (mRestraint != null)

@@ -169,9 +169,7 @@ namespace ZenviNia.Structure.StructLoads
         public override string ToString()
         {
             string type = loadCaseType();
-            // The label "@type:" is written twice, the second time before the description, so a
-            // reader splitting on labels sees two type entries.
-            return "@name:" + Name + "@type:" + type + "@type:" + Description;
+            return "@name:" + Name + "@type:" + type + "@description:" + Description;
         }
         /// <summary>
         /// Load case type from Ifc action source
@@ -181,7 +179,7 @@ namespace ZenviNia.Structure.StructLoads
         internal static TYPE typeFromIfc(IfcActionSourceTypeEnum source)
         {
             // Only five IFC action sources map to a specific type; every other source, including
-            // user defined, becomes LIVE.
+            // user defined, becomes USER.
             if (source == IfcActionSourceTypeEnum.DEAD_LOAD_G)
                 return TYPE.DEAD;
             if (source == IfcActionSourceTypeEnum.LIVE_LOAD_Q)
@@ -192,8 +190,7 @@ namespace ZenviNia.Structure.StructLoads
                 return TYPE.SNOW;
             if (source == IfcActionSourceTypeEnum.EARTHQUAKE_E)
                 return TYPE.EARTHQUAKE;
-            // Unmatched sources fall back to LIVE, not DEAD or USER.
-            return TYPE.LIVE;
+            return TYPE.USER;
         }
         /// <summary>
         /// Ifc action source from load case type
@@ -203,7 +200,7 @@ namespace ZenviNia.Structure.StructLoads
         internal static IfcActionSourceTypeEnum ifcActionSource(TYPE type)
         {
             // Only the same five types map back; every other type becomes USERDEFINED, so a round
-            // trip through IFC turns e.g. ROOF_LIVE_LOAD into USERDEFINED and then LIVE.
+            // trip through IFC turns e.g. ROOF_LIVE_LOAD into USERDEFINED and then USER.
             if (type == TYPE.DEAD)
                 return IfcActionSourceTypeEnum.DEAD_LOAD_G;
             if (type == TYPE.LIVE)

@@ -82,7 +82,7 @@ namespace ZenviNia.Structure.StructLoads
                 {
                     double factor = 1;
                     // An empty or unparsable factor means 1, so "A3" has factor 1.
-                    if(!double.TryParse(num, out factor))
+                    if(!double.TryParse(num, System.Globalization.NumberStyles.Float, ggBasic.niDOT, out factor))
                         factor = 1;
                     // Reads the character after 'A'; an 'A' as the last character reads past the
                     // end and throws.
