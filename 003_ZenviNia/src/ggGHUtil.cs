@@ -218,6 +218,8 @@ namespace ZenviNia
 			IfcProject project = db.Context as IfcProject ;
 			if (project == null) { log = "Invalid Project" ; return false ; }
 			project.extractStructureAnalysis(sam, options);
+			// A model read on its own, not appended, becomes the current one.
+			mModel = sam ;
 			sam.Information.Title = project.Name ;
 			sam.Information.SubTitle = project.LongName ;		
 			return true ;
@@ -235,6 +237,8 @@ namespace ZenviNia
 			IfcProject project = db.Context as IfcProject ;
 			if (project == null) { log = "Invalid Project" ; return false ; }
 			project.extractStructureAnalysis(sam, options);
+			// A model read on its own, not appended, becomes the current one.
+			mModel = sam ;
 			sam.Information.Title = project.Name ;
 			sam.Information.SubTitle = project.LongName ;
 			StructureAnalysisModel.BakeOptions bo = new StructureAnalysisModel.BakeOptions();
@@ -742,7 +746,8 @@ namespace ZenviNia
 			for(int i = 0 ; i <= lim ; i++)
 			{
 				StructNode n = mModel.Database.Nodes[e.Nodes[i]];
-				bakeNode(rhinoDoc, n);
+				if (n != null)
+					bakeNode(rhinoDoc, n);
 			}
 			if (StructureModel.Options.optExtrude2d)
 				e.create3d(rhinoDoc);
@@ -805,7 +810,8 @@ namespace ZenviNia
 				// For a triangular mesh face D equals C, so allocateFE sees the fourth ID equal to
 				// the third and builds a three-node element.
 				IStructFiniteElement isfe = allocateFE(loPropID, elementNodeIDs[ndA], elementNodeIDs[ndB], elementNodeIDs[ndC], elementNodeIDs[ndD], Point3d.Unset, Point3d.Unset, Point3d.Unset, Point3d.Unset, orientNode, vElemOrientation, 0, ref def, atts, triangulate);
-				les.Add(isfe);
+				if (isfe != null)
+					les.Add(isfe);
 				// Faces that were split into two triangles are also collected into reshapedFaces.
 				// Each is drawn in red, shrunk to 90% about its corner average, so it stands out
 				// in the display.

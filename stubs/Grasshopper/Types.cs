@@ -140,17 +140,6 @@ namespace Grasshopper.Kernel.Types
         {
             return base.CastFrom(source);
         }
-
-        public virtual bool CastTo<Q>(out Q target)
-        {
-            target = default(Q);
-            return base.CastTo(ref target);
-        }
-
-        bool IGH_Goo.CastTo<Q>(out Q target)
-        {
-            return CastTo(out target);
-        }
     }
 
     // The host's own goo: a value with the conversions the host offers for it.

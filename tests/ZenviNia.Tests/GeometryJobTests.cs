@@ -37,9 +37,9 @@ namespace ZenviNia.Tests
             DisplayPipeline pipeline = new DisplayPipeline();
             ((IGH_PreviewData)beam).DrawViewportWires(new GH_PreviewWireArgs(pipeline, Color.Black, 1));
             Assert.IsType<Mesh>(Assert.Single(pipeline.Drawn));
-            Assert.True(beam.CastTo(out Curve axis));
+            Assert.True(((Grasshopper.Kernel.Types.IGH_Goo)beam).CastTo(out Curve axis));
             Assert.Equal(new Point3d(5, 0, 0), axis.PointAtEnd);
-            Assert.True(beam.CastTo(out int number));
+            Assert.True(((Grasshopper.Kernel.Types.IGH_Goo)beam).CastTo(out int number));
             Assert.Equal(1, number);
         }
 

@@ -41,7 +41,9 @@ namespace ZenviNia.Tests
         public void ExportWritesTheModelsEntitiesAsIsoText()
         {
             TestHost.NewDoc();
-            string[] lines = File.ReadAllLines(Export(Small()));
+            StructureAnalysisModel m = Small();
+            m.Database.LoadTotal.Add(new StructLoad2DTemp(4, 1, 20) { ID = 2 });
+            string[] lines = File.ReadAllLines(Export(m));
             Assert.Equal("ISO-10303-21;", lines[0]);
             Assert.Contains("FILE_SCHEMA(('IFC4'));", lines);
             Assert.Equal("END-ISO-10303-21;", lines.Last());
@@ -53,6 +55,7 @@ namespace ZenviNia.Tests
             Assert.Contains(lines, l => l.Contains("=IFCSTRUCTURALLOADCASE(") && l.Contains(".PERMANENT_G.,.DEAD_LOAD_G."));
             Assert.Contains(lines, l => l.Contains("=IFCSTRUCTURALLOADSINGLEFORCE($,0.,0.,-10000.,0.,0.,0.);"));
             Assert.Contains(lines, l => l.Contains("=IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.);"));
+            Assert.Single(lines, l => l.Contains("=IFCSTRUCTURALPLANARACTION("));
         }
 
         [Fact]

@@ -255,8 +255,10 @@ namespace ZenviNia.GH
             {
                 GH_Canvas canvasGrasshopper = Instances.ActiveCanvas;
                 if (canvasGrasshopper != null)
+                {
                     canvasGrasshopper.DocumentChanged += new GH_Canvas.DocumentChangedEventHandler(this.OnDocumentChanged);
-                mInitDocChangedRequired = false;
+                    mInitDocChangedRequired = false;
+                }
             }
             ggGHUtil.changeDatabase(doc.RuntimeID);
             doc.SolutionStart += new GH_Document.SolutionStartEventHandler(this.OnSolutionStart);

@@ -23,9 +23,9 @@ namespace ZenviNia.Structure
             mType = d;
         }
         /// <summary>
-        /// Stores the grid plane's topology ID in mType, not in mGrid.
+        /// Stores the grid plane's topology ID in mGrid.
         /// </summary>
-        internal Alignment(int a, string b, StructGridPlane c, List<AlignmentPoint> d) : this(a, b, d, c.mID) {}
+        internal Alignment(int a, string b, StructGridPlane c, List<AlignmentPoint> d) : this(a, b, d) { mGrid = c.mID; }
     }
     /// <summary>
     /// One station along an alignment, given as a chainage and the radius that applies there.

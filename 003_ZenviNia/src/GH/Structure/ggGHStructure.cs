@@ -285,7 +285,10 @@ namespace ZenviNia.GH.Structure
         }
         public override void ClearCaches()
         {
-            Value = null;
+            // The cached mesh and centreline are taken from the beam again on the next request.
+            mInit = false;
+            mMeshRep = null;
+            mCentLineRep = null;
         }
         public override bool IsGeometryLoaded
         {
@@ -314,7 +317,7 @@ namespace ZenviNia.GH.Structure
         /// Casts are tried in order, so a target that accepts several types gets the first match:
         /// curve, brep, guid, integer, mesh, then plane.
         /// </summary>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_gh_curve))
             {
@@ -431,7 +434,7 @@ namespace ZenviNia.GH.Structure
             get { return "Beam"; }
         }
 
-        public bool Write(GH_IO.Serialization.GH_IWriter writer)
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
             if (IsValid)
                 writer.CreateChunk("ReferenceData").SetString("Beam", Value.ToString());

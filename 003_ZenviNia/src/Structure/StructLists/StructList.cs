@@ -34,7 +34,7 @@ namespace ZenviNia.Structure.StructLists
         }
         public override string ToString()
         {
-            return "DEFINE\tLIST\t\"" + m_sName + "\"\tNODE_LIST\t" + mNodeList + "\tELEMENT_LIST\t" + mElementList + "}\n";
+            return "DEFINE\tLIST\t\"" + m_sName + "\"\tNODE_LIST\t" + mNodeList + "\tELEMENT_LIST\t" + mElementList + "\n";
         }
         internal void AddIFC(Ifc.IfcStructuralAnalysisModel model)
         {
@@ -70,6 +70,8 @@ namespace ZenviNia.Structure.StructLists
                 }
                 else if (ch == '\"')
                 {
+                    if (str != "")
+                        alList.Add(str);
                     i++;
                     str = "\"";
                     for (; i < strList.Length; i++)
@@ -204,9 +206,8 @@ namespace ZenviNia.Structure.StructLists
             int count = 0;
             for (int i = 0; i < iArray.Count; i++)
             {
-                // Zero is also the starting value, so a sorted value of 0 leaves this branch taken
-                // again.
-                if (iPrev == 0)
+                // The first value starts the text.
+                if (i == 0)
                 {
                     str += iArray[i].ToString();
                     count++;

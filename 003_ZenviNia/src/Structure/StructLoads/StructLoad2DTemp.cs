@@ -101,8 +101,8 @@ namespace ZenviNia.Structure.StructLoads
             // and lateral fields are not written.
             IfcStructuralLoadTemperature l = new IfcStructuralLoadTemperature(im.Database, mLoad, 0, 0);
             l.Name = Name;
-            // Applied to curve members with a constant distribution, whatever mTempType is.
-            lc.AddStructuralCurveMemberLoad(Name, ifcCurveMembers(), l, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+            // Applied to the surface member as a planar action, whatever mTempType is.
+            lc.ifu(Name, ifcSurfaces(), l, true, false, new List<int>());
         }
     }
 }

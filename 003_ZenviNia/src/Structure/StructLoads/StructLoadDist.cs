@@ -57,7 +57,7 @@ namespace ZenviNia.Structure.StructLoads
         /// <param name="ld">StructLoadDist</param>
         protected StructLoadDist(StructLoadDist ld) : base(ld)
         {
-            // axId is not copied, so a copy uses the default axis id.
+            axId = ld.axId;
             mLoad = ld.mLoad;
             mDir = ld.mDir;
             mAxisRef = ld.mAxisRef;
@@ -77,11 +77,11 @@ namespace ZenviNia.Structure.StructLoads
         /// <returns></returns>
         public StructAxis StructAxis()
         {
-            // Every reference other than LOCAL, including AXIS and ELEMENT, returns a new global
-            // Cartesian axis on the world XY plane.
-            if (mAxisRef != AxisReference.LOCAL)
+            // Every reference other than AXIS returns a new global Cartesian axis on the world XY
+            // plane.
+            if (mAxisRef != AxisReference.AXIS)
                 return new StructAxis(0, "Global", STRUCTAXISTYPE.CART, Plane.WorldXY);
-            // axId is looked up in crc only for LOCAL references.
+            // axId is looked up only for AXIS references.
             return mModel.Database.Axes[axId];
         }
         /// <summary>
