@@ -41,6 +41,10 @@ namespace ZenviNia.Tests
             Assert.Equal(new Point3d(5, 0, 0), axis.PointAtEnd);
             Assert.True(((Grasshopper.Kernel.Types.IGH_Goo)beam).CastTo(out int number));
             Assert.Equal(1, number);
+            // A section the model lacks gets a placeholder.
+            m.Database.Elements[2].m_prop = 9;
+            Assert.True(new GH_Beam(m.Database.Elements[2]).BakeGeometry(doc, null, out id));
+            Assert.NotNull(m.Database.Sections[9]);
         }
 
         private static double Area(Mesh m)
