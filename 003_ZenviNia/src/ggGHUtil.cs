@@ -237,8 +237,6 @@ namespace ZenviNia
 			IfcProject project = db.Context as IfcProject ;
 			if (project == null) { log = "Invalid Project" ; return false ; }
 			project.extractStructureAnalysis(sam, options);
-			// A model read on its own, not appended, becomes the current one.
-			mModel = sam ;
 			sam.Information.Title = project.Name ;
 			sam.Information.SubTitle = project.LongName ;
 			StructureAnalysisModel.BakeOptions bo = new StructureAnalysisModel.BakeOptions();
