@@ -54,10 +54,9 @@ namespace ZenviNia
         protected override FileTypeList AddFileTypes(FileReadOptions options)
         {
             FileTypeList types = new FileTypeList();
-            string abrev = "";
             string strExt = "";
-            abrev = GGRhinoUtil.Instance.AddFileType(ref strExt);
-            types.AddFileType(abrev, strExt);
+            string description = GGRhinoUtil.Instance.AddFileType(ref strExt);
+            types.AddFileType(description, strExt);
             return types;
         }
 
@@ -90,7 +89,7 @@ namespace ZenviNia
             {
                 // Chunk version 1.0 is written first; ReadDocument reads it back before the
                 // string.
-                archive.Write3dmChunkVersion(1, (int)0);
+                archive.Write3dmChunkVersion(1, 0);
                 archive.WriteString(str);
             }
         }

@@ -74,9 +74,6 @@ namespace ZenviNia.Forms
             Content = layoutMain;
         }
         /// <summary>
-        /// Only enables the button; unticking the box later leaves Accept enabled.
-        /// </summary>
-        /// <summary>
         /// Shows the agreement in a window of its own; true when it was accepted.
         /// </summary>
         internal static bool Ask()
@@ -86,6 +83,9 @@ namespace ZenviNia.Forms
             return new EulaForm().ShowModal();
         }
 
+        /// <summary>
+        /// Only enables the button; unticking the box later leaves Accept enabled.
+        /// </summary>
         void Cb_CheckedChanged(object sender, EventArgs e)
         {
             var cb = sender as CheckBox;
