@@ -80,12 +80,12 @@ namespace ZenviNia
     /// <summary>
     /// Text-file helpers of the model reader.
     /// </summary>
-    public static class fe
+    public static class TextFile
     {
         /// <summary>
         /// A comment line: one starting with ! or ;.
         /// </summary>
-        public static bool cjl(string line)
+        public static bool isComment(string line)
         {
             string t = (line ?? "").TrimStart();
             return t.StartsWith("!") || t.StartsWith(";");
@@ -94,7 +94,7 @@ namespace ZenviNia
         /// <summary>
         /// The file's lines, or null when it cannot be read.
         /// </summary>
-        public static List<string> cjm(string path)
+        public static List<string> readLines(string path)
         {
             try
             {
@@ -110,7 +110,7 @@ namespace ZenviNia
         /// <summary>
         /// Asks for a file, then reads it; null when cancelled or no dialog can open.
         /// </summary>
-        public static List<string> cjn(string filter, out string path)
+        public static List<string> chooseAndReadLines(string filter, out string path)
         {
             path = "";
             try
@@ -127,16 +127,16 @@ namespace ZenviNia
                 ggBasic.printMessage(ex.Message);
                 return null;
             }
-            return cjm(path);
+            return readLines(path);
         }
     }
 
-    public static class fo
+    public static class RhinoDocObjects
     {
         /// <summary>
         /// Deletes the objects an earlier model drew.
         /// </summary>
-        public static void cty(StructureAnalysisModel model, List<Guid> existing, RhinoDoc doc)
+        public static void deleteExisting(StructureAnalysisModel model, List<Guid> existing, RhinoDoc doc)
         {
             if (doc == null)
                 return;

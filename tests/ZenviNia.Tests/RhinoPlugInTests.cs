@@ -197,11 +197,11 @@ namespace ZenviNia.Tests
         [Fact]
         public void MissingAndEmptyFilesGiveNoModel()
         {
-            string text = TestHost.Output(() => Assert.Null(fe.cjm(TestHost.Temp("absent.mgt"))));
+            string text = TestHost.Output(() => Assert.Null(TextFile.readLines(TestHost.Temp("absent.mgt"))));
             Assert.Contains("absent.mgt", text);
             string empty = TestHost.Temp("empty.mgt");
             File.WriteAllText(empty, "; no blocks\nNODE\t1\t0\t0\t0\n");
-            Assert.Empty(TestHost.Parse(fe.cjm(empty).ToArray()).Database.Nodes);
+            Assert.Empty(TestHost.Parse(TextFile.readLines(empty).ToArray()).Database.Nodes);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal static List<string> getFields(string record)
         {
-            if (string.IsNullOrEmpty(record) || fe.cjl(record))
+            if (string.IsNullOrEmpty(record) || TextFile.isComment(record))
                 return null;
             return record.Split('\t', ',').Select(f => f.Trim()).ToList();
         }

@@ -482,9 +482,9 @@ namespace ZenviNia.Structure
             while (index1 < aReader.Count)
             {
                 string str1 = aReader[index1].Trim();
-                // A line opens a section only if it is not empty, fe.cjl is false for it, and it
+                // A line opens a section only if it is not empty, TextFile.isComment is false for it, and it
                 // starts with '*'; any other line at this level is skipped.
-                if (!string.IsNullOrEmpty(str1) && !fe.cjl(str1) && str1[0] == '*')
+                if (!string.IsNullOrEmpty(str1) && !TextFile.isComment(str1) && str1[0] == '*')
                 {
                     // Only the keyword check is upper-cased; the header must still be followed by
                     // a tab to match.
@@ -495,7 +495,7 @@ namespace ZenviNia.Structure
                         for (; index1 < aReader.Count; ++index1)
                         {
                             string input = aReader[index1].Trim();
-                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            if (!string.IsNullOrEmpty(input) && !TextFile.isComment(input))
                             {
                                 if (input[0] == '*')
                                 {
@@ -525,7 +525,7 @@ namespace ZenviNia.Structure
                         for (; index1 < aReader.Count; ++index1)
                         {
                             string input = aReader[index1].Trim();
-                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            if (!string.IsNullOrEmpty(input) && !TextFile.isComment(input))
                             {
                                 if (input[0] == '*')
                                 {
@@ -560,7 +560,7 @@ namespace ZenviNia.Structure
                         for (; index1 < aReader.Count; ++index1)
                         {
                             string input = aReader[index1].Trim();
-                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            if (!string.IsNullOrEmpty(input) && !TextFile.isComment(input))
                             {
                                 if (input[0] == '*')
                                 {
@@ -589,7 +589,7 @@ namespace ZenviNia.Structure
                         while (index1 < aReader.Count)
                         {
                             string input = aReader[index1].Trim();
-                            if (!string.IsNullOrEmpty(input) && !fe.cjl(input))
+                            if (!string.IsNullOrEmpty(input) && !TextFile.isComment(input))
                             {
                                 if (input[0] == '*')
                                 {
@@ -1122,11 +1122,11 @@ namespace ZenviNia.Structure
             string str;
             if (string.IsNullOrEmpty(sFilePath))
             {
-                stringList1 = fe.cjn(OpenFileFilter, out str);
+                stringList1 = TextFile.chooseAndReadLines(OpenFileFilter, out str);
             }
             else
             {
-                stringList1 = fe.cjm(sFilePath);
+                stringList1 = TextFile.readLines(sFilePath);
                 str = sFilePath;
             }
             // The path and name are stored before the null check, so a failed read still changes
@@ -1239,7 +1239,7 @@ namespace ZenviNia.Structure
             {
                 this.PrepareLayers(Doc, false);
                 if (StructureModel.Options.optDeleteExisting && StructureModel.RhinoContext.ctm != null)
-                    fo.cty(this, StructureModel.RhinoContext.ctm, Doc);
+                    RhinoDocObjects.deleteExisting(this, StructureModel.RhinoContext.ctm, Doc);
             }
             return true;
         }

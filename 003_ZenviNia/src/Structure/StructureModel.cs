@@ -37,7 +37,7 @@ namespace ZenviNia.Structure
             StructureAnalysisModel.NameLookup lookup = new StructureAnalysisModel.NameLookup();
             foreach (string line in (mappingText ?? "").Split('\n', '\r'))
             {
-                if (string.IsNullOrWhiteSpace(line) || (ignoreComments && fe.cjl(line.Trim())))
+                if (string.IsNullOrWhiteSpace(line) || (ignoreComments && TextFile.isComment(line.Trim())))
                     continue;
                 string[] pair = line.Split(new[] { '=', '\t' }, 2);
                 if (pair.Length == 2)
