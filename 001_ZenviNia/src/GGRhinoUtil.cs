@@ -120,9 +120,9 @@ namespace ZenviNia
         public string writeDoc()
         {
             StructureAnalysisModel model = ggGHUtil.mModel;
-            if (string.IsNullOrEmpty(model.Database.cqs) && string.IsNullOrEmpty(model.Information.Title))
+            if (string.IsNullOrEmpty(model.Database.mSourcePath) && string.IsNullOrEmpty(model.Information.Title))
                 return "";
-            return "Source=" + model.Database.cqs + "\nName=" + model.Database.cqr + "\nTitle=" + model.Information.Title;
+            return "Source=" + model.Database.mSourcePath + "\nName=" + model.Database.mSourceName + "\nTitle=" + model.Information.Title;
         }
 
         public void ReadDocument(string data)
@@ -134,9 +134,9 @@ namespace ZenviNia
                 if (kv.Length < 2)
                     continue;
                 if (kv[0] == "Source")
-                    model.Database.cqs = kv[1];
+                    model.Database.mSourcePath = kv[1];
                 else if (kv[0] == "Name")
-                    model.Database.cqr = kv[1];
+                    model.Database.mSourceName = kv[1];
                 else if (kv[0] == "Title")
                     model.Information.Title = kv[1];
             }

@@ -212,7 +212,7 @@ namespace ZenviNia.Tests
         {
             TestHost.NewDoc();
             StructureAnalysisModel m = TestHost.ParseFile("model.mgt");
-            fk db = m.Database;
+            StructDatabase db = m.Database;
             StructElem e = new StructElem(db.Elements.nextIndex(1), 0, new[] { 1, 4 });
             Assert.Equal(3, e.ID);
             Assert.True(db.addElement(e));

@@ -119,18 +119,18 @@ namespace ZenviNia.Tests
         [Fact]
         public void TheDocumentKeepsTheModelsSourceAndTitle()
         {
-            ggGHUtil.mModel.Database.cqs = "C:\\models\\frame.mgt";
+            ggGHUtil.mModel.Database.mSourcePath = "C:\\models\\frame.mgt";
             ggGHUtil.mModel.Information.Title = "Frame";
             string path = TestHost.Temp("doc.3dm");
             Run("_Save " + path);
             ggGHUtil.mModel = new StructureAnalysisModel();
             Run("_Open " + path);
-            Assert.Equal("C:\\models\\frame.mgt", ggGHUtil.mModel.Database.cqs);
+            Assert.Equal("C:\\models\\frame.mgt", ggGHUtil.mModel.Database.mSourcePath);
             Assert.Equal("Frame", ggGHUtil.mModel.Information.Title);
             ggGHUtil.mModel = new StructureAnalysisModel();
             Run("_Save " + path);
             Run("_Open " + path);
-            Assert.Equal("", ggGHUtil.mModel.Database.cqs);
+            Assert.Equal("", ggGHUtil.mModel.Database.mSourcePath);
             Assert.Same(GGRhinoUtil.Instance, RhinoApp.PlugIns.Single().GetPlugInObject());
         }
 

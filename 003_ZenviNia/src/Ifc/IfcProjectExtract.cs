@@ -21,7 +21,7 @@ namespace ZenviNia.Ifc
         /// </summary>
         public void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
-            fk data = model.Database;
+            StructDatabase data = model.Database;
             double scale = UnitsInContext == null ? double.NaN : UnitsInContext.LengthScale;
             if (double.IsNaN(scale))
                 scale = data.unitScaleLength;
@@ -105,7 +105,7 @@ namespace ZenviNia.Ifc
         /// holds a material profile set (profile and material); IFC2X3 ties the profile's
         /// properties and the material apart.
         /// </summary>
-        private Dictionary<IfcObjectDefinition, StructPropSec> ReadSections(fk data)
+        private Dictionary<IfcObjectDefinition, StructPropSec> ReadSections(StructDatabase data)
         {
             Dictionary<IfcMaterial, StructMaterial> materials = new Dictionary<IfcMaterial, StructMaterial>();
             Dictionary<IfcProfileDef, StructPropSec> profiles = new Dictionary<IfcProfileDef, StructPropSec>();

@@ -646,22 +646,22 @@ namespace ZenviNia.Structure
             // The point tolerance is taken from the previous shared options before they are
             // replaced with new ones.
             if (StructureModel.Options != null)
-                this.cpa = StructureModel.Options.pointTol;
+                this.mPointTol = StructureModel.Options.pointTol;
             StructureModel.Options = new StructDocOptions();
         }
 
         internal StructureAnalysisModel(StructureAnalysisModel structGraph)
-          : this(structGraph.Database.cqv)
+          : this(structGraph.Database.mLengthTol)
         {
-            this.Database = new fk(this, structGraph.Database);
+            this.Database = new StructDatabase(this, structGraph.Database);
         }
         internal int PrepareLayers(RhinoDoc doc, bool bDeleteExisting)
         {
             if (doc != null)
-                StructureModel.RhinoContext.ctw(doc, ModelLayerName, false);
+                StructureModel.RhinoContext.makeLayers(doc, ModelLayerName, false);
             if (Database != null)
-                Database.csa(bDeleteExisting);
-            StructureModel.RhinoContext.ctu = false;
+                Database.forgetDrawn(bDeleteExisting);
+            StructureModel.RhinoContext.mReset = false;
             return 0;
         }
         internal Rhino.Commands.Result DrawModel(RhinoDoc doc)
@@ -784,7 +784,7 @@ namespace ZenviNia.Structure
                 }
             }
             int count2 = Database.Links.Count;
-            // Both node numbers of every cru entry count as used nodes.
+            // Both node numbers of every link count as used nodes.
             for (int index1 = 0; index1 < count2; ++index1)
             {
                 fh alignment = Database.Links[index1];
@@ -903,7 +903,7 @@ namespace ZenviNia.Structure
             {
                 StructPolyLine structPolyLine = Database.PolyLines[index];
                 if (structPolyLine != null)
-                    structPolyLine.cww(doc, StructureModel.RhinoContext.ctq.LayerIndex);
+                    structPolyLine.cww(doc, StructureModel.RhinoContext.mPolyLineLayer.LayerIndex);
             }
             doc.Views.Redraw();
             return true;
@@ -977,7 +977,7 @@ namespace ZenviNia.Structure
                 }
             }
             if (StructureModel.Options.optContourLayers)
-                ZenviNia.GGRhino.GGRhino.contourSubLayers(doc, StructureModel.RhinoContext.ctn, true, 0.0, 1.0);
+                ZenviNia.GGRhino.GGRhino.contourSubLayers(doc, StructureModel.RhinoContext.mContourLayer, true, 0.0, 1.0);
             doc.Views.Redraw();
             return true;
         }
@@ -1131,8 +1131,8 @@ namespace ZenviNia.Structure
             }
             // The path and name are stored before the null check, so a failed read still changes
             // them.
-            Database.cqs = str;
-            Database.cqr = Path.GetFileNameWithoutExtension(str);
+            Database.mSourcePath = str;
+            Database.mSourceName = Path.GetFileNameWithoutExtension(str);
             if (stringList1 == null)
                 return false;
             this.ParseText(stringList1, StructObj.STATUS.ACTIVE, true, ref aActiveLogsList);
@@ -1238,8 +1238,8 @@ namespace ZenviNia.Structure
             else
             {
                 this.PrepareLayers(Doc, false);
-                if (StructureModel.Options.optDeleteExisting && StructureModel.RhinoContext.ctm != null)
-                    RhinoDocObjects.deleteExisting(this, StructureModel.RhinoContext.ctm, Doc);
+                if (StructureModel.Options.optDeleteExisting && StructureModel.RhinoContext.mExistingObjects != null)
+                    RhinoDocObjects.deleteExisting(this, StructureModel.RhinoContext.mExistingObjects, Doc);
             }
             return true;
         }
@@ -1255,9 +1255,9 @@ namespace ZenviNia.Structure
 
         internal DatabaseIfc ToDatabaseIfc(ModelView modelView, ConvertToIfcOptions options)
         {
-            cpl = ceh(options.PrimaryMapping, true);
-            cpm = ceh(options.SecondaryMapping, true);
-            StructureModel.fi cache = new StructureModel.fi();
+            mPrimaryNames = readNameMapping(options.PrimaryMapping, true);
+            mSecondaryNames = readNameMapping(options.SecondaryMapping, true);
+            StructureModel.IfcExportCache cache = new StructureModel.IfcExportCache();
             ModelView view = modelView;
             if (options.GenerateStructureAnalysis)
             {
@@ -1406,17 +1406,17 @@ namespace ZenviNia.Structure
                         IfcMaterial ifcMaterial = material.cou(db, cache);
                         IfcSlabType slabType = null;
                         // Slab types are cached by property ID, so each property makes one type.
-                        if (!cache.cqg.TryGetValue(prop.ID, out slabType) && slabType == null)
+                        if (!cache.mSlabTypes.TryGetValue(prop.ID, out slabType) && slabType == null)
                         {
                             slabType = new IfcSlabType(prop.Name, new IfcMaterialLayerSet(new IfcMaterialLayer(ifcMaterial, prop.mThickness, ""), prop.Name), IfcSlabTypeEnum.FLOOR);
-                            cache.cqg[prop.ID] = slabType;
+                            cache.mSlabTypes[prop.ID] = slabType;
                         }
                         IfcMaterialLayerSet layerSet = slabType.gen();
-                        NodeOctree octree = new NodeOctree(Database.cqv, pair.Value.GetBoundingBox(false));
-                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(Database.cqv, db.Tolerance, db.ToleranceAngleRadians), octree);
+                        NodeOctree octree = new NodeOctree(Database.mLengthTol, pair.Value.GetBoundingBox(false));
+                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(Database.mLengthTol, db.Tolerance, db.ToleranceAngleRadians), octree);
                         foreach (IfcFace face in pair.Value.CfsFaces)
                         {
-                            Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(Database.cqv, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
+                            Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(Database.mLengthTol, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
                             if (brep != null)
                             {
                                 try

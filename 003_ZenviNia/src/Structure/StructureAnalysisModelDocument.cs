@@ -21,7 +21,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal void close(RhinoDoc doc, bool keepDrawn)
         {
-            Database.csa(!keepDrawn && doc != null);
+            Database.forgetDrawn(!keepDrawn && doc != null);
         }
 
         /// <summary>

@@ -18,21 +18,21 @@ namespace ZenviNia.Structure
     /// </summary>
     public class StructureModel
     {
-        internal fk Database;
-        internal double cpa = 0.001;
-        internal StructureAnalysisModel.NameLookup cpl, cpm;
+        internal StructDatabase Database;
+        internal double mPointTol = 0.001;
+        internal StructureAnalysisModel.NameLookup mPrimaryNames, mSecondaryNames;
         internal static StructDocOptions Options = new StructDocOptions();
         internal static StructRhinoContext RhinoContext = new StructRhinoContext();
 
         internal StructureModel(double lengthTol)
         {
-            Database = new fk(this as StructureAnalysisModel, lengthTol);
+            Database = new StructDatabase(this as StructureAnalysisModel, lengthTol);
         }
 
         /// <summary>
         /// Reads a name mapping, one "name=address" (or tab-separated) pair a line.
         /// </summary>
-        internal StructureAnalysisModel.NameLookup ceh(string mappingText, bool ignoreComments)
+        internal StructureAnalysisModel.NameLookup readNameMapping(string mappingText, bool ignoreComments)
         {
             StructureAnalysisModel.NameLookup lookup = new StructureAnalysisModel.NameLookup();
             foreach (string line in (mappingText ?? "").Split('\n', '\r'))
@@ -54,9 +54,9 @@ namespace ZenviNia.Structure
         /// <summary>
         /// What one IFC export shares between its steps.
         /// </summary>
-        internal class fi
+        internal class IfcExportCache
         {
-            internal Dictionary<int, Ifc.IfcSlabType> cqg = new Dictionary<int, Ifc.IfcSlabType>();
+            internal Dictionary<int, Ifc.IfcSlabType> mSlabTypes = new Dictionary<int, Ifc.IfcSlabType>();
             internal Dictionary<int, Ifc.IfcMaterial> mMaterials = new Dictionary<int, Ifc.IfcMaterial>();
             internal Dictionary<int, Ifc.IfcProfileDef> mProfiles = new Dictionary<int, Ifc.IfcProfileDef>();
             internal Dictionary<StructObj, List<Ifc.IfcRelAssociates>> mAssociations = new Dictionary<StructObj, List<Ifc.IfcRelAssociates>>();
@@ -108,24 +108,24 @@ namespace ZenviNia.Structure
     public class StructRhinoContext
     {
         internal Layer mCentreLineLayer = new Layer(), mNodeLayer = new Layer(), mLayer3DAreas = new Layer();
-        internal Layer ctq = new Layer(), ctn = new Layer(), currentStorey = new Layer();
-        internal List<Guid> ctm;
-        internal bool ctu = true, isClean;
+        internal Layer mPolyLineLayer = new Layer(), mContourLayer = new Layer(), currentStorey = new Layer();
+        internal List<Guid> mExistingObjects;
+        internal bool mReset = true, isClean;
 
         /// <summary>
         /// Finds or makes the root layer and its sub-layers for nodes, centre lines, 3D objects,
         /// polylines and contours.
         /// </summary>
-        internal void ctw(RhinoDoc doc, string layerName, bool reset)
+        internal void makeLayers(RhinoDoc doc, string layerName, bool reset)
         {
             Layer root = Find(doc, layerName, null, Color.Black);
             mNodeLayer = Find(doc, "Nodes", root, Color.Red);
             mCentreLineLayer = Find(doc, "CentreLines", root, Color.Blue);
             mLayer3DAreas = Find(doc, "3D", root, Color.Gray);
-            ctq = Find(doc, "PolyLines", root, Color.Green);
-            ctn = Find(doc, "Contours", root, Color.Orange);
+            mPolyLineLayer = Find(doc, "PolyLines", root, Color.Green);
+            mContourLayer = Find(doc, "Contours", root, Color.Orange);
             currentStorey = mCentreLineLayer;
-            ctu = reset;
+            mReset = reset;
         }
 
         internal static Layer Find(RhinoDoc doc, string name, Layer parent, Color colour)
@@ -142,7 +142,7 @@ namespace ZenviNia.Structure
         internal void cleanRhinoDoc(RhinoDoc doc, StructureAnalysisModel model, bool deleteExisting, bool reset)
         {
             if (doc != null)
-                ctw(doc, StructureAnalysisModel.ModelLayerName, reset);
+                makeLayers(doc, StructureAnalysisModel.ModelLayerName, reset);
             isClean = true;
         }
     }
@@ -248,7 +248,7 @@ namespace ZenviNia.Structure
     /// The model's data: every collection of model objects, and the operations that keep nodes,
     /// elements and lines linked to each other.
     /// </summary>
-    public class fk
+    public class StructDatabase
     {
         internal readonly StructureAnalysisModel mOwner;
         internal StructCollection<StructNode> Nodes, Points;
@@ -273,14 +273,14 @@ namespace ZenviNia.Structure
         internal StructCollection<StructAxis> Axes;
         internal StructCollection<StructObj> SPRProperties;
         internal List<fh> Links = new List<fh>();
-        internal double cqv;
-        internal string cqs = "", cqr = "";
+        internal double mLengthTol;
+        internal string mSourcePath = "", mSourceName = "";
         internal double unitScaleLength = 1;
 
-        internal fk(StructureAnalysisModel owner, double lengthTol)
+        internal StructDatabase(StructureAnalysisModel owner, double lengthTol)
         {
             mOwner = owner;
-            cqv = lengthTol;
+            mLengthTol = lengthTol;
             Nodes = new StructCollection<StructNode>(owner);
             Points = new StructCollection<StructNode>(owner);
             Elements = new StructCollection<StructElem>(owner);
@@ -308,7 +308,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// A copy for another model: nodes, elements and lines are copied, the rest is shared.
         /// </summary>
-        internal fk(StructureAnalysisModel owner, fk source) : this(owner, source.cqv)
+        internal StructDatabase(StructureAnalysisModel owner, StructDatabase source) : this(owner, source.mLengthTol)
         {
             foreach (StructNode n in source.Nodes)
                 Nodes.Add(new StructNode(n));
@@ -328,8 +328,8 @@ namespace ZenviNia.Structure
             foreach (StructConstraint c in source.Constraints) Constraints.AddShared(c);
             foreach (StructStage s in source.Stages) Stages.AddShared(s);
             Links.AddRange(source.Links);
-            cqs = source.cqs;
-            cqr = source.cqr;
+            mSourcePath = source.mSourcePath;
+            mSourceName = source.mSourceName;
             unitScaleLength = source.unitScaleLength;
         }
 
@@ -345,7 +345,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Forgets what was drawn; with deleteExisting the drawn objects leave the document too.
         /// </summary>
-        internal void csa(bool deleteExisting)
+        internal void forgetDrawn(bool deleteExisting)
         {
             RhinoDoc doc = RhinoDoc.ActiveDoc;
             foreach (StructObj o in Drawn)
@@ -362,7 +362,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// The node is no longer drawn.
         /// </summary>
-        internal void css(int nodeId, bool points)
+        internal void nodeNotDrawn(int nodeId, bool points)
         {
             StructNode n = (points ? Points : Nodes)[nodeId];
             if (n != null)
@@ -413,7 +413,7 @@ namespace ZenviNia.Structure
 
         internal StructNode getNode(Point3d pt, ref int loId, out bool linked)
         {
-            return getAllocate(pt, ref loId, cqv, out linked);
+            return getAllocate(pt, ref loId, mLengthTol, out linked);
         }
 
         internal void addNode(StructNode node)
@@ -531,7 +531,7 @@ namespace ZenviNia.Structure
 
         internal void Clear(bool deleteDrawn)
         {
-            csa(deleteDrawn);
+            forgetDrawn(deleteDrawn);
             foreach (IStructCollection c in new IStructCollection[] { Nodes, Points, Elements, Lines, StructuralSurfaceMembers, PolyLines, GridLines, GridPlanes, Storeys, Sections, S2Dpropes, Materials, Cases, LoadTotal, Combinations, AnalysisCases, Tasks, Lists, Constraints, Stages, Axes, SPRProperties })
                 c.Clear();
             Links.Clear();

@@ -625,13 +625,13 @@ namespace ZenviNia.Structure
             // The node is removed from the model's lookup before the drawn object is deleted. This
             // step is skipped when the node belongs to no model.
             if (mModel != null)
-                mModel.Database.css(ID, false);
+                mModel.Database.nodeNotDrawn(ID, false);
             return base.deleteObj(doc);
         }
         public override bool deleteObj(RhinoDoc doc, bool removeHigher)
         {
             if (mModel != null)
-                mModel.Database.css(ID, false);
+                mModel.Database.nodeNotDrawn(ID, false);
             return base.deleteObj(doc, removeHigher);
         }
 

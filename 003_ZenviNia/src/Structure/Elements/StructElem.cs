@@ -532,7 +532,7 @@ namespace ZenviNia.Structure.Elements
         /// Makes the element's analysis member: a curve member between its nodes' point
         /// connections, or a surface member through them, connected to each.
         /// </summary>
-        internal void __ncf35563bb82f59cca8962952(IfcStructuralAnalysisModel am, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.fi cache)
+        internal void __ncf35563bb82f59cca8962952(IfcStructuralAnalysisModel am, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache)
         {
             if (am == null || (options.IgnoreDummyElements && mDummy))
                 return;
@@ -585,13 +585,13 @@ namespace ZenviNia.Structure.Elements
         /// along its axis in its orientation plane. With options.MergeAdjacentCurveElements the
         /// elements that run on from it in line make one product with it.
         /// </summary>
-        internal void dpd(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.fi cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
+        internal void dpd(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
         {
             List<Point3d> pts = NodePoints();
             if (pts == null || dnm != null || (options.IgnoreDummyElements && mDummy))
                 return;
             double low = pts.Min(q => q.Z);
-            IfcStructuralSurfaceMember.abw group = storeyGroups.LastOrDefault(g => g.ihl.Level <= low + mModel.Database.cqv) ?? storeyGroups[0];
+            IfcStructuralSurfaceMember.abw group = storeyGroups.LastOrDefault(g => g.ihl.Level <= low + mModel.Database.mLengthTol) ?? storeyGroups[0];
             DatabaseIfc db = building.Database;
             if (dnp())
             {

@@ -199,7 +199,7 @@ namespace ZenviNia.Structure.Props
         /// <summary>
         /// The material as IFC, made once an export.
         /// </summary>
-        internal IfcMaterial cou(DatabaseIfc db, StructureModel.fi cache)
+        internal IfcMaterial cou(DatabaseIfc db, StructureModel.IfcExportCache cache)
         {
             IfcMaterial m;
             if (!cache.mMaterials.TryGetValue(mID, out m))
@@ -310,7 +310,7 @@ namespace ZenviNia.Structure.Props
         /// <summary>
         /// The section's profile, made once an export; null when the section has no shape.
         /// </summary>
-        internal IfcProfileDef ifcProfile(DatabaseIfc db, StructureModel.fi cache)
+        internal IfcProfileDef ifcProfile(DatabaseIfc db, StructureModel.IfcExportCache cache)
         {
             IfcProfileDef p;
             initSection(false);
@@ -323,7 +323,7 @@ namespace ZenviNia.Structure.Props
         /// Ties the item to the section's profile and material: in IFC4 a material profile set,
         /// in IFC2X3 the profile's properties and the material.
         /// </summary>
-        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.fi cache)
+        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.IfcExportCache cache)
         {
             cache.Associate(this, item, () =>
             {
@@ -382,7 +382,7 @@ namespace ZenviNia.Structure.Props
         /// <summary>
         /// Ties the item to the property's material.
         /// </summary>
-        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.fi cache)
+        internal void ifcAssociate(IfcObjectDefinition item, DatabaseIfc db, StructureModel.IfcExportCache cache)
         {
             StructMaterial material = mModel == null ? null : mModel.Database.Materials[mMatIndex];
             if (material != null)
