@@ -47,7 +47,7 @@ namespace ZenviNia.Structure
         internal string m_sName = "";
         internal string mDescription = "";
         internal System.Guid mGuid = System.Guid.Empty;
-        internal Color cvu = Color.Empty;
+        internal Color mColour = Color.Empty;
         internal StructureAnalysisModel mModel;
         internal STATUS mStatus = STATUS.ACTIVE;
 
@@ -73,7 +73,7 @@ namespace ZenviNia.Structure
             m_sName = src.m_sName;
             mDescription = src.mDescription;
             mGuid = src.mGuid;
-            cvu = src.cvu;
+            mColour = src.mColour;
             mModel = src.mModel;
             mStatus = src.mStatus;
         }
@@ -231,7 +231,7 @@ namespace ZenviNia.Structure
     public class StructNodeRestraint
     {
         public bool X, Y, Z, XX, YY, ZZ;
-        internal string cvf = "";
+        internal string mName = "";
 
         public StructNodeRestraint()
         {
@@ -247,7 +247,7 @@ namespace ZenviNia.Structure
             ZZ = zz;
         }
 
-        public string Name { get { return cvf; } set { cvf = value ?? ""; } }
+        public string Name { get { return mName; } set { mName = value ?? ""; } }
 
         internal void Set(StructNodeRestraint r)
         {
@@ -257,7 +257,7 @@ namespace ZenviNia.Structure
             XX = r.XX;
             YY = r.YY;
             ZZ = r.ZZ;
-            cvf = r.cvf;
+            mName = r.mName;
         }
 
         public virtual StructNodeRestraint Duplicate()
@@ -269,7 +269,7 @@ namespace ZenviNia.Structure
 
         public override string ToString()
         {
-            return (string.IsNullOrEmpty(cvf) ? "" : cvf + ":") + (X ? "X" : "") + (Y ? "Y" : "") + (Z ? "Z" : "") + (XX ? "XX" : "") + (YY ? "YY" : "") + (ZZ ? "ZZ" : "");
+            return (string.IsNullOrEmpty(mName) ? "" : mName + ":") + (X ? "X" : "") + (Y ? "Y" : "") + (Z ? "Z" : "") + (XX ? "XX" : "") + (YY ? "YY" : "") + (ZZ ? "ZZ" : "");
         }
     }
 
@@ -278,28 +278,28 @@ namespace ZenviNia.Structure
     /// </summary>
     public class StructNodeSupport : StructNodeRestraint
     {
-        internal double cvg, cvh, cvi, cvj, cvk, cvl;
+        internal double mKX, mKY, mKZ, mKXX, mKYY, mKZZ;
 
         public StructNodeSupport()
         {
         }
 
-        public double kX { get { return cvg; } set { cvg = value; } }
-        public double kY { get { return cvh; } set { cvh = value; } }
-        public double kZ { get { return cvi; } set { cvi = value; } }
-        public double kXX { get { return cvj; } set { cvj = value; } }
-        public double kYY { get { return cvk; } set { cvk = value; } }
-        public double kZZ { get { return cvl; } set { cvl = value; } }
+        public double kX { get { return mKX; } set { mKX = value; } }
+        public double kY { get { return mKY; } set { mKY = value; } }
+        public double kZ { get { return mKZ; } set { mKZ = value; } }
+        public double kXX { get { return mKXX; } set { mKXX = value; } }
+        public double kYY { get { return mKYY; } set { mKYY = value; } }
+        public double kZZ { get { return mKZZ; } set { mKZZ = value; } }
 
         internal void Set(StructNodeSupport s)
         {
             base.Set(s);
-            cvg = s.cvg;
-            cvh = s.cvh;
-            cvi = s.cvi;
-            cvj = s.cvj;
-            cvk = s.cvk;
-            cvl = s.cvl;
+            mKX = s.mKX;
+            mKY = s.mKY;
+            mKZ = s.mKZ;
+            mKXX = s.mKXX;
+            mKYY = s.mKYY;
+            mKZZ = s.mKZZ;
         }
 
         public override StructNodeRestraint Duplicate()
@@ -311,7 +311,7 @@ namespace ZenviNia.Structure
 
         public override string ToString()
         {
-            return base.ToString() + " k:" + string.Join(",", new[] { cvg, cvh, cvi, cvj, cvk, cvl }.Select(k => k.ToString(ggBasic.niDOT)));
+            return base.ToString() + " k:" + string.Join(",", new[] { mKX, mKY, mKZ, mKXX, mKYY, mKZZ }.Select(k => k.ToString(ggBasic.niDOT)));
         }
     }
 
@@ -364,7 +364,7 @@ namespace ZenviNia.Structure
             return c;
         }
 
-        internal bool cwp(RhinoDoc doc)
+        internal bool draw(RhinoDoc doc)
         {
             deleteObj(doc);
             Curve c = getCurve(true);
@@ -376,7 +376,7 @@ namespace ZenviNia.Structure
             return true;
         }
 
-        internal Ifc.IfcGridAxis cwo(Ifc.DatabaseIfc db)
+        internal Ifc.IfcGridAxis toIfc(Ifc.DatabaseIfc db)
         {
             Curve c = getCurve(false);
             return c == null ? null : new Ifc.IfcGridAxis(db, Name, c.PointAtStart, c.PointAtEnd);
@@ -385,8 +385,8 @@ namespace ZenviNia.Structure
 
     public class StructGridPlane : StructObj
     {
-        internal double cxa;
-        internal bool cxg;
+        internal double mElevation;
+        internal bool mIsStorey;
 
         public StructGridPlane()
         {
@@ -394,8 +394,8 @@ namespace ZenviNia.Structure
 
         internal StructGridPlane(int id, string name, double elevation, bool isStorey) : base(id, name)
         {
-            cxa = elevation;
-            cxg = isStorey;
+            mElevation = elevation;
+            mIsStorey = isStorey;
         }
     }
 
@@ -421,7 +421,7 @@ namespace ZenviNia.Structure
         {
         }
 
-        internal bool cww(RhinoDoc doc, int layerIndex)
+        internal bool draw(RhinoDoc doc, int layerIndex)
         {
             deleteObj(doc);
             if (mPoints.Count < 2)
@@ -439,14 +439,14 @@ namespace ZenviNia.Structure
     /// <summary>
     /// Two node numbers that count as used when nodes are drawn.
     /// </summary>
-    public class fh
+    public class StructLink
     {
-        internal int cmi, cmh;
+        internal int mNodeA, mNodeB;
 
-        internal fh(int nodeA, int nodeB)
+        internal StructLink(int nodeA, int nodeB)
         {
-            cmi = nodeA;
-            cmh = nodeB;
+            mNodeA = nodeA;
+            mNodeB = nodeB;
         }
     }
 }

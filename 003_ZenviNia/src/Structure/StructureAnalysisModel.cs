@@ -156,22 +156,22 @@ namespace ZenviNia.Structure
                     writer.WriteLine(line);
                     if (node.mRestraint != null)
                     {
-                        if (!string.IsNullOrEmpty(node.mRestraint.cvf))
-                            stringSet.Add(node.mRestraint.cvf);
+                        if (!string.IsNullOrEmpty(node.mRestraint.mName))
+                            stringSet.Add(node.mRestraint.mName);
                         StructNodeRestraint restraint = node.mRestraint;
                         StructNodeSupport structNodeSupport = restraint as StructNodeSupport;
                         if (structNodeSupport != null)
                         {
                             // The six spring values are divided by 1000 before writing; for
                             // example, 25000 is written as 25.
-                            double d1 = structNodeSupport.cvg / 1000.0;
-                            double d2 = structNodeSupport.cvh / 1000.0;
-                            double d3 = structNodeSupport.cvi / 1000.0;
-                            double d4 = structNodeSupport.cvj / 1000.0;
-                            double d5 = structNodeSupport.cvk / 1000.0;
-                            double d6 = structNodeSupport.cvl / 1000.0;
+                            double d1 = structNodeSupport.mKX / 1000.0;
+                            double d2 = structNodeSupport.mKY / 1000.0;
+                            double d3 = structNodeSupport.mKZ / 1000.0;
+                            double d4 = structNodeSupport.mKXX / 1000.0;
+                            double d5 = structNodeSupport.mKYY / 1000.0;
+                            double d6 = structNodeSupport.mKZZ / 1000.0;
                             // The six FREE/FIX words and the spring values are separated by tabs.
-                            string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE\t" : "FIX\t") + (structNodeSupport.Y ? "FREE\t" : "FIX\t") + (structNodeSupport.Z ? "FREE\t" : "FIX\t") + (structNodeSupport.XX ? "FREE\t" : "FIX\t") + (structNodeSupport.YY ? "FREE\t" : "FIX\t") + (structNodeSupport.ZZ ? "FREE\t" : "FIX\t") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\"" + restraint.cvf + "\"") + "\tRIGID";
+                            string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE\t" : "FIX\t") + (structNodeSupport.Y ? "FREE\t" : "FIX\t") + (structNodeSupport.Z ? "FREE\t" : "FIX\t") + (structNodeSupport.XX ? "FREE\t" : "FIX\t") + (structNodeSupport.YY ? "FREE\t" : "FIX\t") + (structNodeSupport.ZZ ? "FREE\t" : "FIX\t") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.mName) ? "" : "\"" + restraint.mName + "\"") + "\tRIGID";
                             stringList2.Add(str1);
                         }
                         else if (restraint.X || restraint.Y || restraint.Z || restraint.XX || restraint.YY || restraint.ZZ)
@@ -179,7 +179,7 @@ namespace ZenviNia.Structure
                             // Each of the six flags becomes one digit, in X Y Z XX YY ZZ order;
                             // for example, restraint in X, Y and Z only gives "111000".
                             string str1 = (restraint.X ? "1" : "0") + (restraint.Y ? "1" : "0") + (restraint.Z ? "1" : "0") + (restraint.XX ? "1" : "0") + (restraint.YY ? "1" : "0") + (restraint.ZZ ? "1" : "0");
-                            stringList1.Add("MEMBER\tSUPPORT\t" + node.ID.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.cvf) ? "" : "\t\"" + restraint.cvf + "\""));
+                            stringList1.Add("MEMBER\tSUPPORT\t" + node.ID.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.mName) ? "" : "\t\"" + restraint.mName + "\""));
                         }
                     }
                 }
@@ -787,13 +787,13 @@ namespace ZenviNia.Structure
             // Both node numbers of every link count as used nodes.
             for (int index1 = 0; index1 < count2; ++index1)
             {
-                fh alignment = Database.Links[index1];
-                if (alignment != null)
+                StructLink link = Database.Links[index1];
+                if (link != null)
                 {
-                    int nodeIndex = alignment.cmi;
+                    int nodeIndex = link.mNodeA;
                     if (nodeIndex >= 0 && nodeIndex <= last)
                         flagArray1[nodeIndex] = true;
-                    nodeIndex = alignment.cmh;
+                    nodeIndex = link.mNodeB;
                     if (nodeIndex >= 0 && nodeIndex <= last)
                         flagArray1[nodeIndex] = true;
                 }
@@ -903,7 +903,7 @@ namespace ZenviNia.Structure
             {
                 StructPolyLine structPolyLine = Database.PolyLines[index];
                 if (structPolyLine != null)
-                    structPolyLine.cww(doc, StructureModel.RhinoContext.mPolyLineLayer.LayerIndex);
+                    structPolyLine.draw(doc, StructureModel.RhinoContext.mPolyLineLayer.LayerIndex);
             }
             doc.Views.Redraw();
             return true;
@@ -916,7 +916,7 @@ namespace ZenviNia.Structure
                 StructGridLine structGridLine = Database.GridLines[index];
                 if (structGridLine != null)
                 {
-                    structGridLine.cwp(doc);
+                    structGridLine.draw(doc);
                     Curve curve = structGridLine.getCurve(true);
                     if (curve != null)
                     {
@@ -1291,7 +1291,7 @@ namespace ZenviNia.Structure
                 StructGridLine gridLine = Database.GridLines[index];
                 if (gridLine != null)
                 {
-                    IfcGridAxis axis = gridLine.cwo(db);
+                    IfcGridAxis axis = gridLine.toIfc(db);
                     if (axis != null)
                     {
                         // Grid lines whose names contain a digit go in the U axes; all others go
@@ -1311,18 +1311,18 @@ namespace ZenviNia.Structure
             for (int index = 1; index < count; index++)
             {
                 StructGridPlane gridPlane = Database.GridPlanes[index];
-                if (gridPlane != null && gridPlane.cxg)
+                if (gridPlane != null && gridPlane.mIsStorey)
                 {
                     int position = 0;
                     // The storeys list stays sorted by elevation: each new storey goes before the
                     // first higher one, so equal elevations keep their order of arrival.
                     for (; position < storeys.Count; position++)
                     {
-                        if (storeys[position].Elevation > gridPlane.cxa)
+                        if (storeys[position].Elevation > gridPlane.mElevation)
                             break;
                     }
-                    IfcLocalPlacement placement = new IfcLocalPlacement(building.ObjectPlacement, new IfcAxis2Placement3D(new IfcCartesianPoint(db, 0.0, 0.0, gridPlane.cxa)));
-                    IfcBuildingStorey storey = new IfcBuildingStorey(building, placement, (IfcProductDefinitionShape)null) { Name = gridPlane.Name, Elevation = gridPlane.cxa };
+                    IfcLocalPlacement placement = new IfcLocalPlacement(building.ObjectPlacement, new IfcAxis2Placement3D(new IfcCartesianPoint(db, 0.0, 0.0, gridPlane.mElevation)));
+                    IfcBuildingStorey storey = new IfcBuildingStorey(building, placement, (IfcProductDefinitionShape)null) { Name = gridPlane.Name, Elevation = gridPlane.mElevation };
                     storeys.Insert(position, storey);
                 }
             }

@@ -272,7 +272,7 @@ namespace ZenviNia.Structure
         internal StructCollection<StructStage> Stages;
         internal StructCollection<StructAxis> Axes;
         internal StructCollection<StructObj> SPRProperties;
-        internal List<fh> Links = new List<fh>();
+        internal List<StructLink> Links = new List<StructLink>();
         internal double mLengthTol;
         internal string mSourcePath = "", mSourceName = "";
         internal double unitScaleLength = 1;

@@ -513,7 +513,7 @@ namespace ZenviNia.Structure
                 mRestraint = att.Restraint;
             // The colour is always taken from the attributes, even when it is empty. An empty
             // colour later leaves the drawn point using its layer colour.
-            cvu = att.Color;
+            mColour = att.Color;
             mConstraintAxis = att.ConstraintAxis;
         }
 
@@ -646,10 +646,10 @@ namespace ZenviNia.Structure
             p.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
             attr.LayerIndex = StructureModel.RhinoContext.mNodeLayer.LayerIndex;
-            if (cvu != Color.Empty)
+            if (mColour != Color.Empty)
             {
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
-                attr.ObjectColor = cvu;
+                attr.ObjectColor = mColour;
             }
             addAttributes(attr);
             attr.SetUserString(StructObj.KEYELEMID, "STRUCT-NODE");

@@ -396,7 +396,7 @@ namespace ZenviNia.Structure.Elements
             if (!string.IsNullOrEmpty(atts.mName))
                 m_sName = atts.mName;
             grNo = atts.mGroup;
-            cvu = atts.mColour;
+            mColour = atts.mColour;
             mDummy = atts.mDummy;
             if (atts.mStart != null || atts.mEnd != null)
                 dqn = new[] { atts.mStart ?? new StructElementRelease(), atts.mEnd ?? new StructElementRelease() };
@@ -447,10 +447,10 @@ namespace ZenviNia.Structure.Elements
             ObjectAttributes attr = doc.CreateDefaultAttributes();
             addAttributes(attr);
             attr.LayerIndex = layerIndex;
-            if (cvu != Color.Empty)
+            if (mColour != Color.Empty)
             {
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
-                attr.ObjectColor = cvu;
+                attr.ObjectColor = mColour;
             }
             return attr;
         }
