@@ -125,7 +125,7 @@ namespace ZenviNia.Tests
             Assert.Contains(lines, l => l.Contains("=IFCISHAPEPROFILEDEF(.AREA.,'IPE200',"));
             Assert.Contains(lines, l => l.Contains("=IFCMATERIALLAYERSETUSAGE("));
             StructureAnalysisModel back = Read(path);
-            Assert.Equal(new[] { 7, 8, 8 }, back.Database.Elements.Where(e => e.dno()).Select(e => e.m_prop));
+            Assert.Equal(new[] { 7, 8, 8 }, back.Database.Elements.Where(e => e.isMember()).Select(e => e.m_prop));
             StructIProperties i = Assert.IsType<StructIProperties>(back.Database.Sections[7].GGLibProfile);
             Assert.Equal(0.2, i.h);
             Assert.Equal(0.0085, i.tf);

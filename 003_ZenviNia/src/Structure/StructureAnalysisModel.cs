@@ -198,16 +198,16 @@ namespace ZenviNia.Structure
                 {
                     string line = structElem.ToString();
                     writer.WriteLine(line);
-                    // Release and offset lines are collected only for elements where dnp() is
-                    // false.
-                    if (!structElem.dnp())
+                    // Release and offset lines are collected only for elements that are not finite
+                    // elements.
+                    if (!structElem.isFiniteElement())
                     {
                         // The first entry is the start release and the second the end release; an
                         // array shorter than two is ignored.
-                        if (structElem.dqn != null && structElem.dqn.Length > 1)
+                        if (structElem.mReleases != null && structElem.mReleases.Length > 1)
                         {
-                            StructElementRelease startRelease = structElem.dqn[0];
-                            StructElementRelease endRelease = structElem.dqn[1];
+                            StructElementRelease startRelease = structElem.mReleases[0];
+                            StructElementRelease endRelease = structElem.mReleases[1];
                             // Both lines are added only if some direction is released at either
                             // end, so an element fixed at both ends adds nothing.
                             if (startRelease.x || startRelease.y || startRelease.z || startRelease.xx || startRelease.yy || startRelease.zz || endRelease.x || endRelease.y || endRelease.z || endRelease.xx || endRelease.yy || endRelease.zz)
@@ -966,7 +966,7 @@ namespace ZenviNia.Structure
                     ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index];
                     if (structElem != null)
                     {
-                        if (structElem.dnp())
+                        if (structElem.isFiniteElement())
                         {
                             if (StructureModel.Options.optExtrude2d)
                                 structElem.create3d(doc);
@@ -1012,17 +1012,16 @@ namespace ZenviNia.Structure
             for (int index = 1; index <= last; ++index)
             {
                 ZenviNia.Structure.Elements.StructElem elem = Database.Elements[index];
-                // Only elements for which dno() is true are candidates, and the main element is
-                // excluded.
-                if (elem != null && elem.dno() && elem.ID != r_Main)
+                // Only members (two-node elements) are candidates, and the main element is excluded.
+                if (elem != null && elem.isMember() && elem.ID != r_Main)
                 {
                     if (elem.Nodes[0] == s_Other)
                     {
-                        Curve pwt = elem.pwt;
-                        pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-                        if (pwt.PointAtStart.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
+                        Curve curve = elem.ModelCurve;
+                        curve.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
+                        if (curve.PointAtStart.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
                         {
-                            Vector3d tangentAtEnd = pwt.TangentAtStart;
+                            Vector3d tangentAtEnd = curve.TangentAtStart;
                             tangentAtEnd.Unitize();
                             Vector3d vector3d = tangentAtEnd - vDir;
                             // A near-exact direction match sets the angle to zero, so no later
@@ -1045,11 +1044,11 @@ namespace ZenviNia.Structure
                     }
                     if (elem.Nodes[1] == s_Other)
                     {
-                        Curve pwt = elem.pwt;
-                        pwt.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-                        if (pwt.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
+                        Curve curve = elem.ModelCurve;
+                        curve.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
+                        if (curve.PointAtEnd.DistanceTo(rhMainPt) < StructureModel.Options.dNodeTol)
                         {
-                            Vector3d vector3d = pwt.PointAtEnd - pwt.PointAtStart;
+                            Vector3d vector3d = curve.PointAtEnd - curve.PointAtStart;
                             vector3d.Unitize();
                             if ((vector3d - vDir).IsTiny(tinyTol))
                             {
@@ -1380,16 +1379,16 @@ namespace ZenviNia.Structure
                 {
                     // These two are cleared so the conversion below does not reuse results from an
                     // earlier run.
-                    elem.dnm = null;
+                    elem.mProduct = null;
                     elem.IfcMember = null;
-                    elem.__ncf35563bb82f59cca8962952(analysisModel, options, cache);
-                    // Only elements with pwr false get physical products in the second pass.
-                    if (!elem.pwr)
+                    elem.addAnalysisMember(analysisModel, options, cache);
+                    // Only elements with a physical shape get products in the second pass.
+                    if (!elem.NoPhysicalShape)
                         physicalElements.Add(elem);
                 }
             }
             for (int index = 0; index < physicalElements.Count; index++)
-                physicalElements[index].dpd(building, options, cache, storeyGroups);
+                physicalElements[index].addProduct(building, options, cache, storeyGroups);
 
             foreach (IfcStructuralSurfaceMember.abw group in storeyGroups)
             {
@@ -1506,7 +1505,7 @@ namespace ZenviNia.Structure
                 // adds no element.
                 if (skipDuplicates && startNode.findElement(endNode.ID) != null)
                     continue;
-                ZenviNia.Structure.Elements.StructElem elem = ZenviNia.Structure.Elements.StructElem.dnt(elemIndex++);
+                ZenviNia.Structure.Elements.StructElem elem = ZenviNia.Structure.Elements.StructElem.createTwoNode(elemIndex++);
                 elem.Nodes = new int[] { startNode.ID, endNode.ID };
                 elem.mAxisCurve = curve;
                 Database.addElement(elem);

@@ -614,7 +614,7 @@ namespace ZenviNia.Structure
                 Elements.StructElem e = mModel.Database.Elements[p];
                 if (e == null)
                     continue;
-                if (e.dnu(id))
+                if (e.usesNode(id))
                     return e;
             }
             return null;

@@ -142,13 +142,13 @@ namespace ZenviNia.Structure.Elements
         internal int grNo;
         internal bool mDummy;
         internal Vector3d[] Offsets;
-        internal StructElementRelease[] dqn;
+        internal StructElementRelease[] mReleases;
         internal Curve mAxisCurve;
         internal Vector3d mOrientation = Vector3d.Unset;
         internal Point3d mOrientPoint = Point3d.Unset;
         internal double mEndOffset;
         internal IfcStructuralMember IfcMember;
-        internal IfcProduct dnm;
+        internal IfcProduct mProduct;
 
         public StructElem()
         {
@@ -180,7 +180,7 @@ namespace ZenviNia.Structure.Elements
             grNo = e.grNo;
             mDummy = e.mDummy;
             Offsets = e.Offsets == null ? null : (Vector3d[])e.Offsets.Clone();
-            dqn = e.dqn == null ? null : e.dqn.Select(r => r == null ? null : r.Duplicate()).ToArray();
+            mReleases = e.mReleases == null ? null : e.mReleases.Select(r => r == null ? null : r.Duplicate()).ToArray();
             mAxisCurve = e.mAxisCurve == null ? null : e.mAxisCurve.DuplicateCurve();
             mOrientation = e.mOrientation;
             mOrientPoint = e.mOrientPoint;
@@ -202,7 +202,7 @@ namespace ZenviNia.Structure.Elements
         /// <summary>
         /// A new two-node element whose axis curve is set by the caller.
         /// </summary>
-        internal static StructElem dnt(int id)
+        internal static StructElem createTwoNode(int id)
         {
             return new StructElem(id);
         }
@@ -214,7 +214,7 @@ namespace ZenviNia.Structure.Elements
         /// <summary>
         /// A finite element (three or four nodes).
         /// </summary>
-        internal bool dnp()
+        internal bool isFiniteElement()
         {
             return Nodes != null && Nodes.Length > 2;
         }
@@ -222,12 +222,12 @@ namespace ZenviNia.Structure.Elements
         /// <summary>
         /// A one-dimensional member (two nodes).
         /// </summary>
-        internal bool dno()
+        internal bool isMember()
         {
             return Nodes != null && Nodes.Length == 2;
         }
 
-        internal bool dnu(int nodeId)
+        internal bool usesNode(int nodeId)
         {
             return Nodes != null && Nodes.Contains(nodeId);
         }
@@ -236,16 +236,16 @@ namespace ZenviNia.Structure.Elements
         /// The element has no physical shape to export: only a curve element with a section of a
         /// known shape and a surface element with a 2D property have one.
         /// </summary>
-        internal bool pwr
+        internal bool NoPhysicalShape
         {
             get
             {
                 if (mModel == null)
                     return true;
-                if (dnp())
+                if (isFiniteElement())
                     return mModel.Database.S2Dpropes[m_prop] == null;
                 StructPropSec sec = mModel.Database.Sections[m_prop];
-                return !dno() || sec == null || sec.Outline() == null;
+                return !isMember() || sec == null || sec.Outline() == null;
             }
         }
 
@@ -279,7 +279,7 @@ namespace ZenviNia.Structure.Elements
         /// <summary>
         /// A copy of the axis in model units; null when a node is missing.
         /// </summary>
-        internal Curve pwt
+        internal Curve ModelCurve
         {
             get
             {
@@ -299,7 +299,7 @@ namespace ZenviNia.Structure.Elements
         {
             get
             {
-                Curve c = pwt;
+                Curve c = ModelCurve;
                 if (c != null)
                     c.Transform(GGRhino.GGRhino.mXformToCAD);
                 return c;
@@ -380,8 +380,8 @@ namespace ZenviNia.Structure.Elements
                 Array.Reverse(Nodes);
             if (Offsets != null)
                 Array.Reverse(Offsets);
-            if (dqn != null)
-                Array.Reverse(dqn);
+            if (mReleases != null)
+                Array.Reverse(mReleases);
             if (mAxisCurve != null)
             {
                 Curve c = mAxisCurve;
@@ -399,7 +399,7 @@ namespace ZenviNia.Structure.Elements
             mColour = atts.mColour;
             mDummy = atts.mDummy;
             if (atts.mStart != null || atts.mEnd != null)
-                dqn = new[] { atts.mStart ?? new StructElementRelease(), atts.mEnd ?? new StructElementRelease() };
+                mReleases = new[] { atts.mStart ?? new StructElementRelease(), atts.mEnd ?? new StructElementRelease() };
             if (atts.mZAxis.IsValid && !atts.mZAxis.IsZero)
                 mOrientation = atts.mZAxis;
             else if (atts.mYAxis.IsValid && !atts.mYAxis.IsZero)
@@ -523,7 +523,7 @@ namespace ZenviNia.Structure.Elements
             if (b == null)
                 return false;
             StructPropSec sec = mModel.Database.Sections[m_prop];
-            int layer = dnp() || sec == null ? StructureModel.RhinoContext.mLayer3DAreas.LayerIndex : sec.get3DLayer(doc);
+            int layer = isFiniteElement() || sec == null ? StructureModel.RhinoContext.mLayer3DAreas.LayerIndex : sec.get3DLayer(doc);
             mSolidID = doc.Objects.AddBrep(b, Attributes(doc, layer));
             return mSolidID != System.Guid.Empty;
         }
@@ -532,7 +532,7 @@ namespace ZenviNia.Structure.Elements
         /// Makes the element's analysis member: a curve member between its nodes' point
         /// connections, or a surface member through them, connected to each.
         /// </summary>
-        internal void __ncf35563bb82f59cca8962952(IfcStructuralAnalysisModel am, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache)
+        internal void addAnalysisMember(IfcStructuralAnalysisModel am, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache)
         {
             if (am == null || (options.IgnoreDummyElements && mDummy))
                 return;
@@ -568,9 +568,9 @@ namespace ZenviNia.Structure.Elements
         /// </summary>
         private StructElem RunsOn(int node, Vector3d dir, StructureAnalysisModel.ConvertToIfcOptions options)
         {
-            List<StructElem> users = mModel.Database.Elements.Where(e => e.dnu(node)).ToList();
+            List<StructElem> users = mModel.Database.Elements.Where(e => e.usesNode(node)).ToList();
             StructElem next = users.Count == 2 ? users.First(e => e != this) : null;
-            if (next == null || !next.dno() || next.m_prop != m_prop || next.dnm != null || (options.IgnoreDummyElements && next.mDummy))
+            if (next == null || !next.isMember() || next.m_prop != m_prop || next.mProduct != null || (options.IgnoreDummyElements && next.mDummy))
                 return null;
             Vector3d d = next.EndPoint(1) - next.EndPoint(0);
             d.Unitize();
@@ -585,15 +585,15 @@ namespace ZenviNia.Structure.Elements
         /// along its axis in its orientation plane. With options.MergeAdjacentCurveElements the
         /// elements that run on from it in line make one product with it.
         /// </summary>
-        internal void dpd(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
+        internal void addProduct(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
         {
             List<Point3d> pts = NodePoints();
-            if (pts == null || dnm != null || (options.IgnoreDummyElements && mDummy))
+            if (pts == null || mProduct != null || (options.IgnoreDummyElements && mDummy))
                 return;
             double low = pts.Min(q => q.Z);
             IfcStructuralSurfaceMember.abw group = storeyGroups.LastOrDefault(g => g.ihl.Level <= low + mModel.Database.mLengthTol) ?? storeyGroups[0];
             DatabaseIfc db = building.Database;
-            if (dnp())
+            if (isFiniteElement())
             {
                 IfcConnectedFaceSet faces;
                 if (!group.ihn.TryGetValue(m_prop, out faces))
@@ -629,7 +629,7 @@ namespace ZenviNia.Structure.Elements
                 product = new IfcBeam(group.ihl, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
             sec.ifcAssociate(product, db, cache);
             foreach (StructElem e in run)
-                e.dnm = product;
+                e.mProduct = product;
         }
     }
 }
