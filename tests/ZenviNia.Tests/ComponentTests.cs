@@ -60,7 +60,7 @@ namespace ZenviNia.Tests
             Assert.Equal(StructLoadCase.TYPE.WIND, lc.Value.mType);
             Assert.Equal("gusts", lc.Value.Description);
             Assert.Equal(new Vector3d(0, 0, -1), lc.Value.SelfWeight);
-            Assert.Equal("W", lc.Value.dkp);
+            Assert.Equal("W", lc.Value.mSelfWeightGroup);
         }
 
         [Fact]

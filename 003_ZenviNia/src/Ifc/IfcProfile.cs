@@ -23,7 +23,7 @@ namespace ZenviNia.Ifc
 
         /// <summary>
         /// The shape as the model's section text gives it (R h b, RHS h b t, C d, CHS d t,
-        /// I h b tw tf [r], A h dbf tw dbi b dbh); null for an outline of no such shape.
+        /// I h b tw tf [r], A h bTop tw tfTop b tfBottom); null for an outline of no such shape.
         /// </summary>
         internal virtual string Shape() { return null; }
 

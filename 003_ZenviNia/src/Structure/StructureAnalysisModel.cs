@@ -118,11 +118,11 @@ namespace ZenviNia.Structure
                         strArray[12] = "\t";
                         strArray[13] = material.coj.ToString(ggBasic.niDOT);
                         strArray[14] = "\t";
-                        strArray[15] = material.coi.ToString(ggBasic.niDOT);
+                        strArray[15] = material.unitWeight.ToString(ggBasic.niDOT);
                         strArray[16] = "\t";
-                        // The last field is the value of coi divided by 9.806 (standard gravity);
-                        // for example, 7850 becomes about 800.5.
-                        num2 = material.coi / 9.806;
+                        // The last field is the unit weight divided by 9.806 (standard gravity); for
+                        // example, 7850 becomes about 800.5.
+                        num2 = material.unitWeight / 9.806;
                         strArray[17] = num2.ToString(ggBasic.niDOT);
                         string str3 = string.Concat(strArray);
                         streamWriter.WriteLine(str3);
@@ -272,7 +272,7 @@ namespace ZenviNia.Structure
                     else if (structProp1D.GGLibProfile is StructCircProperties structCircProperties)
                         str2 = str3 + "0\tCSTUBE\t1\t" + structCircProperties.d.ToString(ggBasic.niDOT) + "\tCSTUBE\t1";
                     else if (structProp1D.GGLibProfile is StructAsymmetricIProperties structAsymmetricIProperties)
-                        str2 = str3 + "0\tCSA\t1\t" + structAsymmetricIProperties.h.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbf.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbi.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.b.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.dbh.ToString(ggBasic.niDOT) + "";
+                        str2 = str3 + "0\tCSA\t1\t" + structAsymmetricIProperties.h.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.bTop.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tfTop.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.b.ToString(ggBasic.niDOT) + "\t" + structAsymmetricIProperties.tfBottom.ToString(ggBasic.niDOT) + "";
                     else if (structProp1D.GGLibProfile is StructIProperties structIProperties)
                         str2 = str3 + "0\tCSI\t1\t" + structIProperties.h.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tw.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + structIProperties.b.ToString(ggBasic.niDOT) + "\t" + structIProperties.tf.ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.r) ? 0.0 : structIProperties.r).ToString(ggBasic.niDOT) + "\t" + (double.IsNaN(structIProperties.er) ? 0.0 : structIProperties.er).ToString(ggBasic.niDOT) + "\t";
                     // Sections whose data matches none of the shapes above leave str2 empty and
@@ -382,8 +382,8 @@ namespace ZenviNia.Structure
                         if (structLoadCase.SelfWeight.IsValid && !structLoadCase.SelfWeight.IsZero)
                         {
                             caseWriter.HasLoads = true;
-                            if (!string.IsNullOrEmpty(structLoadCase.dkp))
-                                stringSet1.Add(structLoadCase.dkp);
+                            if (!string.IsNullOrEmpty(structLoadCase.mSelfWeightGroup))
+                                stringSet1.Add(structLoadCase.mSelfWeightGroup);
                         }
                         // The load-case array is indexed by the case's own number, so each case
                         // lands at its number and the later load pass can find it by number alone.
@@ -1348,7 +1348,7 @@ namespace ZenviNia.Structure
             {
                 StructMaterial material = Database.Materials[index];
                 if (material != null)
-                    material.cou(db, cache);
+                    material.ifcMaterial(db, cache);
             }
 
             IfcStructuralAnalysisModel analysisModel = null;
@@ -1402,7 +1402,7 @@ namespace ZenviNia.Structure
                     StructMaterial material = prop == null ? null : Database.Materials[prop.mMatIndex];
                     if (material != null)
                     {
-                        IfcMaterial ifcMaterial = material.cou(db, cache);
+                        IfcMaterial ifcMaterial = material.ifcMaterial(db, cache);
                         IfcSlabType slabType = null;
                         // Slab types are cached by property ID, so each property makes one type.
                         if (!cache.mSlabTypes.TryGetValue(prop.ID, out slabType) && slabType == null)
@@ -1543,7 +1543,7 @@ namespace ZenviNia.Structure
                 {
                     writer.WriteLine("! Self weight");
                     writer.WriteLine("!");
-                    writer.WriteLine(selfWeight.X.ToString(ggBasic.niDOT) + "\t" + selfWeight.Y.ToString(ggBasic.niDOT) + "\t" + selfWeight.Z.ToString(ggBasic.niDOT) + (string.IsNullOrEmpty(LoadCase.dkp) ? "" : "\t\"" + LoadCase.dkp + "\""));
+                    writer.WriteLine(selfWeight.X.ToString(ggBasic.niDOT) + "\t" + selfWeight.Y.ToString(ggBasic.niDOT) + "\t" + selfWeight.Z.ToString(ggBasic.niDOT) + (string.IsNullOrEmpty(LoadCase.mSelfWeightGroup) ? "" : "\t\"" + LoadCase.mSelfWeightGroup + "\""));
                     writer.WriteLine("");
                 }
                 if (this.NodeLoads.Count > 0)

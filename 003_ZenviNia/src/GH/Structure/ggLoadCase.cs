@@ -71,10 +71,10 @@ namespace ZenviNia.GH.Structure
                 // SelfWeight as the constructor set it.
                 if (DA.GetData(4, ref geom) && geom)
                     lc.SelfWeight = new Rhino.Geometry.Vector3d(0, 0, -1);
-                // descr is reused here, so a missing Code ID leaves dkp untouched even when a
-                // description was read.
+                // descr is reused here, so a missing Code ID leaves mSelfWeightGroup untouched even
+                // when a description was read.
                 if (DA.GetData(5, ref descr))
-                    lc.dkp = descr;
+                    lc.mSelfWeightGroup = descr;
 
                 GH_LoadCase gh_load = new GH_LoadCase(lc);
 

@@ -27,8 +27,8 @@ namespace ZenviNia.Structure.Props
 
         /// <summary>
         /// Reads a shape given as its code and dimensions (metres), "STD" in front optional:
-        /// R h b, RHS h b tw tf, C d, CHS d t, I h b tw tf [r], A h dbf tw dbi b dbh. Null when the
-        /// text is no such shape.
+        /// R h b, RHS h b tw tf, C d, CHS d t, I h b tw tf [r], A h bTop tw tfTop b tfBottom. Null
+        /// when the text is no such shape.
         /// </summary>
         public static StructBaseProperties Parse(string text)
         {
@@ -66,7 +66,7 @@ namespace ZenviNia.Structure.Props
                     if (d.Count >= 4) sbp = new StructIProperties { h = d[0], b = d[1], tw = d[2], tf = d[3], r = d.Count > 4 ? d[4] : double.NaN };
                     break;
                 case "A":
-                    if (d.Count >= 6) sbp = new StructAsymmetricIProperties { h = d[0], dbf = d[1], tw = d[2], dbi = d[3], b = d[4], dbh = d[5] };
+                    if (d.Count >= 6) sbp = new StructAsymmetricIProperties { h = d[0], bTop = d[1], tw = d[2], tfTop = d[3], b = d[4], tfBottom = d[5] };
                     break;
             }
             if (sbp != null)
@@ -172,21 +172,21 @@ namespace ZenviNia.Structure.Props
     }
 
     /// <summary>
-    /// An I whose flanges differ: the top flange dbf wide and dbi thick, the bottom flange b wide
-    /// and dbh thick, in the order the text export writes them.
+    /// An I whose flanges differ: the top flange bTop wide and tfTop thick, the bottom flange b wide
+    /// and tfBottom thick, in the order the text export writes them.
     /// </summary>
     public class StructAsymmetricIProperties : StructIProperties
     {
-        internal double dbf, dbi, dbh;
-        internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, dbf, dbi, b, dbh) } : null; }
-        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcAsymmetricIShapeProfileDef(db, name, b, h, tw, dbh, dbf, dbi); }
+        internal double bTop, tfTop, tfBottom;
+        internal override List<List<Point3d>> Outline() { return h > 0 && b > 0 ? new List<List<Point3d>> { IShape(h, tw, bTop, tfTop, b, tfBottom) } : null; }
+        internal override IfcProfileDef ifcProfile(DatabaseIfc db, string name) { return new IfcAsymmetricIShapeProfileDef(db, name, b, h, tw, tfBottom, bTop, tfTop); }
     }
 
     public class StructMaterial : StructObj
     {
         internal int coq;
         internal string coo = "";
-        internal double E, cog, coj, coi;
+        internal double E, cog, coj, unitWeight;
 
         public StructMaterial()
         {
@@ -199,7 +199,7 @@ namespace ZenviNia.Structure.Props
         /// <summary>
         /// The material as IFC, made once an export.
         /// </summary>
-        internal IfcMaterial cou(DatabaseIfc db, StructureModel.IfcExportCache cache)
+        internal IfcMaterial ifcMaterial(DatabaseIfc db, StructureModel.IfcExportCache cache)
         {
             IfcMaterial m;
             if (!cache.mMaterials.TryGetValue(mID, out m))
@@ -328,7 +328,7 @@ namespace ZenviNia.Structure.Props
             cache.Associate(this, item, () =>
             {
                 IfcProfileDef profile = ifcProfile(db, cache);
-                IfcMaterial material = mMaterial == null ? null : mMaterial.cou(db, cache);
+                IfcMaterial material = mMaterial == null ? null : mMaterial.ifcMaterial(db, cache);
                 List<IfcRelAssociates> rels = new List<IfcRelAssociates>();
                 if (profile != null && db.Release != ReleaseVersion.IFC2x3)
                     rels.Add(new IfcRelAssociatesMaterial(new IfcMaterialProfileSet(new IfcMaterialProfile(Name, material, profile))));
@@ -386,7 +386,7 @@ namespace ZenviNia.Structure.Props
         {
             StructMaterial material = mModel == null ? null : mModel.Database.Materials[mMatIndex];
             if (material != null)
-                cache.Associate(this, item, () => new List<IfcRelAssociates> { new IfcRelAssociatesMaterial(material.cou(db, cache)) });
+                cache.Associate(this, item, () => new List<IfcRelAssociates> { new IfcRelAssociatesMaterial(material.ifcMaterial(db, cache)) });
         }
 
         internal int get3DLayer(RhinoDoc doc)

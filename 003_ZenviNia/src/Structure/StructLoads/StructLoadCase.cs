@@ -156,7 +156,7 @@ namespace ZenviNia.Structure.StructLoads
         /// <summary>
         /// Load group (code ID) of the self weight
         /// </summary>
-        internal string dkp = "";
+        internal string mSelfWeightGroup = "";
         /// <summary>
         /// Loads of the load case
         /// </summary>
