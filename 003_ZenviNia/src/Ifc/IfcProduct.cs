@@ -624,7 +624,7 @@ namespace ZenviNia.Ifc
         /// <summary>
         /// Drops faces that have fewer than three distinct corners within the tolerance.
         /// </summary>
-        internal void ezz(IfcRepresentationItem.GeometryOptimizeOptions options, Geometry.NodeOctree octree)
+        internal void removeDegenerateFaces(IfcRepresentationItem.GeometryOptimizeOptions options, Geometry.NodeOctree octree)
         {
             CfsFaces.RemoveAll(f => f.Points.Where((p, i) => f.Points.Take(i).All(q => q.DistanceTo(p) > options.mTolerance)).Count() < 3);
         }

@@ -175,7 +175,7 @@ namespace ZenviNia.Ifc
         /// <summary>
         /// The offset that centres the layers on their reference plane.
         /// </summary>
-        internal double pyp { get { return mLayers.Sum(l => l.mThickness) / 2; } }
+        internal double CentreOffset { get { return mLayers.Sum(l => l.mThickness) / 2; } }
 
         protected internal override string BuildStringSTEP() { return Refs(mLayers) + "," + Str(mName) + (Ifc2x3 ? "" : ",$"); }
     }
@@ -294,7 +294,7 @@ namespace ZenviNia.Ifc
             mType = type;
         }
 
-        internal IfcMaterialLayerSet gen() { return mLayers; }
+        internal IfcMaterialLayerSet getLayers() { return mLayers; }
 
         protected internal override string BuildStringSTEP() { return RootString() + ",$,$,$,$,$," + Enum(mType); }
     }
@@ -333,8 +333,8 @@ namespace ZenviNia.Ifc
             }
             points.Add(points[0]);
             plane.Origin += plane.ZAxis * offset - new Vector3d(0, 0, host.Level);
-            IfcMaterialLayerSet layers = type.gen();
-            Representation = new IfcProductDefinitionShape(new IfcShapeRepresentation(new IfcExtrudedAreaSolid(new IfcArbitraryClosedProfileDef(new IfcPolyline(Database, points)), plane, 2 * layers.pyp)));
+            IfcMaterialLayerSet layers = type.getLayers();
+            Representation = new IfcProductDefinitionShape(new IfcShapeRepresentation(new IfcExtrudedAreaSolid(new IfcArbitraryClosedProfileDef(new IfcPolyline(Database, points)), plane, 2 * layers.CentreOffset)));
             new IfcRelDefinesByType(this, type);
             new IfcRelAssociatesMaterial(new IfcMaterialLayerSetUsage(layers, offset)).RelatedObjects.Add(this);
             host.AddElement(this);

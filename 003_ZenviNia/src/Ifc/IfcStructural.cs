@@ -302,14 +302,14 @@ namespace ZenviNia.Ifc
         /// <summary>
         /// The faces of one storey, by 2D property, that become its slabs.
         /// </summary>
-        public class abw
+        public class StoreyFaces
         {
-            internal IfcSpatialElement ihl;
-            internal Dictionary<int, IfcConnectedFaceSet> ihn = new Dictionary<int, IfcConnectedFaceSet>();
+            internal IfcSpatialElement mStorey;
+            internal Dictionary<int, IfcConnectedFaceSet> mFaces = new Dictionary<int, IfcConnectedFaceSet>();
 
-            public abw(IfcBuildingStorey storey)
+            public StoreyFaces(IfcBuildingStorey storey)
             {
-                ihl = storey;
+                mStorey = storey;
             }
         }
 
@@ -413,7 +413,7 @@ namespace ZenviNia.Ifc
         /// <summary>
         /// A planar load on each surface member.
         /// </summary>
-        public void ifu(string name, List<IfcStructuralSurfaceMember> members, IfcStructuralLoad load, bool global, bool projected, List<int> stages)
+        public void AddStructuralSurfaceMemberLoad(string name, List<IfcStructuralSurfaceMember> members, IfcStructuralLoad load, bool global, bool projected, List<int> stages)
         {
             foreach (IfcStructuralSurfaceMember m in members.Where(x => x != null))
                 new IfcStructuralPlanarAction(this, m, load, global, projected) { Name = name };

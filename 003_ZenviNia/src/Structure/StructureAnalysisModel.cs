@@ -1303,7 +1303,7 @@ namespace ZenviNia.Structure
                 }
             }
             if (uAxes.Count > 0 || vAxes.Count > 0)
-                new IfcGrid(building, uAxes, vAxes, (List<IfcGridAxis>)null, new List<int>());
+                new IfcGrid(building, uAxes, vAxes, null, new List<int>());
 
             count = Database.GridPlanes.Last + 1;
             List<IfcBuildingStorey> storeys = new List<IfcBuildingStorey>();
@@ -1364,11 +1364,11 @@ namespace ZenviNia.Structure
                 }
             }
 
-            List<IfcStructuralSurfaceMember.abw> storeyGroups = storeys.ConvertAll(storey => new IfcStructuralSurfaceMember.abw(storey));
+            List<IfcStructuralSurfaceMember.StoreyFaces> storeyGroups = storeys.ConvertAll(storey => new IfcStructuralSurfaceMember.StoreyFaces(storey));
             // With no storeys, a default one at elevation 0 is made so elements still have a
             // group.
             if (storeys.Count == 0)
-                storeyGroups.Add(new IfcStructuralSurfaceMember.abw(new IfcBuildingStorey(building, "Storey", 0.0)));
+                storeyGroups.Add(new IfcStructuralSurfaceMember.StoreyFaces(new IfcBuildingStorey(building, "Storey", 0.0)));
 
             count = Database.Elements.Last + 1;
             List<ZenviNia.Structure.Elements.StructElem> physicalElements = new List<ZenviNia.Structure.Elements.StructElem>();
@@ -1390,13 +1390,13 @@ namespace ZenviNia.Structure
             for (int index = 0; index < physicalElements.Count; index++)
                 physicalElements[index].addProduct(building, options, cache, storeyGroups);
 
-            foreach (IfcStructuralSurfaceMember.abw group in storeyGroups)
+            foreach (IfcStructuralSurfaceMember.StoreyFaces group in storeyGroups)
             {
-                IfcSpatialElement host = group.ihl;
+                IfcSpatialElement host = group.mStorey;
                 // With exactly one storey, slabs are placed in the building instead.
                 if (storeys.Count == 1)
                     host = building;
-                foreach (KeyValuePair<int, IfcConnectedFaceSet> pair in group.ihn)
+                foreach (KeyValuePair<int, IfcConnectedFaceSet> pair in group.mFaces)
                 {
                     Struct2DProp prop = Database.S2Dpropes[pair.Key];
                     StructMaterial material = prop == null ? null : Database.Materials[prop.mMatIndex];
@@ -1410,9 +1410,9 @@ namespace ZenviNia.Structure
                             slabType = new IfcSlabType(prop.Name, new IfcMaterialLayerSet(new IfcMaterialLayer(ifcMaterial, prop.mThickness, ""), prop.Name), IfcSlabTypeEnum.FLOOR);
                             cache.mSlabTypes[prop.ID] = slabType;
                         }
-                        IfcMaterialLayerSet layerSet = slabType.gen();
+                        IfcMaterialLayerSet layerSet = slabType.getLayers();
                         NodeOctree octree = new NodeOctree(Database.mLengthTol, pair.Value.GetBoundingBox(false));
-                        pair.Value.ezz(new IfcRepresentationItem.GeometryOptimizeOptions(Database.mLengthTol, db.Tolerance, db.ToleranceAngleRadians), octree);
+                        pair.Value.removeDegenerateFaces(new IfcRepresentationItem.GeometryOptimizeOptions(Database.mLengthTol, db.Tolerance, db.ToleranceAngleRadians), octree);
                         foreach (IfcFace face in pair.Value.CfsFaces)
                         {
                             Brep brep = face.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(Database.mLengthTol, db.Tolerance, db.ToleranceAngleRadians) { Precise = true });
@@ -1423,7 +1423,7 @@ namespace ZenviNia.Structure
                                     IfcRepresentationItem.ConvertCurveOptions curveOptions = new IfcRepresentationItem.ConvertCurveOptions(db);
                                     // The layer-set offset is negated here; one bad face prints
                                     // its message and the rest continue.
-                                    new IfcSlab(host, slabType, brep, -layerSet.pyp, true, (List<Rhino.Geometry.Plane>)null, curveOptions, new List<int>());
+                                    new IfcSlab(host, slabType, brep, -layerSet.CentreOffset, true, null, curveOptions, new List<int>());
                                 }
                                 catch (Exception ex)
                                 {

@@ -354,7 +354,7 @@ namespace ZenviNia.Structure.Elements
                 z = Vector3d.XAxis - x * (Vector3d.XAxis * x);
             z.Unitize();
             Vector3d y = Vector3d.CrossProduct(z, x);
-            double a = Angle * Math.PI / 180;
+            double a = Angle * ggBasic.DEGREES_TO_RADIANS;
             Vector3d yr = y * Math.Cos(a) + z * Math.Sin(a);
             return new Plane(o, x, yr);
         }
@@ -585,19 +585,19 @@ namespace ZenviNia.Structure.Elements
         /// along its axis in its orientation plane. With options.MergeAdjacentCurveElements the
         /// elements that run on from it in line make one product with it.
         /// </summary>
-        internal void addProduct(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache, List<IfcStructuralSurfaceMember.abw> storeyGroups)
+        internal void addProduct(IfcBuilding building, StructureAnalysisModel.ConvertToIfcOptions options, StructureModel.IfcExportCache cache, List<IfcStructuralSurfaceMember.StoreyFaces> storeyGroups)
         {
             List<Point3d> pts = NodePoints();
             if (pts == null || mProduct != null || (options.IgnoreDummyElements && mDummy))
                 return;
             double low = pts.Min(q => q.Z);
-            IfcStructuralSurfaceMember.abw group = storeyGroups.LastOrDefault(g => g.ihl.Level <= low + mModel.Database.mLengthTol) ?? storeyGroups[0];
+            IfcStructuralSurfaceMember.StoreyFaces group = storeyGroups.LastOrDefault(g => g.mStorey.Level <= low + mModel.Database.mLengthTol) ?? storeyGroups[0];
             DatabaseIfc db = building.Database;
             if (isFiniteElement())
             {
                 IfcConnectedFaceSet faces;
-                if (!group.ihn.TryGetValue(m_prop, out faces))
-                    group.ihn[m_prop] = faces = new IfcConnectedFaceSet(db);
+                if (!group.mFaces.TryGetValue(m_prop, out faces))
+                    group.mFaces[m_prop] = faces = new IfcConnectedFaceSet(db);
                 faces.CfsFaces.Add(new IfcFace(new IfcPolyLoop(db, pts.Select(q => new IfcCartesianPoint(db, q)))));
                 return;
             }
@@ -624,9 +624,9 @@ namespace ZenviNia.Structure.Elements
             Plane position = new Plane(a, p.YAxis, p.ZAxis);
             IfcProduct product;
             if (options.VerticalElementsAsColumns && Math.Abs(dir.Z) >= Math.Cos(db.ToleranceAngleRadians))
-                product = new IfcColumn(group.ihl, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
+                product = new IfcColumn(group.mStorey, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
             else
-                product = new IfcBeam(group.ihl, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
+                product = new IfcBeam(group.mStorey, sec.ifcProfile(db, cache), position, a.DistanceTo(b)) { Name = m_sName };
             sec.ifcAssociate(product, db, cache);
             foreach (StructElem e in run)
                 e.mProduct = product;

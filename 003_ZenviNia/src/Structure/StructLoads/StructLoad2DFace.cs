@@ -69,7 +69,7 @@ namespace ZenviNia.Structure.StructLoads
             l.PlanarForce = v;
             // The global flag is true only for GLOBAL references; other references are passed as
             // local.
-            lc.ifu(Name, ifcSurfaces(), l, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
+            lc.AddStructuralSurfaceMemberLoad(Name, ifcSurfaces(), l, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
         }
     }
 

@@ -102,7 +102,7 @@ namespace ZenviNia.Structure.StructLoads
             IfcStructuralLoadTemperature l = new IfcStructuralLoadTemperature(im.Database, mLoad, 0, 0);
             l.Name = Name;
             // Applied to the surface member as a planar action, whatever mTempType is.
-            lc.ifu(Name, ifcSurfaces(), l, true, false, new List<int>());
+            lc.AddStructuralSurfaceMemberLoad(Name, ifcSurfaces(), l, true, false, new List<int>());
         }
     }
 }
