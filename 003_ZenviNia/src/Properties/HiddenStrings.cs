@@ -1,4 +1,4 @@
-// Holders of strings the obfuscator hid from the reader. Their text is not recovered: each
+// Holders of the plug-in's hidden strings. Their text is not recovered: each
 // member returns a placeholder that names its entry.
 namespace ZenviNia
 {
