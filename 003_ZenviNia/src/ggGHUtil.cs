@@ -1170,17 +1170,15 @@ namespace ZenviNia
 		public static int allocateLoadCase(StructLoadCase lc)
 		{
 			checkLicense();
-			StructLoadCase alc = lc ;
 			// The load case gets the first free ID at or above its own, starting at 1.
-			alc.mID = mModel.Database.Cases.nextIndex(Math.Max(lc.mID, 1));
+			lc.mID = mModel.Database.Cases.nextIndex(Math.Max(lc.mID, 1));
 			mModel.Database.Cases.Add(lc);
 			return lc.mID ;
 		}
 		public static int allocateAnalysisCase(StructAnalysisCase ac)
 		{
 			checkLicense();
-			StructAnalysisCase alc = ac;
-			alc.mID = mModel.Database.AnalysisCases.nextIndex(Math.Max(1, ac.mID));
+			ac.mID = mModel.Database.AnalysisCases.nextIndex(Math.Max(1, ac.mID));
 			// The analysis case is also added to its task's case list when that task exists.
 			StructTask task = mModel.Database.Tasks[ac.mTaskId];
 			if (task != null)

@@ -100,7 +100,6 @@ namespace ZenviNia.Structure
                     if (material != null)
                     {
                         string str1 = material.coq.ToString();
-                        StreamWriter streamWriter = writer;
                         string[] strArray = new string[18];
                         strArray[0] = "MAT\t";
                         strArray[1] = index.ToString();
@@ -125,7 +124,7 @@ namespace ZenviNia.Structure
                         num2 = material.unitWeight / 9.806;
                         strArray[17] = num2.ToString(ggBasic.niDOT);
                         string str3 = string.Concat(strArray);
-                        streamWriter.WriteLine(str3);
+                        writer.WriteLine(str3);
                         stringList.Add("SET\tRELAX_MAT\t" + index.ToString() + "\t0\t0");
                     }
                 }
@@ -539,7 +538,7 @@ namespace ZenviNia.Structure
                                 int result3;
                                 int result4;
                                 // An element needs at least six fields and an integer number; the
-                                // optional fields fill dnc, dqh and the two node numbers only when
+                                // optional fields fill dnc, m_prop and the two node numbers only when
                                 // they parse.
                                 if (list.Count > 5 && int.TryParse(list[0].Trim(), out result))
                                 {
@@ -1080,9 +1079,7 @@ namespace ZenviNia.Structure
         internal bool ShowModelObjects(RhinoDoc doc)
         {
             ObjectEnumeratorSettings oes = new ObjectEnumeratorSettings();
-            ObjectEnumeratorSettings enumeratorSettings = oes;
-            bool flag = false;
-            enumeratorSettings.IncludeLights = flag;
+            oes.IncludeLights = false;
             oes.IncludeGrips = false;
             string str1 = "";
             foreach (RhinoObject obj in doc.Objects.GetObjectList(oes))
