@@ -23,13 +23,13 @@ namespace ZenviNia.Structure
             Mesh[] apMesh = Mesh.CreateFromBrep(m_brep, MeshingParameters.Coarse);
             BoundingBox bb = m_brep.GetBoundingBox(false);
             double limMax = bb.Max.Z;
-            double runge = (limMax - bb.Min.Z);
+            double range = (limMax - bb.Min.Z);
             if (apMesh != null)
             {
                 for (int i = 0; i < apMesh.Length; i++)
                     Mesh.Append(apMesh[i]);
                 for (int i = 0; i < Mesh.Vertices.Count; i++)
-                    Mesh.VertexColors.Add(ggBasic.contourColour(((limMax - Mesh.Vertices[i].Z)) / runge));
+                    Mesh.VertexColors.Add(ggBasic.contourColour(((limMax - Mesh.Vertices[i].Z)) / range));
             }
             Mesh.Transform(Transform.ChangeBasis(plane, Plane.WorldXY));
         }

@@ -82,7 +82,7 @@ namespace ZenviNia.Structure
             writer.WriteLine("!MAT\tNum\tName\tColour\tAnalysis\tType\tE\tnu\trho\talpha\tDamping\tG\tsigy\tsigc\tsuts\tcomps\tmcf\tWF_sx\tWF_sy\tWF_sz");
             writer.WriteLine("! Written by calleVex");
             int num1 = Database.Materials.Last;
-            List<string> stringList;
+            List<string> relaxLines;
             if (num1 > 0)
             {
                 writer.WriteLine("");
@@ -93,7 +93,7 @@ namespace ZenviNia.Structure
                 writer.WriteLine("MAT\t\tNum\tName\tcolour\tType\tE\tnu\trho\talpha\tG\tsigy\tsigc\tsuts\tcomps\tmcf\tWF_sx\tWF_sy\tWF_sz");
                 writer.WriteLine("!");
                 writer.WriteLine("!");
-                stringList = new List<string>();
+                relaxLines = new List<string>();
                 for (int index = 1; index <= num1; ++index)
                 {
                     StructMaterial material = Database.Materials[index];
@@ -125,28 +125,28 @@ namespace ZenviNia.Structure
                         strArray[17] = num2.ToString(ggBasic.niDOT);
                         string str3 = string.Concat(strArray);
                         writer.WriteLine(str3);
-                        stringList.Add("SET\tRELAX_MAT\t" + index.ToString() + "\t0\t0");
+                        relaxLines.Add("SET\tRELAX_MAT\t" + index.ToString() + "\t0\t0");
                     }
                 }
-                if (stringList.Count > 0)
+                if (relaxLines.Count > 0)
                 {
                     writer.WriteLine("");
                     writer.WriteLine("! Note: SET RELAX_MAT seems to NOT work in GSA");
                     writer.WriteLine("! Also noted in GSA manual");
-                    foreach (string line in stringList)
+                    foreach (string line in relaxLines)
                         writer.WriteLine(line);
                     writer.WriteLine("");
-                    stringList.Clear();
+                    relaxLines.Clear();
                 }
             }
 
-            HashSet<string> stringSet = new HashSet<string>();
-            HashSet<string> stringSet1 = new HashSet<string>();
+            HashSet<string> setNames = new HashSet<string>();
+            HashSet<string> loadGroups = new HashSet<string>();
 
             writer.WriteLine("! Nodes");
             writer.WriteLine("! NODE NUM AUTOCONNECT? q? q? x y z N_G N_M N_M_Cat Description group_ID");
-            List<string> stringList1 = new List<string>();
-            List<string> stringList2 = new List<string>();
+            List<string> supportLines = new List<string>();
+            List<string> springLines = new List<string>();
             foreach (StructNode node in Database.Nodes)
             {
                 if (node != null)
@@ -156,7 +156,7 @@ namespace ZenviNia.Structure
                     if (node.mRestraint != null)
                     {
                         if (!string.IsNullOrEmpty(node.mRestraint.mName))
-                            stringSet.Add(node.mRestraint.mName);
+                            setNames.Add(node.mRestraint.mName);
                         StructNodeRestraint restraint = node.mRestraint;
                         StructNodeSupport structNodeSupport = restraint as StructNodeSupport;
                         if (structNodeSupport != null)
@@ -171,14 +171,14 @@ namespace ZenviNia.Structure
                             double d6 = structNodeSupport.mKZZ / 1000.0;
                             // The six FREE/FIX words and the spring values are separated by tabs.
                             string str1 = "NODE\tREST\t" + node.ID.ToString() + "\t" + (structNodeSupport.X ? "FREE\t" : "FIX\t") + (structNodeSupport.Y ? "FREE\t" : "FIX\t") + (structNodeSupport.Z ? "FREE\t" : "FIX\t") + (structNodeSupport.XX ? "FREE\t" : "FIX\t") + (structNodeSupport.YY ? "FREE\t" : "FIX\t") + (structNodeSupport.ZZ ? "FREE\t" : "FIX\t") + d1.ToString(ggBasic.niDOT) + "\t" + d2.ToString(ggBasic.niDOT) + "\t" + d3.ToString(ggBasic.niDOT) + "\t" + d4.ToString(ggBasic.niDOT) + "\t" + d5.ToString(ggBasic.niDOT) + "\t" + d6.ToString(ggBasic.niDOT) + "\t" + (string.IsNullOrEmpty(restraint.mName) ? "" : "\"" + restraint.mName + "\"") + "\tRIGID";
-                            stringList2.Add(str1);
+                            springLines.Add(str1);
                         }
                         else if (restraint.X || restraint.Y || restraint.Z || restraint.XX || restraint.YY || restraint.ZZ)
                         {
                             // Each of the six flags becomes one digit, in X Y Z XX YY ZZ order;
                             // for example, restraint in X, Y and Z only gives "111000".
                             string str1 = (restraint.X ? "1" : "0") + (restraint.Y ? "1" : "0") + (restraint.Z ? "1" : "0") + (restraint.XX ? "1" : "0") + (restraint.YY ? "1" : "0") + (restraint.ZZ ? "1" : "0");
-                            stringList1.Add("MEMBER\tSUPPORT\t" + node.ID.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.mName) ? "" : "\t\"" + restraint.mName + "\""));
+                            supportLines.Add("MEMBER\tSUPPORT\t" + node.ID.ToString() + "\t" + str1 + (string.IsNullOrEmpty(restraint.mName) ? "" : "\t\"" + restraint.mName + "\""));
                         }
                     }
                 }
@@ -189,8 +189,8 @@ namespace ZenviNia.Structure
             writer.WriteLine("! Note: local axes are specified as vectors base on the axes of the Element");
             writer.WriteLine("!\tHence 1,0,0  0,1,0 is default, 1,0,0 1,0,0 joint fixed in all DOF");
             writer.WriteLine("! Note: moveYstart used for eccentricity");
-            List<string> stringList3 = new List<string>();
-            List<string> stringList4 = new List<string>();
+            List<string> releaseLines = new List<string>();
+            List<string> refPointLines = new List<string>();
             foreach (ZenviNia.Structure.Elements.StructElem structElem in Database.Elements)
             {
                 if (structElem != null)
@@ -211,8 +211,8 @@ namespace ZenviNia.Structure
                             // end, so an element fixed at both ends adds nothing.
                             if (startRelease.x || startRelease.y || startRelease.z || startRelease.xx || startRelease.yy || startRelease.zz || endRelease.x || endRelease.y || endRelease.z || endRelease.xx || endRelease.yy || endRelease.zz)
                             {
-                                stringList3.Add("ELEMENT\tRELEASE\t" + structElem.ID.ToString() + "\tPINNED\t" + (startRelease.x ? "PIN" : "CONT") + (startRelease.y ? "PIN" : "CONT") + (startRelease.z ? "PIN" : "CONT") + (startRelease.xx ? "PIN" : "CONT") + (startRelease.yy ? "PIN" : "CONT") + (startRelease.zz ? "PIN" : "CONT") + "");
-                                stringList3.Add("\tPINNED\t" + (endRelease.x ? "PIN" : "CONT") + (endRelease.y ? "PIN" : "CONT") + (endRelease.z ? "PIN" : "CONT") + (endRelease.xx ? "PIN" : "CONT") + (endRelease.yy ? "PIN" : "CONT") + (endRelease.zz ? "PIN" : "CONT") + "");
+                                releaseLines.Add("ELEMENT\tRELEASE\t" + structElem.ID.ToString() + "\tPINNED\t" + (startRelease.x ? "PIN" : "CONT") + (startRelease.y ? "PIN" : "CONT") + (startRelease.z ? "PIN" : "CONT") + (startRelease.xx ? "PIN" : "CONT") + (startRelease.yy ? "PIN" : "CONT") + (startRelease.zz ? "PIN" : "CONT") + "");
+                                releaseLines.Add("\tPINNED\t" + (endRelease.x ? "PIN" : "CONT") + (endRelease.y ? "PIN" : "CONT") + (endRelease.z ? "PIN" : "CONT") + (endRelease.xx ? "PIN" : "CONT") + (endRelease.yy ? "PIN" : "CONT") + (endRelease.zz ? "PIN" : "CONT") + "");
                             }
                         }
                         if (structElem.Offsets != null && structElem.Offsets.Length > 1)
@@ -224,33 +224,33 @@ namespace ZenviNia.Structure
                             if (!startOffset.IsTiny() || !endOffset.IsTiny())
                             {
                                 string str1 = "ELEMENT\tREFPT\t" + structElem.ID.ToString() + "\t0\t" + startOffset.X.ToString(ggBasic.niDOT) + "\t" + startOffset.Y.ToString(ggBasic.niDOT) + "\t" + startOffset.Z.ToString(ggBasic.niDOT) + "\t" + endOffset.X.ToString(ggBasic.niDOT) + "\t" + endOffset.Y.ToString(ggBasic.niDOT) + "\t" + endOffset.Z.ToString(ggBasic.niDOT) + "\tREF";
-                                stringList4.Add(str1);
+                                refPointLines.Add(str1);
                             }
                         }
                     }
                 }
             }
             writer.WriteLine("");
-            if (stringList3.Count > 0)
+            if (releaseLines.Count > 0)
             {
                 writer.WriteLine("! Start / End Release");
                 writer.WriteLine("! SET\tMEMBER_RELEASE\tNum\tDescription\tGUID \tType stiff Fr_Mxx stiff Fr_Mxx Sin_Inc? Sin_Bet");
                 writer.WriteLine("! Note: Bady naming convention, in fact is 3 translational followed by 3 rotational");
-                foreach (string line in stringList3)
+                foreach (string line in releaseLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            if (stringList4.Count > 0)
+            if (refPointLines.Count > 0)
             {
                 writer.WriteLine("! Element Orientation Refrence Points");
                 writer.WriteLine("! SET\tMEMBER_RELEASE\tNum\tDescription\tGUID \tType stiff Fr_Mxx stiff Fr_Mxx Sin_Inc? Sin_Bet");
                 writer.WriteLine("! Note: Bady naming convention, in fact is 3 translational followed by 3 rotational");
-                foreach (string line in stringList4)
+                foreach (string line in refPointLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            List<string> stringList5 = new List<string>();
-            List<string> stringList6 = new List<string>();
+            List<string> sectionLines = new List<string>();
+            List<string> prop2DLines = new List<string>();
             foreach (StructPropSec structProp1D in Database.Sections)
             {
                 if (structProp1D != null)
@@ -277,7 +277,7 @@ namespace ZenviNia.Structure
                     // Sections whose data matches none of the shapes above leave str2 empty and
                     // are not written.
                     if (!string.IsNullOrEmpty(str2))
-                        stringList5.Add(str2);
+                        sectionLines.Add(str2);
                 }
             }
             foreach (Struct2DProp struct2Dprop in Database.S2Dpropes)
@@ -285,71 +285,71 @@ namespace ZenviNia.Structure
                 if (struct2Dprop != null)
                 {
                     string str1 = struct2Dprop.ToString();
-                    stringList6.Add(str1);
+                    prop2DLines.Add(str1);
                 }
             }
             writer.WriteLine("");
-            if (stringList5 != null && stringList5.Count > 0)
+            if (sectionLines != null && sectionLines.Count > 0)
             {
                 writer.WriteLine("! SET_SECTION  section_ID Ang? Ref refx Type pa1 pa2 pa3 pa4...");
                 writer.WriteLine("! SET\tPROP_MEMBER 0  Prop_ID Num\tDescription\tGUID\tColour\tMatID\tType\t  Ax1x Ax1y Ax1z Ax2x Ax2y Ax2z \tSectionID\tN\tXYS_1\tXY_1\tXY_2\tXYS_2\tZO_y1\tZO_y2\tZO_z1\tZO_z2\tZp_y1\tZp_y2\tZp_z1\tZp_z2\tAs_y\tAs_z\tFO_1\tFO_2\tFP_1\tFP_2\tFB_1\tFB_2\tFW_1\tFW_2\tFT_1\tFT_2\tFS_1\tFS_2\tFV_y\tFV_z\tFL\tFZ\tFn1\tFn2\tLB_1\tLB_2\tSectionShape\tLength End1type\tEnd1Offset-x\tEnd1Offset-y\tEnd1Dir1\tEnd1Dir2\tEnd2type\tEnd2Offset-x\tEnd2Offset-y\tEnd2Dir1\tEnd2Dir2 ColourData");
-                foreach (string line in stringList5)
+                foreach (string line in sectionLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            if (stringList6 != null && stringList6.Count > 0)
+            if (prop2DLines != null && prop2DLines.Count > 0)
             {
                 writer.WriteLine("! Written by calleVex");
                 writer.WriteLine("! SET_PROP\tPROP_2D\tID\tMat_ID\tName\tThin/Thick\tThickness\t1d1\t1d2\t1d3\t1d4");
-                foreach (string line in stringList6)
+                foreach (string line in prop2DLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            List<string> stringList7 = new List<string>();
+            List<string> constraintLines = new List<string>();
             if (Database.Constraints.Last > 0)
             {
                 foreach (StructConstraint constraint in Database.Constraints)
                 {
                     if (constraint != null)
                     {
-                        stringList7.Add(constraint.ToString());
+                        constraintLines.Add(constraint.ToString());
                         if (!string.IsNullOrEmpty(constraint.Name))
-                            stringSet.Add(constraint.Name);
+                            setNames.Add(constraint.Name);
                     }
                 }
             }
             // Names from node restraints and constraints are gathered in one hash set, so each
             // name is written once even if shared.
-            if (stringSet.Count > 0)
+            if (setNames.Count > 0)
             {
                 writer.WriteLine("! Set");
                 writer.WriteLine("LIST\t");
-                foreach (string str3 in stringSet)
+                foreach (string str3 in setNames)
                     writer.WriteLine("\"" + str3 + "\"");
                 writer.WriteLine("");
             }
-            if (stringList1.Count > 0)
+            if (supportLines.Count > 0)
             {
                 writer.WriteLine("! Support Nodes");
                 writer.WriteLine("! SET\tMEMBER\tNum\tTYPE\tXYp? p1 XYZ Rxx_Ryy Rzz_Rxy");
-                foreach (string line in stringList1)
+                foreach (string line in supportLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            if (stringList2.Count > 0)
+            if (springLines.Count > 0)
             {
                 writer.WriteLine("! Support Nodes");
                 writer.WriteLine("! SET NODE REST\tNUM  FX FY\tFZ\tMXX\tMYY\tMZZ SpringX\tSpringY\tSpringZ\t ");
                 writer.WriteLine("! Note: Burdy numbers each 2 digits and 1 form 16FEB21 ");
                 writer.WriteLine("!");
-                foreach (string line in stringList2)
+                foreach (string line in springLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
-            if (stringList7.Count > 0)
+            if (constraintLines.Count > 0)
             {
                 writer.WriteLine("! Constraints");
-                foreach (string line in stringList7)
+                foreach (string line in constraintLines)
                     writer.WriteLine(line);
                 writer.WriteLine("");
             }
@@ -382,7 +382,7 @@ namespace ZenviNia.Structure
                         {
                             caseWriter.HasLoads = true;
                             if (!string.IsNullOrEmpty(structLoadCase.mSelfWeightGroup))
-                                stringSet1.Add(structLoadCase.mSelfWeightGroup);
+                                loadGroups.Add(structLoadCase.mSelfWeightGroup);
                         }
                         // The load-case array is indexed by the case's own number, so each case
                         // lands at its number and the later load pass can find it by number alone.
@@ -419,14 +419,14 @@ namespace ZenviNia.Structure
                     // load-group set reflect written loads only.
                     key.HasLoads = true;
                     if (!string.IsNullOrEmpty(structLoad.m_sLoadName))
-                        stringSet1.Add(structLoad.m_sLoadName);
+                        loadGroups.Add(structLoad.m_sLoadName);
                 }
             }
-            if (stringSet1.Count > 0)
+            if (loadGroups.Count > 0)
             {
                 writer.WriteLine("! Groups of Loads");
                 writer.WriteLine("! SET LOAD_GROUP Num Description");
-                foreach (string line in stringSet1)
+                foreach (string line in loadGroups)
                     writer.WriteLine("\"" + line + "\"");
                 writer.WriteLine("");
             }
@@ -438,8 +438,8 @@ namespace ZenviNia.Structure
                     lc.Write(writer);
             }
             // Only entries of crg that are StructStage objects are taken; other types are skipped.
-            List<StructStage> list1 = Database.Stages.OfType<StructStage>().ToList();
-            if (list1.Count > 0)
+            List<StructStage> stages = Database.Stages.OfType<StructStage>().ToList();
+            if (stages.Count > 0)
             {
                 writer.WriteLine("! Written by calleVex");
                 writer.WriteLine("! Stage Num Title Origin task days Case Type params parami pcntat pValue pMode paral pdoffset pdmult racm postfactor");
@@ -450,22 +450,22 @@ namespace ZenviNia.Structure
                 writer.WriteLine("!");
                 writer.WriteLine("!");
                 writer.WriteLine("!");
-                List<string> stringList11 = new List<string>();
-                foreach (StructStage structStage in list1)
+                List<string> relaxStageLines = new List<string>();
+                foreach (StructStage structStage in stages)
                 {
                     string line = structStage.ToString();
                     // Write, not WriteLine, is used here, so the stage text supplies its own line
                     // ending.
                     writer.Write(line);
                     if (!structStage.Colour.IsEmpty)
-                        stringList11.Add("SET\tRELAX_STAGE\t" + structStage.Name + "\t" + structStage.Colour.R.ToString() + "\t" + structStage.Colour.G.ToString() + "\t" + structStage.Colour.B.ToString());
+                        relaxStageLines.Add("SET\tRELAX_STAGE\t" + structStage.Name + "\t" + structStage.Colour.R.ToString() + "\t" + structStage.Colour.G.ToString() + "\t" + structStage.Colour.B.ToString());
                 }
-                if (stringList11.Count > 0)
+                if (relaxStageLines.Count > 0)
                 {
                     writer.WriteLine("");
                     writer.WriteLine("! Written by calleVex");
                     writer.WriteLine("! Note: SET RELAX_STAGE seems to NOT work in GSA");
-                    foreach (string line in stringList11)
+                    foreach (string line in relaxStageLines)
                         writer.WriteLine(line);
                 }
             }
