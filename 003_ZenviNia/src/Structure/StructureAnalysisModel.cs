@@ -256,7 +256,7 @@ namespace ZenviNia.Structure
                 if (structProp1D != null)
                 {
                     // The section data is initialised on demand, so the type checks below see a
-                    // filled dcv when initSection succeeds.
+                    // filled GGLibProfile when initSection succeeds.
                     if (structProp1D.GGLibProfile == null)
                         structProp1D.initSection(false);
                     string str1 = "\t";
@@ -437,7 +437,7 @@ namespace ZenviNia.Structure
                 if (lc != null)
                     lc.Write(writer);
             }
-            // Only entries of crg that are StructStage objects are taken; other types are skipped.
+            // Only stages that are StructStage objects are taken; other types are skipped.
             List<StructStage> stages = Database.Stages.OfType<StructStage>().ToList();
             if (stages.Count > 0)
             {
@@ -714,8 +714,8 @@ namespace ZenviNia.Structure
         {
             int last = Database.Nodes.Last;
             string status = "";
-            // On any answer but Yes from btx, nodes are drawn in index order and drawing stops
-            // after 150 of them.
+            // Unless the licence check answers Valid, nodes are drawn in index order and drawing
+            // stops after 150 of them.
             if (LicenseManager.Instance.checkLicense(ref status) != LicenseManager.Status.Valid)
             {
                 int count = 0;
@@ -751,15 +751,15 @@ namespace ZenviNia.Structure
             int last1 = Database.Elements.Last;
             // Both flag arrays have size last + 1 so that node numbers 1..last index them
             // directly; out-of-range numbers are skipped.
-            bool[] flagArray1 = new bool[last + 1];
-            bool[] flagArray2 = new bool[last + 1];
+            bool[] usedNodes = new bool[last + 1];
+            bool[] dummyNodes = new bool[last + 1];
             for (int index1 = 1; index1 <= last1; ++index1)
             {
                 ZenviNia.Structure.Elements.StructElem structElem = Database.Elements[index1];
                 if (structElem != null)
                 {
-                    // Elements with cvt set mark their nodes in the second array unless dummy
-                    // nodes are drawn; all other elements mark the first.
+                    // Dummy elements mark their nodes in the second array unless dummy nodes are
+                    // drawn; all other elements mark the first.
                     if (structElem.mDummy && !StructureModel.Options.optDrawDummyNodes)
                     {
                         int upperBound = structElem.Nodes.GetUpperBound(0);
@@ -767,7 +767,7 @@ namespace ZenviNia.Structure
                         {
                             int index3 = structElem.Nodes[index2];
                             if (index3 <= last && index3 >= 0)
-                                flagArray2[index3] = true;
+                                dummyNodes[index3] = true;
                         }
                     }
                     else
@@ -777,7 +777,7 @@ namespace ZenviNia.Structure
                         {
                             int index3 = structElem.Nodes[index2];
                             if (index3 <= last && index3 >= 0)
-                                flagArray1[index3] = true;
+                                usedNodes[index3] = true;
                         }
                     }
                 }
@@ -791,21 +791,21 @@ namespace ZenviNia.Structure
                 {
                     int nodeIndex = link.mNodeA;
                     if (nodeIndex >= 0 && nodeIndex <= last)
-                        flagArray1[nodeIndex] = true;
+                        usedNodes[nodeIndex] = true;
                     nodeIndex = link.mNodeB;
                     if (nodeIndex >= 0 && nodeIndex <= last)
-                        flagArray1[nodeIndex] = true;
+                        usedNodes[nodeIndex] = true;
                 }
             }
-            bool flag1 = StructureModel.Options.optDrawUnused;
+            bool optDrawUnused = StructureModel.Options.optDrawUnused;
             bool optDrawDummyNodes = StructureModel.Options.optDrawDummyNodes;
             for (int index1 = 1; index1 <= last; ++index1)
             {
                 StructNode node = Database.Nodes[index1];
-                // A node is drawn if a normal element or alignment uses it, if dummy drawing is on
-                // and a cvt element uses it, or if unused drawing is on and no cvt element uses
+                // A node is drawn if a normal element or link uses it, if dummy drawing is on and
+                // a dummy element uses it, or if unused drawing is on and no dummy element uses
                 // it.
-                if (node != null && (flagArray1[index1] || optDrawDummyNodes && flagArray2[index1] || (!flagArray2[index1] & flag1)))
+                if (node != null && (usedNodes[index1] || optDrawDummyNodes && dummyNodes[index1] || (!dummyNodes[index1] & optDrawUnused)))
                     node.modify(doc);
             }
             return true;
@@ -815,8 +815,7 @@ namespace ZenviNia.Structure
         {
             int last = Database.Elements.Last;
             int elementLimit = 150;
-            // Without a Yes result from btp, each branch stops after 150 elements and returns
-            // false.
+            // Without a valid licence, each branch stops after 150 elements and returns false.
             bool licensed = LicenseManager.Instance.checkLicense() == LicenseManager.Status.Valid;
             int count = 0;
             if (!bDraw3DaxesOnLayer)
@@ -1109,7 +1108,7 @@ namespace ZenviNia.Structure
 
         internal bool ReadFile(string sFilePath)
         {
-            // On any result but Yes from btp, nothing is read and false is returned.
+            // Without a valid licence, nothing is read and false is returned.
             if (LicenseManager.Instance.checkLicense() != LicenseManager.Status.Valid)
                 return false;
             ggBasic.printMessage("Optimised Scene");
@@ -1449,8 +1448,8 @@ namespace ZenviNia.Structure
                     {
                         try
                         {
-                            // Loads whose case is missing or has no dkq are skipped, and errors
-                            // during conversion are ignored.
+                            // Loads whose case is missing or has no IFC case are skipped, and
+                            // errors during conversion are ignored.
                             StructLoadCase loadCase = Database.Cases[load.mLoadCaseId];
                             if (loadCase != null && loadCase.mIfcCase != null)
                                 load.triggerIFC(analysisModel, loadCase.mIfcCase);

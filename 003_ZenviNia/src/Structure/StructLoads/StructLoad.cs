@@ -55,7 +55,7 @@ namespace ZenviNia.Structure.StructLoads
         /// <returns></returns>
         public StructLoadCase getLoadCase()
         {
-            // Looks up the load case by mLoadCaseId in crk.
+            // Looks up the load case by mLoadCaseId in the model's cases.
             return mModel.Database.Cases[mLoadCaseId];
         }
         /// <summary>
@@ -98,7 +98,7 @@ namespace ZenviNia.Structure.StructLoads
             foreach (int id in ids)
             {
                 StructNode no = mModel.Database.Nodes[id];
-                // Ids with no node in cqy are skipped, so the result can be empty.
+                // Ids with no node in the model are skipped, so the result can be empty.
                 if (no == null)
                     continue;
                 ret.Add(no.mIfcConnection);
@@ -111,7 +111,7 @@ namespace ZenviNia.Structure.StructLoads
         /// <returns>List of IfcStructuralCurveMembers</returns>
         internal List<IfcStructuralCurveMember> ifcCurveMembers()
         {
-            // Always one entry; it is null when the member's dnl is not a curve member.
+            // Always one entry; it is null when the element's IfcMember is not a curve member.
             return new List<IfcStructuralCurveMember>() { mModel.Database.Elements[mAppliedTo].IfcMember as IfcStructuralCurveMember };
         }
         /// <summary>
@@ -120,7 +120,7 @@ namespace ZenviNia.Structure.StructLoads
         /// <returns>List of IfcStructuralSurfaceMembers</returns>
         internal List<IfcStructuralSurfaceMember> ifcSurfaces()
         {
-            // Always one entry; it is null when the member's dnl is not a surface member.
+            // Always one entry; it is null when the element's IfcMember is not a surface member.
             return new List<IfcStructuralSurfaceMember>() { mModel.Database.Elements[mAppliedTo].IfcMember as IfcStructuralSurfaceMember };
         }
     }

@@ -98,7 +98,7 @@ namespace ZenviNia.Structure.StructLoads
                     int val = 0;
                     if( int.TryParse(num, out val))
                     {
-                        // Case numbers are looked up in crk; only found cases are added, others
+                        // Case numbers are looked up in the model's cases; only found cases are added, others
                         // are silently dropped.
                         StructLoadCase sl = mModel.Database.Cases[val];
                         if (sl != null)
