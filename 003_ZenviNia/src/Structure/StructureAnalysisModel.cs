@@ -481,8 +481,8 @@ namespace ZenviNia.Structure
             while (index1 < aReader.Count)
             {
                 string str1 = aReader[index1].Trim();
-                // A line opens a section only if it is not empty, TextFile.isComment is false for it, and it
-                // starts with '*'; any other line at this level is skipped.
+                // A line opens a section only if it is not empty, TextFile.isComment is false for it,
+                // and it starts with '*'; any other line at this level is skipped.
                 if (!string.IsNullOrEmpty(str1) && !TextFile.isComment(str1) && str1[0] == '*')
                 {
                     // Only the keyword check is upper-cased; the header must still be followed by

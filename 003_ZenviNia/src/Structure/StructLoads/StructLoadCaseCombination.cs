@@ -98,8 +98,8 @@ namespace ZenviNia.Structure.StructLoads
                     int val = 0;
                     if( int.TryParse(num, out val))
                     {
-                        // Case numbers are looked up in the model's cases; only found cases are added, others
-                        // are silently dropped.
+                        // Case numbers are looked up in the model's cases; only found cases are
+                        // added, others are silently dropped.
                         StructLoadCase sl = mModel.Database.Cases[val];
                         if (sl != null)
                             ret.Add(new Tuple<double, StructLoadCase>(factor*j, sl));
